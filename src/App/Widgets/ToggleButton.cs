@@ -1,0 +1,134 @@
+using UnityEngine;
+using UvEditing;
+
+namespace App.Widgets
+{
+
+	/// <summary>
+	/// Icon button with an on/off state; with a setting key the state is read from, written to and
+	/// kept in step with that setting.
+	/// </summary>
+	public class ToggleButton:ToggleBase
+	{
+		private Texture2D iconTexture;
+		private Texture2D backgroundActiveTexture;
+		private Texture2D backgroundOverTexture;
+
+		public ToggleButton(Core.ToolCommand pIconTexture,Core.ToolCommand pBackgroundActiveTexture,Core.ToolCommand pBackgroundOverTexture):base(){
+			saving=false;
+			selected=false;
+			autoSwitch=true;
+
+			iconTexture=Core.TextureCache.Instance().GetTexture(pIconTexture);
+			backgroundActiveTexture=Core.TextureCache.Instance().GetTexture(pBackgroundActiveTexture);
+			backgroundOverTexture=Core.TextureCache.Instance().GetTexture(pBackgroundOverTexture);
+
+			Width.Preferred=iconTexture.width;
+			Height.Preferred=iconTexture.height;
+		}
+		public ToggleButton(Core.ToolCommand pIconTexture,Core.ToolCommand pBackgroundActiveTexture,Core.ToolCommand pBackgroundOverTexture,Core.SettingKey s):this(pIconTexture,pBackgroundActiveTexture,pBackgroundOverTexture){
+			state=s;
+			saving=true;
+			selected=Core.EditorSettings.Instance().GetSetting<bool>(s);
+			Core.EditorSettings.Instance().AddChangedHandler(s,new Core.VoidAction(stateChangedHandler));
+			// A saved toggle can be switched off by clicking it again.
+			deselectEnabled=true;
+		}
+		public ToggleButton(Core.ToolCommand pIconTexture,Core.SettingKey s):this(pIconTexture,Core.ToolCommand.Value21,Core.ToolCommand.Value23,s){}
+		public ToggleButton(Core.ToolCommand pIconTexture):this(pIconTexture,Core.ToolCommand.Value21,Core.ToolCommand.Value23){}
+		private void stateChangedHandler(){
+			selected=Core.EditorSettings.Instance().GetSetting<bool>(state);
+		}
+		override public void Release(){
+			// Removing uses a fresh delegate of the same method, which matches the added one under
+			// delegate equality.
+			Core.EditorSettings.Instance().RemoveChangedHandler(state,new Core.VoidAction(stateChangedHandler));
+			base.Release();
+			iconTexture=null;
+			backgroundActiveTexture=null;
+		}
+		public void SetIcon(Core.ToolCommand pIconTexture){
+			iconTexture=Core.TextureCache.Instance().GetTexture(pIconTexture);
+		}
+		private Core.SettingKey state;
+		override protected void Draw(){
+			if(Enabled){
+				if(!selected){
+					if(IsDown){
+						DrawTexture(DrawRect,backgroundOverTexture,1,1.4f);
+						DrawTexture(DrawRect,iconTexture);
+					}else if(IsOver){
+						DrawTexture(DrawRect,backgroundOverTexture,1,1.2f);
+						DrawTexture(DrawRect,iconTexture);
+					}else{
+						// The idle background is drawn only when SetShowBackground is on.
+						if(showBackground)DrawTexture(DrawRect,backgroundOverTexture);
+						DrawTexture(DrawRect,iconTexture,0.9f,1);
+					}
+				}else{
+					if(deselectEnabled){
+						if(IsDown){
+							DrawTexture(DrawRect,backgroundActiveTexture,1,1.2f);
+							DrawTexture(DrawRect,iconTexture);
+						}else if(IsOver){
+							DrawTexture(DrawRect,backgroundActiveTexture,1,1.1f);
+							DrawTexture(DrawRect,iconTexture);
+						}else{
+							DrawTexture(DrawRect,backgroundActiveTexture);
+							DrawTexture(DrawRect,iconTexture);
+						}
+					}else{
+						DrawTexture(DrawRect,backgroundActiveTexture);
+						DrawTexture(DrawRect,iconTexture);
+					}
+				}
+			}else{
+				DrawTexture(DrawRect,iconTexture,0.2f,1);
+			}
+		}
+
+		private bool autoSwitch;
+		public void SetAutoSwitch(bool p){
+			autoSwitch=p;
+		}
+		private bool showBackground=false;
+		public void SetShowBackground(bool p){
+			showBackground=p;
+		}
+		private bool deselectEnabled;
+		public void SetDeselectEnabled(bool p){
+			deselectEnabled=p;
+		}
+		public void SetSelected(bool p){
+			if(p!=selected){
+				selected=p;
+				if(saving)Core.EditorSettings.Instance().SetSetting<bool>(state,selected);
+			}
+		}
+		public bool IsSelected(){
+			return selected;
+		}
+		override public void OnFocusChanged(bool p){
+			base.OnFocusChanged(p);
+			if(!p){
+				// A saved toggle turns itself off when focus leaves it.
+				if(saving&&selected)SetSelected(false);
+			}
+		}
+
+		private bool selected;
+		private bool saving;
+		override protected void Deselect(){
+			// When deselect is disabled, a selected button ignores clicks, so it acts like a
+			// single-choice button.
+			if(deselectEnabled||!selected){
+				// With autoSwitch off, the click is passed on but the state is left to the caller.
+				if(autoSwitch){
+					selected=!selected;
+					if(saving)Core.EditorSettings.Instance().SetSetting<bool>(state,selected);
+				}
+				base.Deselect();
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Core
+{
+	/// <summary>
+	/// The parameter named sender carries an EventPhase value.
+	/// </summary>
+	public delegate void PanelEventHandler (EventPhase sender);
+}

@@ -1,0 +1,10 @@
+namespace Core
+{
+	/// <summary>
+	/// Only one member, so only the value 0 is named.
+	/// </summary>
+	public enum StateKind
+	{
+		Value0 = 0
+	}
+}

@@ -1,0 +1,67 @@
+namespace MeshEditor.Dialogs {
+    using Core;
+    using App.Widgets;
+    using UnityEngine;
+
+    /// <summary>
+    /// Toolbar row of the three mapping buttons. Each button and its key shortcut lead to the same
+    /// handler, so a click and a key press always behave the same way.
+    /// </summary>
+    public class MappingMenu : LinearLayout {
+        public MappingMenu() : base(true, false, 16, true) {
+            Button button = new Button(ToolCommand.Value46);
+            // Shortcut handlers receive a KeyShortcut and click handlers receive a UiElement, so
+            // each action gets a thin shortcut wrapper that forwards null as the sender.
+            button.A(new KeyShortcut(KeyCode.F, new ShortcutHandler(this.flattenMappingShortcut)));
+            button.a("Flatten mapping  [F]");
+            button.A(new ButtonClickHandler(this.flattenMappingButtonHandler));
+            button.a(4f);
+            this.A(button);
+            Button button2 = new Button(ToolCommand.Value47);
+            button2.A(new KeyShortcut(KeyCode.N, new ShortcutHandler(this.normalMappingShortcut)));
+            button2.a("Normal mapping  [N]");
+            button2.A(new ButtonClickHandler(this.normalMappingButtonHandler));
+            button2.a(4f);
+            this.A(button2);
+            Button button3 = new Button(ToolCommand.Value50);
+            button3.A(new KeyShortcut(KeyCode.U, new ShortcutHandler(this.unwrapMappingShortcut)));
+            button3.a("Unfold mapping  [U]");
+            button3.A(new ButtonClickHandler(this.unwrapMappingButtonHandler));
+            button3.a(4f);
+            this.A(button3);
+        }
+
+        protected override void Layout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
+            base.Layout(bounds, otherBounds);
+            // The height is forced back to 40 on every layout pass, after the base layout has run,
+            // so one row of buttons keeps its height whatever the base computed.
+            dz.eC = 40f;
+        }
+
+        private void flattenMappingButtonHandler(UiElement sender) {
+            // The dialog is constructed and then discarded here, so it must register or show
+            // itself from its own constructor.
+            new AngleThresholdDialog();
+        }
+
+        private void normalMappingButtonHandler(UiElement sender) {
+            new UnwrapPackingDialog();
+        }
+
+        private void unwrapMappingButtonHandler(UiElement sender) {
+            new StitchNormalizeDialog();
+        }
+
+        private void unwrapMappingShortcut(KeyShortcut shortcut) {
+            this.unwrapMappingButtonHandler(null);
+        }
+
+        private void normalMappingShortcut(KeyShortcut shortcut) {
+            this.normalMappingButtonHandler(null);
+        }
+
+        private void flattenMappingShortcut(KeyShortcut shortcut) {
+            this.flattenMappingButtonHandler(null);
+        }
+    }
+}
