@@ -5,6 +5,10 @@ namespace Core {
         public static Vector2 DragPosition;
         public static MouseCursor CurrentCursor;
         /// <summary>
+        /// The mouse position in the window, from the current GUI event.
+        /// </summary>
+        public static Vector2 Position { get { return Event.current.mousePosition; } }
+        /// <summary>
         /// Offsets the stored point by the margin, right and up in GUI space. With a margin of 5,
         /// (100,200) becomes (105,195).
         /// </summary>

@@ -232,19 +232,19 @@ namespace Core
 			
 			// Flags are independent; one command can trigger model, selection point and marker
 			// refreshes together.
-			if ((updateFlag & SelectionFlags.MODEL) > 0)
+			if ((updateFlag & SelectionFlags.Value2) > 0)
 			{
 				CommandRunner.Instance().restoreModel();
 				CommandRunner.Instance().updateModel();	
 			}
 			
-			if ((updateFlag & SelectionFlags.SELECTION_POINTS) > 0)
+			if ((updateFlag & SelectionFlags.Value1) > 0)
 			{
 				CommandRunner.Instance().updateSelectionPointVertices();
 				SceneView.RepaintAll();
 			}
 			
-			if ((updateFlag & SelectionFlags.MARKER) > 0)
+			if ((updateFlag & SelectionFlags.Value4) > 0)
 			{
 				CommandRunner.Instance().updateMarker();
 			}

@@ -317,7 +317,7 @@ namespace Core
                     ControlPoint end = edge.End;
                     // The first length is taken from Position, and the second from the first
                     // vertex's dO of each end point. Both ends must have at least one vertex.
-                    string lengthText = ( end.Position - start.Position ).magnitude.ToString( "F4" ) + " = " + ( end.Vertices[0].dO - start.Vertices[0].dO ).magnitude.ToString( "F4" );
+                    string lengthText = ( end.Position - start.Position ).magnitude.ToString( "F4" ) + " = " + ( end.Vertices[0].Position - start.Vertices[0].Position ).magnitude.ToString( "F4" );
                     // The label sits at the midpoint of the edge. Unlike the line drawing, X is
                     // not multiplied by scaleX here.
                     Vector3 labelPosition = matrix.MultiplyPoint( new Vector3( ( start.PosX + end.PosX ) / 2, ( start.InvertedY + end.InvertedY ) / 2, 0 ) );
@@ -456,7 +456,7 @@ namespace Core
         {
             // The marker material pass is set before drawing and a different pass is restored
             // after GL.End. The two SetPass calls must stay paired around the batch.
-            MaterialCache.ig().d().SetPass(0);
+            MaterialCache.Instance().GetSceneVertexMaterial().SetPass(0);
             GL.Begin(GL.QUADS);
             GL.Color(color);
             for ( int i = points.Count - 1; i >= 0; i-- )
@@ -465,7 +465,7 @@ namespace Core
                 if ( ( point.Flags & filter ) == 0 ) continue;
                 // Markers are placed in the space given by the matrix, starting from the first
                 // vertex's dO.
-                Vector3 position = matrix.MultiplyPoint( point.Vertices[ 0 ].dO );
+                Vector3 position = matrix.MultiplyPoint( point.Vertices[ 0 ].Position );
                 // The marker size grows with distance from the camera, so its on-screen size stays
                 // roughly constant. At distance 10 the half-size is 0.03.
                 float scale = Vector3.Distance( position, cameraPosition ) * 0.003f;
@@ -477,7 +477,7 @@ namespace Core
                 GL.Vertex( position +  ( right - up ) * scale );
             }
             GL.End();
-            MaterialCache.ig().D().SetPass( 0 );
+            MaterialCache.Instance().GetDefaultSceneMaterial().SetPass( 0 );
         }
 
         /// <summary>
@@ -496,8 +496,8 @@ namespace Core
                 if ((edge.Flags & filter) == 0) continue;
                 // These scene-space draws use dO directly, with no matrix. The caller must set any
                 // transform before calling.
-                GL.Vertex(edge.GetPoint(0).Vertices[0].dO);
-                GL.Vertex(edge.GetPoint(1).Vertices[0].dO);
+                GL.Vertex(edge.GetPoint(0).Vertices[0].Position);
+                GL.Vertex(edge.GetPoint(1).Vertices[0].Position);
             }
             GL.End();
         }
@@ -518,8 +518,8 @@ namespace Core
                 {
                     continue;
                 }
-                GL.Vertex(edge.GetPoint(0).Vertices[0].dO);
-                GL.Vertex(edge.GetPoint(1).Vertices[0].dO);
+                GL.Vertex(edge.GetPoint(0).Vertices[0].Position);
+                GL.Vertex(edge.GetPoint(1).Vertices[0].Position);
             }
             GL.End();
         }
@@ -539,9 +539,9 @@ namespace Core
                 Triangle face = faces[ i ];
                 if ( ( face.Flags & filter ) == 0 ) continue;
                 // Each face pushes exactly three vertices, as GL.TRIANGLES requires.
-                GL.Vertex(face.GetVertex(0).dO);
-                GL.Vertex(face.GetVertex(1).dO);
-                GL.Vertex(face.GetVertex(2).dO);
+                GL.Vertex(face.GetVertex(0).Position);
+                GL.Vertex(face.GetVertex(1).Position);
+                GL.Vertex(face.GetVertex(2).Position);
             }
             GL.End();
         }

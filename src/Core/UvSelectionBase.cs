@@ -249,7 +249,7 @@ namespace Core
                 }
                 // The session comes from the first face's vertex. All faces in a group are assumed
                 // to belong to that one session.
-                MeshEditSession session = group[0].Vertex0.dm;
+                MeshEditSession session = group[0].Vertex0.Owner;
                 switch( tool )
                 {
                     case ToolGroup.Value3:

@@ -325,7 +325,7 @@ namespace UvEditing
         {
             if (previousCommand != null)
             {
-                ((CompositeCommand)previousCommand).ForEachCommand(prevConcreteCommand => ((MoveCommand2)prevConcreteCommand).A(moveVector));
+                ((CompositeCommand)previousCommand).ForEachCommand(prevConcreteCommand => ((MoveCommand2)prevConcreteCommand).MoveBy(moveVector));
                 return previousCommand;
             }
             return ExecuteForEach(uvGameObject => new MoveCommand2(TriangleSelection.FilterByFlags(uvGameObject.Triangles, LayoutOptions.Value2), moveVector));
@@ -443,7 +443,7 @@ namespace UvEditing
                 foreach (MeshEditSession uvGameObject in Objects)
                     triangles.AddRange(uvGameObject.Triangles);
             }
-            return new MergeCommand(TriangleSelection.GetConnectedGroups(triangles));
+            return new TriangleScaler(TriangleSelection.GetConnectedGroups(triangles));
         }
 
         public override UvCommand JoinEdges()

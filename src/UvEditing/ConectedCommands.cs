@@ -36,7 +36,7 @@ namespace UvEditing
                 points[i].RotateAndScale(angle, aspect, pivotPoint);
             }
 
-            SetResult(points.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(points.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
 
             return null;
         }
@@ -52,7 +52,7 @@ namespace UvEditing
                 points[i].RotateAndScale(-angle, aspect, pivotPoint);
             }
 
-            CommandRunner.Instance().RequestRepaint();
+            CommandRunner.Instance().Repaint();
         }
 
         public override SelectionFlags GetKind()
@@ -146,7 +146,7 @@ namespace UvEditing
                 points[i].ScaleAround(scale, pivotPoint);
             }
 
-            SetResult(points.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(points.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
             return null;
         }
 
@@ -355,7 +355,7 @@ namespace UvEditing
             }
 
             // When no element matched, the result is Sync.
-            SetResult(records.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(records.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
             return null;
         }
 
@@ -446,7 +446,7 @@ namespace UvEditing
                 resultLines[i].Flags = LayoutOptions.Value1;
             }
 
-            SetResult(resultLines.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(resultLines.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
 
             return null;
         }
@@ -515,7 +515,7 @@ namespace UvEditing
                 resultPoints[i].Flags = LayoutOptions.Value1;
             }
 
-            SetResult(resultPoints.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(resultPoints.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
 
             return null;
         }
@@ -597,7 +597,7 @@ namespace UvEditing
                 resultTriangles[i].Flags = LayoutOptions.Value1;
             }
             
-            SetResult(resultTriangles.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(resultTriangles.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
 
             return null;
         }
@@ -764,7 +764,7 @@ namespace UvEditing
             }
 
             // With no weld performed the result is Sync, otherwise Dirty.
-            SetResult(weldRecords.Count > 0 ? EventPhase.Dirty : EventPhase.Sync);
+            SetResult(weldRecords.Count > 0 ? EventPhase.Value1 : EventPhase.Value0);
         }
 
         public override void Execute()

@@ -388,9 +388,9 @@ public class MeshExporter
         matrix.m13 = height;
         GL.PushMatrix();
         GL.MultMatrix(matrix);
-        MaterialCache.Instance().GetLineMaterial().SetPass(0);
+        MaterialCache.Instance().GetDefaultMaterial().SetPass(0);
         CommandRunner.Instance().DrawEdges((float)size, 1f, (RectSelection)null);
-        CommandRunner.Instance().DrawPoints((float)size, 1f, (RectSelection)null);
+        CommandRunner.Instance().DrawVertices((float)size, 1f, (RectSelection)null);
         GL.PopMatrix();
         var texture = new Texture2D(width, height);
         texture.ReadPixels(new Rect(0, 0, width, height), 0, 0);

@@ -24,7 +24,7 @@ namespace UvEditing
         {
             prevPivotPoint = EditorSettings.Instance().GetSetting<ModifierFlags>(SettingKey.Value11);
 
-            if ((prevPivotPoint & ModifierFlags.p512) > 0) pivotPointPosition = CommandRunner.A().h();
+            if ((prevPivotPoint & ModifierFlags.Flag512) > 0) pivotPointPosition = CommandRunner.Instance().GetPivotPoint();
 
             EditorSettings.Instance().SetSetting(SettingKey.Value11, (int)targetPivotPoint);
 
@@ -39,7 +39,7 @@ namespace UvEditing
         {
             EditorSettings.Instance().SetSetting(SettingKey.Value11, (int)prevPivotPoint);
 
-            if ((prevPivotPoint & ModifierFlags.p512) > 0 && pivotPointPosition != null) CommandRunner.A().A((Vector2)pivotPointPosition);
+            if ((prevPivotPoint & ModifierFlags.Flag512) > 0 && pivotPointPosition != null) CommandRunner.Instance().A((Vector2)pivotPointPosition);
         }
 
         public override SelectionFlags GetKind()

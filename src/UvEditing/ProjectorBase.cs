@@ -138,7 +138,7 @@ namespace UvEditing
                     record.points.Add(point, point.Position);
                     // Only the first vertex's value is projected; the transformed z is dropped and
                     // x,y become the new position.
-                    var v = matrix.MultiplyVector(point.Vertices[0].dO);
+                    var v = matrix.MultiplyVector(point.Vertices[0].Position);
                     point.SetPosition(v.x, v.y);
                     // Points are computed after the split, so the unique list reflects the new
                     // seam points.

@@ -609,7 +609,7 @@ public class SelectionCommands : UvSelectionBase {
    
    /// <summary>
    /// When no edge is selected on any object, every edge of every object is used instead. The faces
-   /// are then split into connected groups, and those groups are handed to MergeCommand.
+   /// are then split into connected groups, and those groups are handed to TriangleScaler.
    /// </summary>
    public override UvCommand SplitEdges() {
       List<Edge> toAssemble = new List<Edge>();
@@ -622,7 +622,7 @@ public class SelectionCommands : UvSelectionBase {
          }
       }
       var points = TriangleSelection.GetConnectedGroups(SegmentMath.GetEdgeFaces(SegmentMath.GetConnectedEdges(toAssemble)));
-      return new MergeCommand(points);
+      return new TriangleScaler(points);
    }
    
    public override UvCommand JoinEdges() {

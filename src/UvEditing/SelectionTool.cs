@@ -47,10 +47,10 @@ namespace UvEditing
 				// IN REPAINT EVENT ---		
 				
 				// Set pass
-				MaterialCache.ig().D().SetPass(0);
+				MaterialCache.Instance().GetDefaultSceneMaterial().SetPass(0);
 				
 				// Draw
-				CommandRunner.A().H ();
+				CommandRunner.Instance().H ();
 				this.drawDragRect (currentEvent);
 			} 
 			else 
@@ -145,18 +145,18 @@ namespace UvEditing
 				{
 					// With no modifier the click replaces the selection: first clear it, then add
 					// what is under the cursor.
-					CommandRunner.A().M();
-					CommandRunner.A().A (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
+					CommandRunner.Instance().ClearSelection();
+					CommandRunner.Instance().SelectAt (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
 				}
 				
 				// Select target
 				if (this.selectMode == 1) 
 				{
-					CommandRunner.A().A (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
+					CommandRunner.Instance().SelectAt (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
 				} 
 				else if (this.selectMode == -1) 
 				{
-					CommandRunner.A().a (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
+					CommandRunner.Instance().DeselectAt (sceneView, currentEvent.mousePosition, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
 				}
 				
 				// Used event
@@ -183,11 +183,11 @@ namespace UvEditing
 				// Drag select
 				if (!(this.selectMode < 0)) 
 				{
-					CommandRunner.A().A (sceneView, dragRect, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
+					CommandRunner.Instance().SelectAt (sceneView, dragRect, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
 				} 
 				else 
 				{
-					CommandRunner.A().a (sceneView, dragRect, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
+					CommandRunner.Instance().DeselectAt (sceneView, dragRect, Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.ThroughSelectSetting));
 				}
 			}
 		}

@@ -39,7 +39,8 @@ namespace UvEditing {
 			
 			/*
 			 * For each object, scale it by the ratio of the average factor to
-			 * its own factor, around the center of its bounds.
+			 * its own factor, around the center of its bounds. GetBounds holds the
+			 * size in width and height, so the center is (x + width/2, y + height/2).
 			 */
 			for (int i = objects.Count - 1; i >= 0; i--) {
 				var l = objects[i];
@@ -47,7 +48,7 @@ namespace UvEditing {
 				var n = factorList[i];
 				if (b.HasValue && n > 0) {
 					var bounds = b.Value;
-					var c = new Vector2(bounds.x + (bounds.width - bounds.x) / 2, bounds.y + (bounds.height - bounds.y) / 2);
+					var c = new Vector2(bounds.x + bounds.width / 2, bounds.y + bounds.height / 2);
 					// Scaling by average/n multiplies this object's factor by that ratio. Example:
 					// factor 0.1 and average 0.2 gives scale 2, bringing the factor to 0.2.
 					var command = new ScaleFacesCommand(l, new Vector2(averageFactor / n, averageFactor / n), c);
@@ -76,11 +77,11 @@ namespace UvEditing {
 				
 				Vector3 a, b, c, d, e, f;
 
-				a = tuple.Corner0.Vertices[0].dO;
+				a = tuple.Corner0.Vertices[0].Position;
 				b = tuple.Corner0.Position;
-				c = tuple.Corner1.Vertices[0].dO;
+				c = tuple.Corner1.Vertices[0].Position;
 				d = tuple.Corner1.Position;
-				e = tuple.Corner2.Vertices[0].dO;
+				e = tuple.Corner2.Vertices[0].Position;
 				f = tuple.Corner2.Position;
 				
 				float area3d = TriangleSelection.TriangleArea(a, c, e);

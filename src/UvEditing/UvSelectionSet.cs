@@ -308,7 +308,7 @@ namespace UvEditing {
             if(vertices.Count == 0) foreach(var uvGameObject in Objects) vertices.AddRange(uvGameObject.Edges);
             // Grows to connected vertices, then to their faces, then to connected face groups, all
             // merged into a single command across objects.
-            return new MergeCommand(TriangleSelection.GetConnectedGroups(VertexPicking.GetVertexFaces(VertexPicking.GetConnectedVertices(vertices))));
+            return new TriangleScaler(TriangleSelection.GetConnectedGroups(VertexPicking.GetVertexFaces(VertexPicking.GetConnectedVertices(vertices))));
         }
 
         public override UvCommand JoinEdges() {

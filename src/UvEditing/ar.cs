@@ -54,7 +54,7 @@ namespace UvEditing
             {
                 this.resultLines[i].Flags = LayoutOptions.Value2;
             }
-            base.SetResult((this.resultLines.Count > 0) ? EventPhase.Changed : EventPhase.Unchanged);
+            base.SetResult((this.resultLines.Count > 0) ? EventPhase.Value1 : EventPhase.Value0);
             return null;
         }
         public override void Execute()
@@ -114,7 +114,7 @@ namespace UvEditing
             {
                 this.resultPoints[i].Flags = LayoutOptions.Value2;
             }
-            base.SetResult((this.resultPoints.Count > 0) ? EventPhase.Changed : EventPhase.Unchanged);
+            base.SetResult((this.resultPoints.Count > 0) ? EventPhase.Value1 : EventPhase.Value0);
             return null;
         }
         public override void Execute()
@@ -168,7 +168,7 @@ namespace UvEditing
             {
                 this.resultTriangles[i].Flags = LayoutOptions.Value2;
             }
-            base.SetResult((this.resultTriangles.Count > 0) ? EventPhase.Changed : EventPhase.Unchanged);
+            base.SetResult((this.resultTriangles.Count > 0) ? EventPhase.Value1 : EventPhase.Value0);
             return null;
         }
         public override void Execute()

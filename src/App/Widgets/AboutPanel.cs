@@ -14,7 +14,7 @@ namespace App.Widgets
 			PaddingBox containerHeader = new PaddingBox( 10, 7 );
 			this .AddChild( containerHeader );
 			
-			Button versionButton = new Button( ToolCommand .Value4, ToolCommand .Value23, ToolCommand .Value24);
+			IconButton versionButton = new IconButton( ToolCommand .Value4, ToolCommand .Value23, ToolCommand .Value24);
 			versionButton .SetTooltip( "GO TO THE PLUGIN PAGE AT THE ASSET STORE" );
 			versionButton .SetY( 4 );
 			versionButton .AddClickHandler( this .versionButtonHandler );
@@ -23,7 +23,7 @@ namespace App.Widgets
 			containerHeader = new PaddingBox( 10, 7 );
 			this .AddChild( containerHeader );
 			
-			Button siteButton = new Button( ToolCommand .Value2, ToolCommand .Value23, ToolCommand .Value24);
+			IconButton siteButton = new IconButton( ToolCommand .Value2, ToolCommand .Value23, ToolCommand .Value24);
 			siteButton .SetTooltip( "GO TO THE PLUGIN WEBSITE" );
 			// Each button's Y is the previous button's Y plus its height plus a small gap, so
 			// moving one row moves all rows below it.
@@ -31,7 +31,7 @@ namespace App.Widgets
 			siteButton .AddClickHandler( this .siteButtonHandler );
 			this .AddChild( siteButton );
 			
-			Button emailButton = new Button( ToolCommand .Value1, ToolCommand .Value23, ToolCommand .Value24);
+			IconButton emailButton = new IconButton( ToolCommand .Value1, ToolCommand .Value23, ToolCommand .Value24);
 			emailButton .SetTooltip( "SEND AN EMAIL TO THE DEVELOPER" );
 			emailButton .SetY( siteButton .GetY() + siteButton .Height .Size + 2 );
 			emailButton .AddClickHandler( this .emailButtonHandler );
@@ -40,7 +40,7 @@ namespace App.Widgets
 			containerHeader = new PaddingBox( 10, 7 );
 			this .AddChild( containerHeader );
 			
-			Button copyrightButton = new Button( ToolCommand .Value0, ToolCommand .Value23, ToolCommand .Value24);
+			IconButton copyrightButton = new IconButton( ToolCommand .Value0, ToolCommand .Value23, ToolCommand .Value24);
 			copyrightButton .SetTooltip( "GO TO THE DEVELOPER'S PROFILE AT THE ASSET STORE" );
 			copyrightButton .SetY( emailButton .GetY() + emailButton .Height .Size + 6 );
 			copyrightButton .AddClickHandler( this .copyrightButtonHandler );

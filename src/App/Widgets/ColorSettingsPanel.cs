@@ -58,7 +58,7 @@ namespace App.Widgets
 				// Each ColorField is built from its own setting key; the key order does not follow
 				// the row order, for example seam uses Value63 but sits last.
 				this .vertexColorView = new ColorField( SettingKey .Value60 );
-				this .vertexColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .vertexColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .vertexColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .vertexColorView );
 			}
@@ -71,7 +71,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( edgeTitle );
 					
 				this .edgeColorView = new ColorField( SettingKey .Value61 );
-				this .edgeColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .edgeColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .edgeColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .edgeColorView );
 			}
@@ -84,7 +84,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( polygonTitle );
 					
 				this .polygonColorView = new ColorField( SettingKey .Value62 );
-				this .polygonColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .polygonColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .polygonColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .polygonColorView );
 			}
@@ -97,7 +97,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( vertexTitle );
 					
 				this .selectedVertexColorView = new ColorField( SettingKey .Value64 );
-				this .selectedVertexColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .selectedVertexColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .selectedVertexColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .selectedVertexColorView );
 			}
@@ -110,7 +110,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( edgeTitle );
 					
 				this .selectedEdgeColorView = new ColorField( SettingKey .Value65 );
-				this .selectedEdgeColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .selectedEdgeColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .selectedEdgeColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .selectedEdgeColorView );
 			}
@@ -123,7 +123,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( polygonTitle );
 					
 				this .selectedPolygonColorView = new ColorField( SettingKey .Value66 );
-				this .selectedPolygonColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .selectedPolygonColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .selectedPolygonColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .selectedPolygonColorView );
 			}
@@ -136,7 +136,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( vertexTitle );
 					
 				this .freezeVertexColorView = new ColorField( SettingKey .Value68 );
-				this .freezeVertexColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .freezeVertexColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .freezeVertexColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .freezeVertexColorView );
 			}
@@ -149,7 +149,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( edgeTitle );
 					
 				this .freezeEdgeColorView = new ColorField( SettingKey .Value69 );
-				this .freezeEdgeColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .freezeEdgeColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .freezeEdgeColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .freezeEdgeColorView );
 			}
@@ -162,7 +162,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( polygonTitle );
 					
 				this .freezePolygonColorView = new ColorField( SettingKey .Value70 );
-				this .freezePolygonColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .freezePolygonColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .freezePolygonColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .freezePolygonColorView );
 			}
@@ -177,7 +177,7 @@ namespace App.Widgets
 				// The selecting colour field is kept only as a local, so SyncColorsFromSettings
 				// never refreshes it.
 				ColorField colorView = new ColorField( SettingKey .Value67 );
-				colorView .AddChangedHandler( this .uvColorChangedHandler );
+				colorView .AddValueChanged( this .uvColorChangedHandler );
 				colorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( colorView );
 			}
@@ -190,7 +190,7 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( weldableTitle );
 					
 				this .weldableColorView = new ColorField( SettingKey .Value72 );
-				this .weldableColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .weldableColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .weldableColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .weldableColorView );
 			}
@@ -203,16 +203,16 @@ namespace App.Widgets
 				this .linearLayoutVerticalLeft .AddChild( seamTitle );
 					
 				this .seamColorView = new ColorField( SettingKey .Value63 );
-				this .seamColorView .AddChangedHandler( this .uvColorChangedHandler );
+				this .seamColorView .AddValueChanged( this .uvColorChangedHandler );
 				this .seamColorView .SetSize( 50, 16 );
 				this .linearLayoutVerticalRight .AddChild( this .seamColorView );
 			}
 			while( false );
 		}
 		
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base .ClearReferences();
+			base .Release();
 
 			this .linearLayoutVerticalLeft = null;
 			this .linearLayoutVerticalRight = null;
@@ -240,11 +240,11 @@ namespace App.Widgets
 			CommandRunner .Instance() .Repaint();
 		}
 
-		protected override void UpdateLayout()
+		protected override void RefreshLayout()
 		{
-			base .UpdateLayout();
+			base .RefreshLayout();
 
-			this .linearLayoutVerticalRight .SetX( this .Width .ActualSize - this .linearLayoutVerticalRight .Width .ActualSize - 7 );
+			this .linearLayoutVerticalRight .SetX( this .Width .Actual - this .linearLayoutVerticalRight .Width .Actual - 7 );
 		}
 
 		/// <summary>

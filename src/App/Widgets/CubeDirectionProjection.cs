@@ -27,9 +27,9 @@ namespace App.Widgets
             for (var i = Triangles.Count - 1; i >= 0; i--)
             {
                 var triangle = Triangles[i];
-                var point1 = triangle.Vertex0.dO;
-                var point2 = triangle.Vertex1.dO;
-                var point3 = triangle.Vertex2.dO;
+                var point1 = triangle.Vertex0.Position;
+                var point2 = triangle.Vertex1.Position;
+                var point3 = triangle.Vertex2.Position;
                 // Unnormalised face normal from winding order; only its direction matters for the
                 // angle test.
                 var normal = Vector3.Cross(point2 - point1, point3 - point1);

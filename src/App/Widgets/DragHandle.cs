@@ -36,16 +36,16 @@ namespace App.Widgets {
 			this.targetMouseCursor=cursor;
 		}
 		private void mouseDownHandler() {
-			// While a drag is running, or while EventState.ED is set, a new press is ignored.
+			// While a drag is running, or while EventState.Used is set, a new press is ignored.
 			// Without this, a second press would fire StartDrag again.
-			if(Core.UiElement.EventState.ED||this.isDragging) {
+			if(Core.UiElement.EventState.Used||this.isDragging) {
 				return;
 			}
 			// Only a MouseDown whose Ee equals 0 can start a drag.
-			if(Core.UiElement.EventState.Ed!=UnityEngine.EventType.MouseDown||Core.UiElement.EventState.Ee!=0) {
+			if(Core.UiElement.EventState.Type!=UnityEngine.EventType.MouseDown||Core.UiElement.EventState.Button!=0) {
 				return;
 			}
-			if(this.l().Contains(Core.Mouse.d)) {
+			if(this.GetScreenRect().Contains(Core.Mouse.Position)) {
 				this.isDragging=true;
 				if(this.startDragHandler!=null) {
 					this.startDragHandler(this);
@@ -53,7 +53,7 @@ namespace App.Widgets {
 			}
 		}
 		private void mouseDragHandler() {
-			if(Core.UiElement.EventState.ED) {
+			if(Core.UiElement.EventState.Used) {
 				return;
 			}
 			if(this.isDragging) {
@@ -74,15 +74,15 @@ namespace App.Widgets {
 		protected override void ProcessEvents() {
 			// Events outside the bounds are ignored unless a drag is running, so a drag keeps
 			// working after the pointer leaves the small handle.
-			if(!this.a(true).Contains(Core.Mouse.d)&&!this.isDragging) {
+			if(!this.GetHitRect(true).Contains(Core.Mouse.Position)&&!this.isDragging) {
 				return;
 			}
 			// The cursor is only replaced while it is still the default arrow, so the first handle
 			// that claims it keeps it for this pass.
-			if(Core.UiElement.dv==UnityEditor.MouseCursor.Arrow) {
-				Core.UiElement.dv=this.targetMouseCursor;
+			if(Core.Mouse.CurrentCursor==UnityEditor.MouseCursor.Arrow) {
+				Core.Mouse.CurrentCursor=this.targetMouseCursor;
 			}
-			switch(Core.UiElement.EventState.Ed) {
+			switch(Core.UiElement.EventState.Type) {
 			case UnityEngine.EventType.MouseDown:
 				this.mouseDownHandler();
 				break;

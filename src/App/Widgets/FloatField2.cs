@@ -50,6 +50,9 @@ namespace App.Widgets{
 				targetStringValue=float.IsNaN(targetValue)?"":targetValue.ToString(format);
 			}
 		}
+		public void SetControlName(string p){
+			ControlName=p;
+		}
 		public void SetFormat(string p){
 			format=p;
 		}

@@ -20,8 +20,8 @@ namespace App.Widgets
 			iconTexture=Core.TextureCache.Instance().GetTexture(pIconTexture);
 			overTexture=Core.TextureCache.Instance().GetTexture(pOverTexture);
 			downTexture=Core.TextureCache.Instance().GetTexture(pDownTexture);
-			Width.Preferred=iconTexture.width;
-			Height.Preferred=iconTexture.height;
+			Width.Size=iconTexture.width;
+			Height.Size=iconTexture.height;
 
 		}
 		override public void Release(){
@@ -37,17 +37,17 @@ namespace App.Widgets
 				Alpha=0.9f;
 				if(IsOver){
 					Alpha=1;
-					DrawTexture(DrawRect,overTexture);
+					DrawTexture(GetLocalRect(),overTexture);
 				}
 				if(IsDown){
-					DrawTexture(DrawRect,downTexture);
-					DrawTexture(DrawRect,iconTexture);
+					DrawTexture(GetLocalRect(),downTexture);
+					DrawTexture(GetLocalRect(),iconTexture);
 				}else{
-					DrawTexture(DrawRect,iconTexture);
+					DrawTexture(GetLocalRect(),iconTexture);
 				}
 			}else{
 				Alpha=DisabledAlpha;
-				DrawTexture(DrawRect,iconTexture);
+				DrawTexture(GetLocalRect(),iconTexture);
 			}
 		}
 		override protected void ProcessEvents(){

@@ -229,7 +229,7 @@ namespace App.Widgets {
     /// execute.
     /// </summary>
     public override IEnumerator<float> Run() {
-      CommandRunner.ActiveChannel = channel;
+      CommandRunner.CurrentUvChannel = channel;
       EditorSettings.Instance().SetSetting<int>(SettingKey.Value14, channel);
 
       InitProgress(2);

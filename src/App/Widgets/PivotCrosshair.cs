@@ -47,20 +47,20 @@ namespace App.Widgets
             pivotPointColor = ColorUtility.FromHex(EditorSettings.Instance().GetSetting<string>(SettingKey.Value78));
         }
 
-        protected override void HandleInput()
+        protected override void ProcessEvents()
         {
             // The grab area is the element rect grown by DRAG_HALF_SIZE (6) on each side, so a 0x0
             // rect gives a 12x12 hit box.
-            if (!EventState.ED && EventState.Ed == EventType.MouseDown && dX)
+            if (!EventState.Used && EventState.Type == EventType.MouseDown && Enabled)
             {
-                Rect dragRect = a(true);
+                Rect dragRect = GetHitRect(true);
 
                 dragRect.x -= DRAG_HALF_SIZE;
                 dragRect.y -= DRAG_HALF_SIZE;
                 dragRect.width += DRAG_HALF_SIZE * 2f;
                 dragRect.height += DRAG_HALF_SIZE * 2f;
 
-                if (dragRect.Contains(Mouse.d))
+                if (dragRect.Contains(Mouse.Position))
                 {
                     if (mouseDownHandler != null)
                     {
@@ -76,7 +76,7 @@ namespace App.Widgets
         /// </summary>
         public void Draw()
         {
-            if (!dw)
+            if (!Visible)
                 return;
 
             float w = 1 / this.uvEditor.Zoom;
@@ -85,7 +85,7 @@ namespace App.Widgets
             float center_size = CENTER_HALF_SIZE * w;
             float target_size = TARGET_HALF_SIZE * w;
 
-            Rect m = L();
+            Rect m = GetLocalRect();
 
             // x is stretched by the view's aspect scale and y is negated to flip from GUI's
             // downward y to the view's upward y.

@@ -42,8 +42,8 @@ namespace App.Widgets
             this.backgroundActiveTexture = TextureCache.Instance().GetTexture(backgroundActiveTexture);
             this.pivotPointTexture = TextureCache.Instance().GetTexture(pivotTexture);
 
-            dZ.ec = this.backgroundActiveTexture.width;
-            dz.ec = this.backgroundActiveTexture.height;
+            Width.Size = this.backgroundActiveTexture.width;
+            Height.Size = this.backgroundActiveTexture.height;
 
             // The initial value comes from the fixed key Value11 rather than from pivotPointState,
             // so both keys need to refer to the same setting.
@@ -74,70 +74,70 @@ namespace App.Widgets
             return pivotPoint;
         }
 
-        protected override void HandleInput()
+        protected override void ProcessEvents()
         {
-            switch (EventState.Ed)
+            switch (EventState.Type)
             {
                 case EventType.MouseMove:
-                    if (!EventState.ED && a(true).Contains(Mouse.d))
-                        EventState.A();
+                    if (!EventState.Used && GetHitRect(true).Contains(Mouse.Position))
+                        EventState.Use();
                     break;
 
                 // The cells are tested in order and the first hit wins. Consuming the event also
                 // marks that a cell was hit, which the check after the chain relies on.
                 case EventType.MouseDown:
-                    if (!EventState.ED)
+                    if (!EventState.Used)
                     {
-                        if (getAlignRect(ModifierFlags.Flag1).Contains(Mouse.d))
+                        if (getAlignRect(ModifierFlags.Flag1).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag1;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag2).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag2).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag2;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag4).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag4).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag4;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag8).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag8).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag8;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag16).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag16).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag16;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag32).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag32).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag32;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag64).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag64).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag64;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag128).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag128).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag128;
                         }
-                        else if (getAlignRect(ModifierFlags.Flag256).Contains(Mouse.d))
+                        else if (getAlignRect(ModifierFlags.Flag256).Contains(Mouse.Position))
                         {
-                            EventState.A();
+                            EventState.Use();
                             pivotPoint = ModifierFlags.Flag256;
                         }
 
 
                         // Handlers run only when a cell consumed the click; clicks elsewhere in
                         // the control do not notify anyone.
-                        if (EventState.ED)//value changed
+                        if (EventState.Used)//value changed
                         {
                             if (pivotChangeHandler != null)
                             {
@@ -156,7 +156,7 @@ namespace App.Widgets
             ModifierFlags currentPivotPoint = EditorSettings.Instance().GetSetting<ModifierFlags>(pivotPointState);
             bool inverceColor = (currentPivotPoint & InvertedFlag) > 0;
 
-            Graphics.DrawTexture(l(), inverceColor ? backgroundTexture : backgroundActiveTexture);
+            Graphics.DrawTexture(GetScreenRect(), inverceColor ? backgroundTexture : backgroundActiveTexture);
 
             ModifierFlags value = currentPivotPoint & ~InvertedFlag;
 
@@ -179,7 +179,7 @@ namespace App.Widgets
             const int center = 11;
             const int last = 19;
 
-            Rect pivotPointRect = l();
+            Rect pivotPointRect = GetScreenRect();
             switch (pivotPoint)
             {
                 case ModifierFlags.Flag2:

@@ -27,8 +27,8 @@ namespace App.Widgets
 			iconTexture=Core.TextureCache.Instance().GetTexture(pIconTexture);
 			backgroundTexture=Core.TextureCache.Instance().GetTexture(pBackgroundTexture);
 			backgroundActiveTexture=Core.TextureCache.Instance().GetTexture(pBackgroundActiveTexture);
-			Width.Preferred=iconTexture.width;
-			Height.Preferred=iconTexture.height;
+			Width.Size=iconTexture.width;
+			Height.Size=iconTexture.height;
 		}
 		public RadioButton(Core.ToolCommand pIconTexture,int pId,Core.SettingKey s,bool p):this(pIconTexture,Core.ToolCommand.Value23,Core.ToolCommand.Value21,pId,s,p){}
 		public RadioButton(Core.ToolCommand pIconTexture,int pId,Core.SettingKey s):this(pIconTexture,Core.ToolCommand.Value23,Core.ToolCommand.Value21,pId,s){}
@@ -43,21 +43,21 @@ namespace App.Widgets
 			if(Enabled){
 				if(!off){
 					if(IsDown){
-						DrawTexture(DrawRect,backgroundTexture,1,1.4f);
-						DrawTexture(DrawRect,iconTexture);
+						DrawTexture(GetLocalRect(),backgroundTexture,1,1.4f);
+						DrawTexture(GetLocalRect(),iconTexture);
 					}else if(IsOver){
-						DrawTexture(DrawRect,backgroundTexture,1,1.2f);
-						DrawTexture(DrawRect,iconTexture);
+						DrawTexture(GetLocalRect(),backgroundTexture,1,1.2f);
+						DrawTexture(GetLocalRect(),iconTexture);
 					}else{
-						DrawTexture(DrawRect,iconTexture,0.9f,1);
+						DrawTexture(GetLocalRect(),iconTexture,0.9f,1);
 					}
 				}else{
-					DrawTexture(DrawRect,backgroundActiveTexture);
-					DrawTexture(DrawRect,iconTexture);
+					DrawTexture(GetLocalRect(),backgroundActiveTexture);
+					DrawTexture(GetLocalRect(),iconTexture);
 				}
 			}else{
-				DrawTexture(DrawRect,backgroundTexture,0.2f,1);
-				DrawTexture(DrawRect,iconTexture,0.2f,1);
+				DrawTexture(GetLocalRect(),backgroundTexture,0.2f,1);
+				DrawTexture(GetLocalRect(),iconTexture,0.2f,1);
 			}
 		}
 		/// <summary>

@@ -13,8 +13,8 @@ namespace App.Widgets
 	{
 		private UvEditorView uvEditor;
 		private CheckBoxToggle renderLockToggle;
-		private Button renderPNGButton;
-		private Button renderSVGButton;
+		private IconButton renderPNGButton;
+		private IconButton renderSVGButton;
 		
 		private TitleLabel widthLabel;
 		private TitleLabel heightLabel;
@@ -85,7 +85,7 @@ namespace App.Widgets
 				// The lock's checked state is kept in the Value52 setting, so it persists between
 				// sessions.
 				this.renderLockToggle = new CheckBoxToggle( ToolCommand .Value84, ToolCommand .Value85, SettingKey .Value52);
-				renderLockToggle.AddChangedHandler( this .renderLockHandler );
+				renderLockToggle.AddClickHandler( this .renderLockHandler );
 				this.renderLockToggle.SetY( 1 );
 				linearLayoutHorizontal2.AddChild(this.renderLockToggle);
 			}
@@ -124,12 +124,12 @@ namespace App.Widgets
 				
 				this.AddChild( linearLayoutVertical2 );
 				
-				renderPNGButton = new Button( ToolCommand .Value86 );
+				renderPNGButton = new IconButton( ToolCommand .Value86 );
 				renderPNGButton.SetTooltip( "RENDER UV TO PNG" );
 				renderPNGButton.AddClickHandler( this .renderPNGButtonHandler );
 				linearLayoutVertical2.AddChild( renderPNGButton );
 				
-				renderSVGButton = new Button( ToolCommand .Value87 );
+				renderSVGButton = new IconButton( ToolCommand .Value87 );
 				renderSVGButton.SetTooltip( "RENDER UV TO SVG" );
 				renderSVGButton.AddClickHandler( this .renderEPSButtonHandler );
 				linearLayoutVertical2.AddChild( renderSVGButton );
@@ -145,9 +145,9 @@ namespace App.Widgets
 			}
 		}
 		
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base.ClearReferences();
+			base.Release();
 			
 			this.uvEditor = null;
 			this.renderLockToggle = null;

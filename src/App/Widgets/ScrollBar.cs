@@ -58,7 +58,7 @@ namespace App.Widgets
 				Rect backgroundRect=new Rect(GetWidth()-thumbWidth,GetY(),thumbWidth,GetHeight());
 				// Thumb height scales with the visible share: for a 102 high bar, padding 2 and
 				// 400 high content, the thumb is 100*100/400 = 25.
-				float thumbHeight=(GetHeight()-padding)*((GetHeight()-padding)/content.GetContentRect().height);
+				float thumbHeight=(GetHeight()-padding)*((GetHeight()-padding)/content.GetLocalRect().height);
 				Rect thumbRect=new Rect(backgroundRect.x,
 										backgroundRect.y+padding/2+currentPercent*(GetHeight()-padding-thumbHeight),
 										thumbWidth,
@@ -119,8 +119,8 @@ namespace App.Widgets
 			base.OnLayout(pPrevBoundSize,pCurrBoundSize);
 
 			// The content is laid out at full width first to learn whether it overflows.
-			content.Width.Preferred=Width.Actual;
-			content.UpdateLayout();
+			content.Width.Size=Width.Actual;
+			content.UpdateBounds();
 			float currentContentHeight=content.Height.Actual;
 			isScrollShow=Height.Actual<currentContentHeight;
 			if(isScrollShow){
@@ -133,7 +133,7 @@ namespace App.Widgets
 				// Percent 0 puts the content top at 0; percent 1 moves it up by the overflow.
 				content.SetY(Mathf.RoundToInt(currentPercent*(Height.Actual-currentContentHeight)));
 				// Narrows the content so the bar does not cover it.
-				content.Width.Preferred=Width.Actual-thumbWidth;
+				content.Width.Size=Width.Actual-thumbWidth;
 				if(!content.ClipRect.HasValue){
 					content.ClipRect=new Rect(0,0,Width.Actual,Height.Actual);
 				}else{
@@ -147,7 +147,7 @@ namespace App.Widgets
 				content.ClipRect=null;
 				currentPercent=0;
 				content.SetY(0);
-				content.Width.Preferred=Width.Actual;
+				content.Width.Size=Width.Actual;
 
 			}
 

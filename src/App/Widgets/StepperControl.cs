@@ -11,16 +11,16 @@ namespace App.Widgets
 	{
 		public StepperControl(float pStep):base(){
 			step=pStep;
-			arrowUp=new Button(Core.ToolCommand.Value124);
+			arrowUp=new IconButton(Core.ToolCommand.Value124);
 			arrowUp.AddClickHandler(new Core.ButtonClickHandler(arrowUpClickHandler));
 			AddChild(arrowUp);
-			arrowDown=new Button(Core.ToolCommand.Value123);
+			arrowDown=new IconButton(Core.ToolCommand.Value123);
 			arrowDown.AddClickHandler(new Core.ButtonClickHandler(arrowDownClickHandler));
-			arrowDown.SetY(arrowUp.Height.Preferred);
+			arrowDown.SetY(arrowUp.Height.Size);
 			AddChild(arrowDown);
 		}
-		private Button arrowUp;
-		private Button arrowDown;
+		private IconButton arrowUp;
+		private IconButton arrowDown;
 		private float step;
 		override protected void OnLayout(ElementBounds pPrevBoundSize,ElementBounds pCurrBoundSize){
 			// The width is kept so it can be restored after the base lays out the narrower text
@@ -28,7 +28,7 @@ namespace App.Widgets
 			float tHeight=pPrevBoundSize.Width;
 			ElementBounds p=new ElementBounds();
 			// The text area stops short by the arrow width and overlaps the arrows by one pixel.
-			p.Width=Width.Preferred-arrowUp.Width.Preferred+1;
+			p.Width=Width.Size-arrowUp.Width.Size+1;
 			p.Height=pPrevBoundSize.Height;
 			base.OnLayout(p,pCurrBoundSize);
 			Width.Actual=tHeight;

@@ -14,7 +14,7 @@ namespace App.Widgets
 		private Panel backgroundActiveImage;
 		private Panel backgroundLine;
 		private Panel fadeImage;
-		private List<Button>tabButtons;
+		private List<IconButton>tabButtons;
 		private Core.UiElement[] tabViews;
 		private int currentTab=0;
 		private int targetTab=0;
@@ -25,12 +25,12 @@ namespace App.Widgets
 			backgroundImage=new Panel(Core.ToolCommand.Value18);
 			AddChild(backgroundImage);
 			backgroundLine=new Panel(Core.ToolCommand.Value21);
-			backgroundLine.Height.Preferred=5;
+			backgroundLine.Height.Size=5;
 			backgroundLine.SetY(31);
 			AddChild(backgroundLine);
 			backgroundActiveImage=new Panel(Core.ToolCommand.Value21);
-			backgroundActiveImage.Height.Preferred=31;
-			backgroundActiveImage.Width.Preferred=30;
+			backgroundActiveImage.Height.Size=31;
+			backgroundActiveImage.Width.Size=30;
 			AddChild(backgroundActiveImage);
 
 			tabChangePercent=1;
@@ -45,18 +45,18 @@ namespace App.Widgets
 			}
 
 			float currentViewWidth=0;
-			tabButtons=new List<Button>();
+			tabButtons=new List<IconButton>();
 			for(int i=0;i<pButtons.Length;i++){
-				Button button=new Button(pButtons[i],Core.ToolCommand.Value136,Core.ToolCommand.Value136);
+				IconButton button=new IconButton(pButtons[i],Core.ToolCommand.Value136,Core.ToolCommand.Value136);
 				button.AddClickHandler(new Core.ButtonClickHandler(tabButtonClickHandler));
 				button.SetX(currentViewWidth);
 				button.DisabledAlpha=1;
 				tabButtons.Add(button);
 				AddChild(button);
-				currentViewWidth+=button.Width.Preferred;
+				currentViewWidth+=button.Width.Size;
 			}
 			tabButtons[currentTab].Enabled=false;
-			backgroundLine.Width.Preferred=currentViewWidth;	
+			backgroundLine.Width.Size=currentViewWidth;	
 
 			fadeImage=new Panel(Core.ToolCommand.Value18);
 			fadeImage.SetY(36);
@@ -70,32 +70,32 @@ namespace App.Widgets
 		}
 		override protected void OnLayout(ElementBounds pPrevBoundSize,ElementBounds pCurrBoundSize){
 			base.OnLayout(pPrevBoundSize,pCurrBoundSize);
-			backgroundImage.Width.Preferred=Width.Actual;
-			backgroundImage.Height.Preferred=Height.Actual;
+			backgroundImage.Width.Size=Width.Actual;
+			backgroundImage.Height.Size=Height.Actual;
 
 			// The view swaps halfway through the transition, when the fade cover is fully opaque.
 			int li=Mathf.RoundToInt(tabChangePercent<0.5f?currentTab:targetTab);
 			tabViews[li].SetY(36);
-			tabViews[li].Width.Preferred=Width.Actual;
-			tabViews[li].Height.Preferred=Height.Actual-36;
+			tabViews[li].Width.Size=Width.Actual;
+			tabViews[li].Height.Size=Height.Actual-36;
 
 			for(int i=0;i<tabViews.Length;i++){
 				tabViews[i].Visible=i==li;
 			}
 
-			fadeImage.Width.Preferred=Width.Actual;
-			fadeImage.Height.Preferred=Height.Actual-36;
+			fadeImage.Width.Size=Width.Actual;
+			fadeImage.Height.Size=Height.Actual-36;
 			fadeImage.Visible=tabChangePercent<1;
 			// Fade alpha rises from 0 to 1 at the midpoint and back to 0: 0.25 gives 0.5.
 			fadeImage.Alpha=Mathf.Clamp01(1-2*Mathf.Abs(tabChangePercent-0.5f));
 
 			float cc=0;
-			for(int i=0;i<currentTab;i++)cc+=tabButtons[i].Width.Preferred;
+			for(int i=0;i<currentTab;i++)cc+=tabButtons[i].Width.Size;
 			float ce=0;
-			for(int i=0;i<targetTab;i++)ce+=tabButtons[i].Width.Preferred;
+			for(int i=0;i<targetTab;i++)ce+=tabButtons[i].Width.Size;
 			// The highlight slides and resizes from the old tab's button to the new one.
 			backgroundActiveImage.SetX(Easing.EaseInOutCubic(cc,ce,tabChangePercent));
-			backgroundActiveImage.Width.Preferred=Easing.EaseInOutCubic(tabButtons[currentTab].Width.Preferred,tabButtons[targetTab].Width.Preferred,tabChangePercent);
+			backgroundActiveImage.Width.Size=Easing.EaseInOutCubic(tabButtons[currentTab].Width.Size,tabButtons[targetTab].Width.Size,tabChangePercent);
 
 			if(tabChangePercent<1){
 				// Two units per second finishes the change in half a second; Invalidate keeps the
@@ -114,7 +114,7 @@ namespace App.Widgets
 		}
 		private void tabButtonClickHandler(Core.UiElement sender){
 			tabButtons[currentTab].Enabled=true;
-			Button button=(Button)sender;
+			IconButton button=(IconButton)sender;
 			button.Enabled=false;
 			// The clicked button is disabled so it cannot start the same change again.
 			targetTab=tabButtons.IndexOf(button);

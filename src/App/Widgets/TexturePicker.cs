@@ -13,7 +13,7 @@ namespace App.Widgets
     public class TexturePicker : UiElement
     {
         /// <summary>
-        /// Tags the object picker opened here; picker results are handled in HandleInput.
+        /// Tags the object picker opened here; picker results are handled in ProcessEvents.
         /// </summary>
         private const int PICKER_OBJECT_ID_PANEL_TEXTURE = 1313;
 
@@ -38,18 +38,18 @@ namespace App.Widgets
         public TexturePicker(ToolCommand textureIcon)
         {
             textureToggle = new ToggleButton(textureIcon);
-            textureToggle.A(uvToggleClickHandler);
+            textureToggle.AddClickHandler(uvToggleClickHandler);
             textureToggle.SetAutoSwitch(false);
             textureToggle.SetDeselectEnabled(true);
 
-            A(textureToggle);
+            AddChild(textureToggle);
 
-            dZ.ec = textureToggle.dZ.ec;
-            dz.ec = textureToggle.dz.ec;
+            Width.Size = textureToggle.Width.Size;
+            Height.Size = textureToggle.Height.Size;
 
             constructTextureSelectPanel();
 
-            CommandRunner.A().A(reinitHandler);
+            CommandRunner.Instance().A(reinitHandler);
         }
 
         private void reinitHandler()
@@ -71,22 +71,22 @@ namespace App.Widgets
         }
 
         /// <summary>
-        /// Records whether the event was already used before the children saw it, so HandleInput
+        /// Records whether the event was already used before the children saw it, so ProcessEvents
         /// can tell a click consumed by this panel apart from a click outside it.
         /// </summary>
         protected override void CaptureEventUsed()
         {
-            eventIsWasUsed = EventState.ED;
+            eventIsWasUsed = EventState.Used;
         }
 
-        protected override void HandleInput()
+        protected override void ProcessEvents()
         {
             // Any click while the panel is open closes it, unless a child consumed the click
             // during this pass.
-            if (Event.current.clickCount > 0 && textureSelectPanel.g() && (eventIsWasUsed || !EventState.ED))
+            if (Event.current.clickCount > 0 && textureSelectPanel.g() && (eventIsWasUsed || !EventState.Used))
             {
                 a(textureSelectPanel);
-                h();
+                Invalidate();
             }
 
             // Runs whenever the object picker reports a selection.
@@ -114,7 +114,7 @@ namespace App.Widgets
                                     EditorSettings.Instance().SetSetting(SettingKey.Value16, texturecount + 1);
 
                                     reinitHandler();
-                                    h();
+                                    Invalidate();
                                     return;
                                 }
                             }
@@ -143,7 +143,7 @@ namespace App.Widgets
                             EditorSettings.Instance().SetSetting(SettingKey.Value41, (float)texture.width / texture.height);
 
                         reinitHandler();
-                        h();
+                        Invalidate();
                     }
                 }
             }
@@ -154,78 +154,78 @@ namespace App.Widgets
             textureSelectPanel = new UiElement();
             // The popup opens just below the toggle and extends left from its right edge, with the
             // list area 201 units wide.
-            textureSelectPanel.a(dz.ec + 1);
-            textureSelectPanel.A(dZ.ec - 201);
+            textureSelectPanel.SetY(Height.Size + 1);
+            textureSelectPanel.SetX(Width.Size - 201);
 
             Panel label = new Panel(ToolCommand.Value121);
-            label.A(202 - label.dZ.ec);
-            label.a(-1f);
-            textureSelectPanel.A(label);
+            label.SetX(202 - label.Width.Size);
+            label.SetY(-1f);
+            textureSelectPanel.AddChild(label);
 
             background = new Panel(ToolCommand.Value20);
-            background.A(0f);
-            background.a(label.n() + label.dz.ec - 1);
-            background.dZ.ec = 202;
-            textureSelectPanel.A(background);
+            background.SetX(0f);
+            background.SetY(label.GetY() + label.Height.Size - 1);
+            background.Width.Size = 202;
+            textureSelectPanel.AddChild(background);
 
             textureScrollView = new ScrollBar();
             textureScrollView.SetPadding(0);
-            textureScrollView.dZ.ec = 201;
-            textureScrollView.A(1, label.n() + label.dz.ec);
-            textureSelectPanel.A(textureScrollView);
+            textureScrollView.Width.Size = 201;
+            textureScrollView.SetPosition(1, label.GetY() + label.Height.Size);
+            textureSelectPanel.AddChild(textureScrollView);
 
             textureListLinearLayout = new LinearLayout(false, true, 1);
-            textureListLinearLayout.dZ.eb = ElementAlignment.eD;
+            textureListLinearLayout.Width.Alignment = ElementAlignment.Stretch;
             textureScrollView.SetContent(textureListLinearLayout);
 
             //Custom texture option
             customTextureToggle = new CheckBoxToggle(ToolCommand.Value21, ToolCommand.Value23);
-            customTextureToggle.A(customTextureToggleHandler);
-            customTextureToggle.dZ.eb = ElementAlignment.ed;
-            customTextureToggle.dz.ec = 28;
-            customTextureToggle.A(0f);
-            textureListLinearLayout.A(customTextureToggle);
+            customTextureToggle.AddClickHandler(customTextureToggleHandler);
+            customTextureToggle.Width.Alignment = ElementAlignment.Fill;
+            customTextureToggle.Height.Size = 28;
+            customTextureToggle.SetX(0f);
+            textureListLinearLayout.AddChild(customTextureToggle);
 
             label = new Panel(ToolCommand.Value130);
-            label.a(26, 26);
-            label.A(2, 1);
-            customTextureToggle.A(label);
+            label.SetSize(26, 26);
+            label.SetPosition(2, 1);
+            customTextureToggle.AddChild(label);
 
             TitleLabel customTextureLabel = new TitleLabel("Select custom texture");
             customTextureLabel.SetTextColor(labelColor);
-            customTextureLabel.a(180, 18);
+            customTextureLabel.SetSize(180, 18);
             customTextureLabel.SetFontSize(11);
-            customTextureLabel.A(36, 9);
-            customTextureToggle.A(customTextureLabel);
+            customTextureLabel.SetPosition(36, 9);
+            customTextureToggle.AddChild(customTextureLabel);
 
             Panel layoutSeparator = new Panel(ToolCommand.Value18);
-            layoutSeparator.dz.ec = 1;
-            layoutSeparator.dZ.eb = ElementAlignment.ed;
-            textureListLinearLayout.A(layoutSeparator);
+            layoutSeparator.Height.Size = 1;
+            layoutSeparator.Width.Alignment = ElementAlignment.Fill;
+            textureListLinearLayout.AddChild(layoutSeparator);
 
             noTextureToggle = new CheckBoxToggle(ToolCommand.Value21, ToolCommand.Value23);
-            noTextureToggle.A(noTextureToggleHandler);
-            noTextureToggle.dZ.eb = ElementAlignment.ed;
-            noTextureToggle.dz.ec = 30;
-            noTextureToggle.A(0f);
-            textureListLinearLayout.A(noTextureToggle);
+            noTextureToggle.AddClickHandler(noTextureToggleHandler);
+            noTextureToggle.Width.Alignment = ElementAlignment.Fill;
+            noTextureToggle.Height.Size = 30;
+            noTextureToggle.SetX(0f);
+            textureListLinearLayout.AddChild(noTextureToggle);
 
             label = new Panel(ToolCommand.Value131);
-            label.a(30, 30);
-            label.A(0, 0);
-            noTextureToggle.A(label);
+            label.SetSize(30, 30);
+            label.SetPosition(0, 0);
+            noTextureToggle.AddChild(label);
 
             TitleLabel noTextureLabel = new TitleLabel("Without texture");
             noTextureLabel.SetTextColor(labelColor);
-            noTextureLabel.a(180, 18);
+            noTextureLabel.SetSize(180, 18);
             noTextureLabel.SetFontSize(11);
-            noTextureLabel.A(36, 10);
-            noTextureToggle.A(noTextureLabel);
+            noTextureLabel.SetPosition(36, 10);
+            noTextureToggle.AddChild(noTextureLabel);
 
             textureListPanel = new UiElement();
-            textureListPanel.dZ.ec = 50;
-            textureListPanel.dZ.eb = ElementAlignment.ed;
-            textureListLinearLayout.A(textureListPanel);
+            textureListPanel.Width.Size = 50;
+            textureListPanel.Width.Alignment = ElementAlignment.Fill;
+            textureListLinearLayout.AddChild(textureListPanel);
         }
 
         private void noTextureToggleHandler(UiElement sender)
@@ -260,7 +260,7 @@ namespace App.Widgets
             else
             {
                 updateTextureListPanel();
-                A(textureSelectPanel);
+                AddChild(textureSelectPanel);
             }
         }
 
@@ -294,8 +294,8 @@ namespace App.Widgets
         /// </summary>
         private void updateTextureListPanel()
         {
-            noTextureToggle.a(currentTexture == 0);
-            customTextureToggle.a(false);
+            noTextureToggle.SetChecked(currentTexture == 0);
+            customTextureToggle.SetChecked(false);
 
             textureListPanel.F();
             int totalLines = 2;
@@ -305,50 +305,50 @@ namespace App.Widgets
                 for (int i = 0; i < textures.Count; i++)
                 {
                     CheckBoxToggle toggle = new CheckBoxToggle(ToolCommand.Value21, ToolCommand.Value23);
-                    toggle.A(textureToggleHandler);
-                    toggle.dz.ec = 30;
-                    toggle.dZ.eb = ElementAlignment.ed;
-                    toggle.A(0, i * 31);
-                    toggle.a(currentTexture == i + 1);
-                    textureListPanel.A(toggle);
+                    toggle.AddClickHandler(textureToggleHandler);
+                    toggle.Height.Size = 30;
+                    toggle.Width.Alignment = ElementAlignment.Fill;
+                    toggle.SetPosition(0, i * 31);
+                    toggle.SetChecked(currentTexture == i + 1);
+                    textureListPanel.AddChild(toggle);
 
                     Panel image = new Panel(ToolCommand.Value20);
-                    image.a(26, 26);
-                    image.A(2, 2);
-                    toggle.A(image);
+                    image.SetSize(26, 26);
+                    image.SetPosition(2, 2);
+                    toggle.AddChild(image);
 
                     Panel image2 = new Panel(textures[i].Thumbnail);
-                    image2.a(24, 24);
-                    image2.A(3, 3);
-                    toggle.A(image2);
+                    image2.SetSize(24, 24);
+                    image2.SetPosition(3, 3);
+                    toggle.AddChild(image2);
 
                     TitleLabel label = new TitleLabel(textures[i].Label, 9);
                     label.SetTextColor(labelColor);
-                    label.dz.ec = 30;
+                    label.Height.Size = 30;
                     // More than 6 textures bring up the scrollbar, so the labels are narrowed to
                     // leave room for it.
-                    label.dZ.ec = textures.Count > 6 ? 142 : 156;
+                    label.Width.Size = textures.Count > 6 ? 142 : 156;
                     label.SetFontSize(11);
-                    label.A(36, 10);
-                    toggle.A(label);
+                    label.SetPosition(36, 10);
+                    toggle.AddChild(label);
                 }
-                textureListPanel.dz.ec = textures.Count * 31 - 1;
+                textureListPanel.Height.Size = textures.Count * 31 - 1;
 
                 // The visible height is capped at 6 texture rows. For example, 10 textures give 8
                 // lines and 8 * 31 - 1 = 247.
                 totalLines += textures.Count > 6 ? 6 : textures.Count;
 
-                textureScrollView.dZ.ec = textures.Count > 6 ? 201 : 200;
-                textureScrollView.dz.ec = totalLines * 31 - 1;
+                textureScrollView.Width.Size = textures.Count > 6 ? 201 : 200;
+                textureScrollView.Height.Size = totalLines * 31 - 1;
             }
             else
             {
-                textureListPanel.dz.ec = 0;
-                textureScrollView.dZ.ec = 200;
-                textureScrollView.dz.ec = totalLines * 31;
+                textureListPanel.Height.Size = 0;
+                textureScrollView.Width.Size = 200;
+                textureScrollView.Height.Size = totalLines * 31;
             }
 
-            background.dz.ec = (totalLines * 31 + 1);
+            background.Height.Size = (totalLines * 31 + 1);
         }
     }
 }

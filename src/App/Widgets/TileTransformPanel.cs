@@ -195,9 +195,9 @@ namespace App.Widgets
 			this .UpdateEnabledState();
 		}
 
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base .ClearReferences();
+			base .Release();
 
 			this .linearLayoutVerticalLeft = null;
 			this .linearLayoutVerticalRight = null;
@@ -245,11 +245,11 @@ namespace App.Widgets
 		/// Right-aligns the input column 7 units from the panel edge, matching the left column's X
 		/// of 7.
 		/// </summary>
-		protected override void UpdateLayout()
+		protected override void RefreshLayout()
 		{
-			base .UpdateLayout();
+			base .RefreshLayout();
 
-			this .linearLayoutVerticalRight .SetX( this .Width .ActualSize - this .linearLayoutVerticalRight .Width .ActualSize - 7 );
+			this .linearLayoutVerticalRight .SetX( this .Width .Actual - this .linearLayoutVerticalRight .Width .Actual - 7 );
 			
 			// Refreshed on every layout pass so outside changes to these settings show up; tile,
 			// alpha and the toggles are not refreshed here.

@@ -32,6 +32,15 @@ namespace App.Widgets
 		public void SetAlignment(TextAnchor p){
 			style.alignment=p;
 		}
+		private float paddingX;
+		private float paddingY;
+		/// <summary>
+		/// Moves the text right and down inside the label.
+		/// </summary>
+		public void SetPadding(float pX,float pY){
+			paddingX=pX;
+			paddingY=pY;
+		}
 		override protected void LayoutRect(){
 			base.LayoutRect();
 			Rect r=GetLocalRect();
@@ -41,8 +50,8 @@ namespace App.Widgets
 		}
 		override protected void Draw(){
 			Rect r=GetScreenRect();
-			r.x-=1;
-			r.y-=2;
+			r.x+=paddingX-1;
+			r.y+=paddingY-2;
 			GUI.Label(r,title,style);
 		}
 	}

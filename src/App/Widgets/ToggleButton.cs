@@ -23,8 +23,8 @@ namespace App.Widgets
 			backgroundActiveTexture=Core.TextureCache.Instance().GetTexture(pBackgroundActiveTexture);
 			backgroundOverTexture=Core.TextureCache.Instance().GetTexture(pBackgroundOverTexture);
 
-			Width.Preferred=iconTexture.width;
-			Height.Preferred=iconTexture.height;
+			Width.Size=iconTexture.width;
+			Height.Size=iconTexture.height;
 		}
 		public ToggleButton(Core.ToolCommand pIconTexture,Core.ToolCommand pBackgroundActiveTexture,Core.ToolCommand pBackgroundOverTexture,Core.SettingKey s):this(pIconTexture,pBackgroundActiveTexture,pBackgroundOverTexture){
 			state=s;
@@ -55,35 +55,35 @@ namespace App.Widgets
 			if(Enabled){
 				if(!selected){
 					if(IsDown){
-						DrawTexture(DrawRect,backgroundOverTexture,1,1.4f);
-						DrawTexture(DrawRect,iconTexture);
+						DrawTexture(GetLocalRect(),backgroundOverTexture,1,1.4f);
+						DrawTexture(GetLocalRect(),iconTexture);
 					}else if(IsOver){
-						DrawTexture(DrawRect,backgroundOverTexture,1,1.2f);
-						DrawTexture(DrawRect,iconTexture);
+						DrawTexture(GetLocalRect(),backgroundOverTexture,1,1.2f);
+						DrawTexture(GetLocalRect(),iconTexture);
 					}else{
 						// The idle background is drawn only when SetShowBackground is on.
-						if(showBackground)DrawTexture(DrawRect,backgroundOverTexture);
-						DrawTexture(DrawRect,iconTexture,0.9f,1);
+						if(showBackground)DrawTexture(GetLocalRect(),backgroundOverTexture);
+						DrawTexture(GetLocalRect(),iconTexture,0.9f,1);
 					}
 				}else{
 					if(deselectEnabled){
 						if(IsDown){
-							DrawTexture(DrawRect,backgroundActiveTexture,1,1.2f);
-							DrawTexture(DrawRect,iconTexture);
+							DrawTexture(GetLocalRect(),backgroundActiveTexture,1,1.2f);
+							DrawTexture(GetLocalRect(),iconTexture);
 						}else if(IsOver){
-							DrawTexture(DrawRect,backgroundActiveTexture,1,1.1f);
-							DrawTexture(DrawRect,iconTexture);
+							DrawTexture(GetLocalRect(),backgroundActiveTexture,1,1.1f);
+							DrawTexture(GetLocalRect(),iconTexture);
 						}else{
-							DrawTexture(DrawRect,backgroundActiveTexture);
-							DrawTexture(DrawRect,iconTexture);
+							DrawTexture(GetLocalRect(),backgroundActiveTexture);
+							DrawTexture(GetLocalRect(),iconTexture);
 						}
 					}else{
-						DrawTexture(DrawRect,backgroundActiveTexture);
-						DrawTexture(DrawRect,iconTexture);
+						DrawTexture(GetLocalRect(),backgroundActiveTexture);
+						DrawTexture(GetLocalRect(),iconTexture);
 					}
 				}
 			}else{
-				DrawTexture(DrawRect,iconTexture,0.2f,1);
+				DrawTexture(GetLocalRect(),iconTexture,0.2f,1);
 			}
 		}
 

@@ -16,13 +16,13 @@ namespace App.Widgets
 			this.Height.Size = 40;
 			this.Height.Alignment = UiElement.ElementAlignment.Fixed;
 
-			Button exportFBXButton = new Button(ToolCommand.Value36, ToolCommand.Value23, ToolCommand.Value24);
+			IconButton exportFBXButton = new IconButton(ToolCommand.Value36, ToolCommand.Value23, ToolCommand.Value24);
 			exportFBXButton.SetTooltip("EXPORT MESH TO FBX");
 			exportFBXButton.SetY(4);
 			exportFBXButton.AddClickHandler(this.exportFBXButtonHandler);
 			this.AddChild(exportFBXButton);
 			
-			Button exportOBJButton = new Button(ToolCommand.Value37, ToolCommand.Value23, ToolCommand.Value24);
+			IconButton exportOBJButton = new IconButton(ToolCommand.Value37, ToolCommand.Value23, ToolCommand.Value24);
 			exportOBJButton.SetTooltip("EXPORT MESH TO OBJ");
 			exportOBJButton.SetY(4);
 			exportOBJButton.AddClickHandler(this.exportOBJButtonHandler);
@@ -50,7 +50,7 @@ namespace App.Widgets
 			this .Height .Size = 40;
 			this .Height .Alignment = UiElement .ElementAlignment .Fixed;
 			
-			Button saveAsButton = new Button( ToolCommand .Value53, ToolCommand .Value23, ToolCommand .Value24);
+			IconButton saveAsButton = new IconButton( ToolCommand .Value53, ToolCommand .Value23, ToolCommand .Value24);
 			saveAsButton .SetTooltip( "SAVE MESH AS ASSET" );
 			saveAsButton .SetY( 4 );
 			saveAsButton .AddClickHandler( this .saveAsButtonHandler );

@@ -28,10 +28,10 @@ namespace App.Widgets
         private int currentContextUVChannel;
         private int copyUVChannel = -1;
 
-        private Button createButton;
-        private Button deleteButton;
-        private Button copyButton;
-        private Button pasteButton;
+        private IconButton createButton;
+        private IconButton deleteButton;
+        private IconButton copyButton;
+        private IconButton pasteButton;
 
         /// <summary>
         /// uvIconTextures must hold at least one entry, since element 0 becomes the starting toggle
@@ -48,20 +48,20 @@ namespace App.Widgets
                 iconTextures[i] = TextureCache.Instance().GetTexture(uvIconTextures[i]);
 
             uvToggle = new ToggleButton(uvIconTextures[0]);
-            uvToggle.A(uvToggleClickHandler);
+            uvToggle.AddClickHandler(uvToggleClickHandler);
             uvToggle.SetAutoSwitch(false);
             uvToggle.SetDeselectEnabled(true);
             uvToggle.SetSelected(true);
 
-            A(uvToggle);
+            AddChild(uvToggle);
 
             Panel channelIcon = new Panel(ToolCommand.Value32);
-            channelIcon.A(24f, 24f);
-            uvToggle.A(channelIcon);
+            channelIcon.SetPosition(24f, 24f);
+            uvToggle.AddChild(channelIcon);
 
             // The panel takes the toggle's size, so its own bounds match the toolbar button.
-            dZ.ec = uvToggle.dZ.ec;
-            dz.ec = uvToggle.dz.ec;
+            Width.Size = uvToggle.Width.Size;
+            Height.Size = uvToggle.Height.Size;
 
             constructUVSelectPanel();
 
@@ -69,7 +69,7 @@ namespace App.Widgets
 
             // The reinit callback reloads the stored channel, so it runs again whenever the runner
             // reinitialises, not just once.
-            CommandRunner.A().A(reinitHandler);
+            CommandRunner.Instance().A(reinitHandler);
         }
 
         /// <summary>
@@ -102,13 +102,13 @@ namespace App.Widgets
         /// A mouse-down outside the select panel, the context panel and the toggle closes both
         /// popups while the select panel is open.
         /// </summary>
-        protected override void HandleInput()
+        protected override void ProcessEvents()
         {
-            if (EventState.Ed == EventType.MouseDown && uvSelectPanel.g() && !uvSelectPanel.a(uvSelectPanel.m()).Contains(Mouse.d) && !copyPastePanel.a(copyPastePanel.m()).Contains(Mouse.d) && !uvToggle.l().Contains(Mouse.d))
+            if (EventState.Type == EventType.MouseDown && uvSelectPanel.g() && !uvSelectPanel.GetHitRect(uvSelectPanel.m()).Contains(Mouse.Position) && !copyPastePanel.GetHitRect(copyPastePanel.m()).Contains(Mouse.Position) && !uvToggle.GetScreenRect().Contains(Mouse.Position))
             {
                 a(uvSelectPanel);
                 a(copyPastePanel);
-                h();
+                Invalidate();
             }
         }
 
@@ -117,19 +117,19 @@ namespace App.Widgets
             uvButtons = new List<ToggleButton>();
 
             uvSelectPanel = new UiElement();
-            uvSelectPanel.A(-1f);
-            uvSelectPanel.a(30f);
+            uvSelectPanel.SetX(-1f);
+            uvSelectPanel.SetY(30f);
 
             Panel bg = new Panel(ToolCommand.Value121);
-            uvSelectPanel.A(bg);
+            uvSelectPanel.AddChild(bg);
 
             Panel label = new Panel(ToolCommand.Value20);
-            label.A(0f);
-            label.a(bg.n() + bg.dz.ec);
-            label.dZ.ec = 32;
-            label.dz.ec = 124;
+            label.SetX(0f);
+            label.SetY(bg.GetY() + bg.Height.Size);
+            label.Width.Size = 32;
+            label.Height.Size = 124;
 
-            uvSelectPanel.A(label);
+            uvSelectPanel.AddChild(label);
 
             // Buttons are stacked 31 units apart beneath the label. For example, channel 2 (i = 1)
             // sits at label.n() + 31.
@@ -137,17 +137,17 @@ namespace App.Widgets
             {
                 ToggleButton button = new ToggleButton(uvIconTextures[i], ToolCommand.Value21, ToolCommand.Value23);
                 // The shown label counts from 1, while the list index counts from 0.
-                button.a("SELECT UV" + (i + 1) + " CHANNEL");
+                button.SetTooltip("SELECT UV" + (i + 1) + " CHANNEL");
                 button.SetShowBackground(true);
                 button.SetAutoSwitch(false);
                 button.SetDeselectEnabled(true);
-                button.A(uvChannelToggleHandler);
+                button.AddClickHandler(uvChannelToggleHandler);
 
 
-                button.A(1f);
-                button.a(label.n() + (i * 31));
+                button.SetX(1f);
+                button.SetY(label.GetY() + (i * 31));
 
-                uvSelectPanel.A(button);
+                uvSelectPanel.AddChild(button);
                 uvButtons.Add(button);
             }
         }
@@ -157,69 +157,69 @@ namespace App.Widgets
             copyPastePanel = new UiElement();
 
             Panel bg = new Panel(ToolCommand.Value20);
-            copyPastePanel.A(bg);
+            copyPastePanel.AddChild(bg);
 
             Panel bg2 = new Panel(ToolCommand.Value23);
-            bg2.A(1, 1);
-            copyPastePanel.A(bg2);
+            bg2.SetPosition(1, 1);
+            copyPastePanel.AddChild(bg2);
 
-            createButton = new Button(ToolCommand.Value145, ToolCommand.Value23, ToolCommand.Value18);
-            createButton.a("CREATE CHANNEL");
-            createButton.A(1, 1);
-            createButton.A(createUVButtonHandler);
+            createButton = new IconButton(ToolCommand.Value145, ToolCommand.Value23, ToolCommand.Value18);
+            createButton.SetTooltip("CREATE CHANNEL");
+            createButton.SetPosition(1, 1);
+            createButton.AddClickHandler(createUVButtonHandler);
 
-            copyPastePanel.A(createButton);
+            copyPastePanel.AddChild(createButton);
 
             bg2 = new Panel(ToolCommand.Value23);
-            bg2.A(createButton.N() + createButton.dZ.ec + 1, 1);
-            copyPastePanel.A(bg2);
+            bg2.SetPosition(createButton.GetX() + createButton.Width.Size + 1, 1);
+            copyPastePanel.AddChild(bg2);
 
-            deleteButton = new Button(ToolCommand.Value146, ToolCommand.Value23, ToolCommand.Value18);
-            deleteButton.a("DELETE CHANNEL");
-            deleteButton.A(createButton.N() + createButton.dZ.ec + 1, 1);
-            deleteButton.A(deleteUVButtonHandler);
+            deleteButton = new IconButton(ToolCommand.Value146, ToolCommand.Value23, ToolCommand.Value18);
+            deleteButton.SetTooltip("DELETE CHANNEL");
+            deleteButton.SetPosition(createButton.GetX() + createButton.Width.Size + 1, 1);
+            deleteButton.AddClickHandler(deleteUVButtonHandler);
 
-            copyPastePanel.A(deleteButton);
+            copyPastePanel.AddChild(deleteButton);
 
             Panel label = new Panel(ToolCommand.Value122);
-            label.A(deleteButton.N() + deleteButton.dZ.ec, 1);
+            label.SetPosition(deleteButton.GetX() + deleteButton.Width.Size, 1);
 
-            copyPastePanel.A(label);
-
-            bg2 = new Panel(ToolCommand.Value23);
-            bg2.A(label.N() + label.dZ.ec, 1);
-
-            copyPastePanel.A(bg2);
-
-            copyButton = new Button(ToolCommand.Value144, ToolCommand.Value23, ToolCommand.Value18);
-            copyButton.a("COPY CHANNEL");
-            copyButton.A(label.N() + label.dZ.ec, 1);
-            copyButton.A(copyUVButtonHandler);
-
-            copyPastePanel.A(copyButton);
+            copyPastePanel.AddChild(label);
 
             bg2 = new Panel(ToolCommand.Value23);
-            bg2.A(copyButton.N() + copyButton.dZ.ec + 1, 1);
-            copyPastePanel.A(bg2);
+            bg2.SetPosition(label.GetX() + label.Width.Size, 1);
 
-            pasteButton = new Button(ToolCommand.Value147, ToolCommand.Value23, ToolCommand.Value18);
-            pasteButton.a("PASTE CHANNEL");
-            pasteButton.A(copyButton.N() + copyButton.dZ.ec + 1, 1);
-            pasteButton.A(pasteUVButtonHandler);
+            copyPastePanel.AddChild(bg2);
 
-            copyPastePanel.A(pasteButton);
+            copyButton = new IconButton(ToolCommand.Value144, ToolCommand.Value23, ToolCommand.Value18);
+            copyButton.SetTooltip("COPY CHANNEL");
+            copyButton.SetPosition(label.GetX() + label.Width.Size, 1);
+            copyButton.AddClickHandler(copyUVButtonHandler);
+
+            copyPastePanel.AddChild(copyButton);
+
+            bg2 = new Panel(ToolCommand.Value23);
+            bg2.SetPosition(copyButton.GetX() + copyButton.Width.Size + 1, 1);
+            copyPastePanel.AddChild(bg2);
+
+            pasteButton = new IconButton(ToolCommand.Value147, ToolCommand.Value23, ToolCommand.Value18);
+            pasteButton.SetTooltip("PASTE CHANNEL");
+            pasteButton.SetPosition(copyButton.GetX() + copyButton.Width.Size + 1, 1);
+            pasteButton.AddClickHandler(pasteUVButtonHandler);
+
+            copyPastePanel.AddChild(pasteButton);
 
             label = new Panel(ToolCommand.Value122);
-            label.A(pasteButton.N() + pasteButton.dZ.ec, 1);
+            label.SetPosition(pasteButton.GetX() + pasteButton.Width.Size, 1);
 
-            copyPastePanel.A(label);
+            copyPastePanel.AddChild(label);
 
-            copyPastePanel.dZ.ec = label.N() + label.dZ.ec;
-            bg.dZ.ec = copyPastePanel.dZ.ec;
-            bg.dz.ec = 32;
+            copyPastePanel.Width.Size = label.GetX() + label.Width.Size;
+            bg.Width.Size = copyPastePanel.Width.Size;
+            bg.Height.Size = 32;
 
             // Offsets the context panel horizontally by -133, that is -201 + 68.
-            copyPastePanel.A((-201 + 68));
+            copyPastePanel.SetX((-201 + 68));
         }
 
         private void uvToggleClickHandler(UiElement sender)
@@ -232,7 +232,7 @@ namespace App.Widgets
             else
             {
                 updateButtonTexture();
-                A(uvSelectPanel);
+                AddChild(uvSelectPanel);
             }
         }
 
@@ -246,8 +246,8 @@ namespace App.Widgets
             {
                 uvButtons[i].SetSelected(i == currentUVChannel);
 
-                bool isEmpty = CommandRunner.A().a(i);
-                uvButtons[i].dx = isEmpty ? 1f : 0.5f;
+                bool isEmpty = CommandRunner.Instance().a(i);
+                uvButtons[i].Alpha = isEmpty ? 1f : 0.5f;
             }
         }
 
@@ -263,7 +263,7 @@ namespace App.Widgets
             {
                 // Clicks on channels for which a(index) is false are ignored, so such a channel
                 // never becomes active.
-                if (!CommandRunner.A().a(index))
+                if (!CommandRunner.Instance().a(index))
                     return;
 
                 // Passing null toggles the popup; since a click can only arrive while it is open,
@@ -278,7 +278,7 @@ namespace App.Widgets
                     // restores this choice.
                     EditorSettings.Instance().SetSetting(state, currentUVChannel);
 
-                    CommandRunner.A().A(currentUVChannel);
+                    CommandRunner.Instance().A(currentUVChannel);
 
                     uvToggle.SetIcon(uvIconTextures[currentUVChannel]);
                 }
@@ -289,37 +289,37 @@ namespace App.Widgets
             {
                 // Clicking the same channel again while its context panel is shown works as a
                 // close toggle.
-                if (currentContextUVChannel == index && copyPastePanel.G() != null) //If same, close panel
+                if (currentContextUVChannel == index && copyPastePanel.Parent != null) //If same, close panel
                 {
                     a(copyPastePanel);
                 }
                 else
                 {
-                    bool isEmpty = CommandRunner.A().a(index);
+                    bool isEmpty = CommandRunner.Instance().a(index);
                     currentContextUVChannel = index;
 
                     // 34 + index * 31 lines the context panel up with the clicked row. For
                     // example, index 2 gives 96.
-                    copyPastePanel.a(34 + (index * 31));
-                    A(copyPastePanel);
+                    copyPastePanel.SetY(34 + (index * 31));
+                    AddChild(copyPastePanel);
 
                     // Delete and copy are enabled only when a(index) is true, and create only when
                     // it is false, so the two sets are mutually exclusive.
                     if (isEmpty)
                     {
-                        deleteButton.dX = true;
-                        copyButton.dX = true;
-                        createButton.dX = false;
+                        deleteButton.Enabled = true;
+                        copyButton.Enabled = true;
+                        createButton.Enabled = false;
                     }
                     else
                     {
-                        deleteButton.dX = false;
-                        copyButton.dX = false;
-                        createButton.dX = true;
+                        deleteButton.Enabled = false;
+                        copyButton.Enabled = false;
+                        createButton.Enabled = true;
                     }
 
                     // Paste is available only after a copy; -1 means nothing has been copied.
-                    pasteButton.dX = copyUVChannel != -1;
+                    pasteButton.Enabled = copyUVChannel != -1;
                 }
             }
         }
@@ -328,7 +328,7 @@ namespace App.Widgets
         {
             a(copyPastePanel);
 
-            CommandRunner.A().B(currentContextUVChannel);
+            CommandRunner.Instance().B(currentContextUVChannel);
             updateButtonTexture();
         }
 
@@ -336,7 +336,7 @@ namespace App.Widgets
         {
             a(copyPastePanel);
 
-            CommandRunner.A().b(currentContextUVChannel);
+            CommandRunner.Instance().b(currentContextUVChannel);
             updateButtonTexture();
         }
 
@@ -352,7 +352,7 @@ namespace App.Widgets
             a(copyPastePanel);
 
             // The copy source is cleared after one paste, so each copy allows a single paste.
-            CommandRunner.A().A(copyUVChannel, currentContextUVChannel);
+            CommandRunner.Instance().A(copyUVChannel, currentContextUVChannel);
 
             copyUVChannel = -1;
 

@@ -34,7 +34,7 @@ namespace App.Widgets {
 		}
 		/// <summary>
 		/// One move handle, then scale handles 0..3 and rotate handles 0..3. The index order must
-		/// match PositionHandles. Each handle only reports that a transform started, as the kind
+		/// match RefreshLayout. Each handle only reports that a transform started, as the kind
 		/// passed to TransformStarted.
 		/// </summary>
 		public UVTransformTool(UvEditorView editor):base() {
@@ -42,19 +42,19 @@ namespace App.Widgets {
 			this.InitializeColor();
 			this.moveDrag=(new DragHandle(UnityEditor.MouseCursor.MoveArrow));
 			this.moveDrag.StartDrag+=(new Core.ButtonClickHandler(this.startMoveDragHandler));
-			this.A(this.moveDrag);
+			this.AddChild(this.moveDrag);
 			this.scaleDrag=(new DragHandle[4]);
 			for(int i=0;i<4;i++) {
 				DragHandle handle=(new DragHandle(UnityEditor.MouseCursor.ScaleArrow));
 				handle.StartDrag+=(new Core.ButtonClickHandler(this.startScaleDragHandler));
-				this.A(handle);
+				this.AddChild(handle);
 				this.scaleDrag[i]=handle;
 			}
 			this.rotateDrag=(new DragHandle[4]);
 			for(int i=0;i<4;i++) {
 				DragHandle handle=(new DragHandle(UnityEditor.MouseCursor.RotateArrow));
 				handle.StartDrag+=(new Core.ButtonClickHandler(this.startRotateDragHandler));
-				this.A(handle);
+				this.AddChild(handle);
 				this.rotateDrag[i]=handle;
 			}
 		}
@@ -75,48 +75,48 @@ namespace App.Widgets {
 				height+=heightDelta;
 				y-=heightDelta/2f;
 			}
-			this.A(x,y);
-			this.a(width,height);
+			this.SetPosition(x,y);
+			this.SetSize(width,height);
 		}
-		protected override void ArrangeHandles(Core.UiElement.ElementBounds oldBounds,Core.UiElement.ElementBounds newBounds) {
-			base.ArrangeHandles(oldBounds,newBounds);
-			this.moveDrag.a(WidthSource.eC,HeightSource.eC);
+		protected override void OnLayout(Core.UiElement.ElementBounds oldBounds,Core.UiElement.ElementBounds newBounds) {
+			base.OnLayout(oldBounds,newBounds);
+			this.moveDrag.SetSize(Width.Actual,Height.Actual);
 			// Each handle is a square of side 2*size, giving 8 pixels on screen at any zoom.
 			float inverseZoom=1f/this.uvEditor.Zoom;
 			float size1=4f*inverseZoom;
 			float size2=4f*inverseZoom;
-			this.scaleDrag[0].a(size1*2f,size1*2f);
-			this.scaleDrag[1].a(size1*2f,size1*2f);
-			this.scaleDrag[2].a(size1*2f,size1*2f);
-			this.scaleDrag[3].a(size1*2f,size1*2f);
-			this.rotateDrag[0].a(size2*2f,size2*2f);
-			this.rotateDrag[1].a(size2*2f,size2*2f);
-			this.rotateDrag[2].a(size2*2f,size2*2f);
-			this.rotateDrag[3].a(size2*2f,size2*2f);
+			this.scaleDrag[0].SetSize(size1*2f,size1*2f);
+			this.scaleDrag[1].SetSize(size1*2f,size1*2f);
+			this.scaleDrag[2].SetSize(size1*2f,size1*2f);
+			this.scaleDrag[3].SetSize(size1*2f,size1*2f);
+			this.rotateDrag[0].SetSize(size2*2f,size2*2f);
+			this.rotateDrag[1].SetSize(size2*2f,size2*2f);
+			this.rotateDrag[2].SetSize(size2*2f,size2*2f);
+			this.rotateDrag[3].SetSize(size2*2f,size2*2f);
 		}
-		protected override void PositionHandles() {
-			base.PositionHandles();
+		protected override void RefreshLayout() {
+			base.RefreshLayout();
 			float inverseZoom=1f/this.uvEditor.Zoom;
 			float size1=4f*inverseZoom;
 			float size2=4f*inverseZoom;
 			// Corners: 0 top-left, 1 top-right, 2 bottom-right, 3 bottom-left. Subtracting size
 			// centres each square on its corner.
-			this.scaleDrag[0].A(-size1,-size1);
-			this.scaleDrag[1].A(WidthSource.eC-size1,-size1);
-			this.scaleDrag[2].A(WidthSource.eC-size1,HeightSource.eC-size1);
-			this.scaleDrag[3].A(-size1,HeightSource.eC-size1);
+			this.scaleDrag[0].SetPosition(-size1,-size1);
+			this.scaleDrag[1].SetPosition(Width.Actual-size1,-size1);
+			this.scaleDrag[2].SetPosition(Width.Actual-size1,Height.Actual-size1);
+			this.scaleDrag[3].SetPosition(-size1,Height.Actual-size1);
 			// Edge midpoints: 0 top, 1 bottom, 2 right, 3 left.
-			this.rotateDrag[0].A(WidthSource.eC/2f-size2,-size2);
-			this.rotateDrag[1].A(WidthSource.eC/2f-size2,HeightSource.eC-size2);
-			this.rotateDrag[2].A(WidthSource.eC-size2,HeightSource.eC/2f-size2);
-			this.rotateDrag[3].A(-size2,HeightSource.eC/2f-size2);
+			this.rotateDrag[0].SetPosition(Width.Actual/2f-size2,-size2);
+			this.rotateDrag[1].SetPosition(Width.Actual/2f-size2,Height.Actual-size2);
+			this.rotateDrag[2].SetPosition(Width.Actual-size2,Height.Actual/2f-size2);
+			this.rotateDrag[3].SetPosition(-size2,Height.Actual/2f-size2);
 		}
 		public void DrawHandles() {
 			// A hidden tool draws nothing.
-			if(!this.dw) {
+			if(!this.Visible) {
 				return;
 			}
-			UnityEngine.Rect bounds=this.L();
+			UnityEngine.Rect bounds=this.GetLocalRect();
 			// Y is negated so the GUI rectangle, with y pointing down, maps into the GL drawing
 			// space used here.
 			UnityEngine.Vector2 topLeft=new UnityEngine.Vector2(bounds.x,-bounds.y);

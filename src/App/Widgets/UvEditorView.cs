@@ -85,7 +85,7 @@ namespace App.Widgets {
 			difPos *= (shortcut.Shift ? 10 : 1) / Zoom;
 			CommandRunner.Instance().MoveSelection (difPos);
 		}
-		public override void OnReset() {
+		public override void Release() {
 		}
 		/// <summary>
 		/// Maps a screen-space mouse position to UV space, with V growing upward. z carries 1 /
@@ -94,8 +94,8 @@ namespace App.Widgets {
 		/// maps to UV (1, 1).
 		/// </summary>
 		public Vector4 ToUvPosition(Vector4 p) {
-			Rect viewRect = new Rect(0, 0, Bounds.width, Bounds.height);
-			base.ConvertRect(Bounds, ref viewRect, false);
+			Rect viewRect = new Rect(0, 0, GetLocalRect().width, GetLocalRect().height);
+			base.ConvertRect(GetLocalRect(), ref viewRect, false);
 			p.x -= viewRect.x;
 			p.y -= viewRect.y;
 		
@@ -225,7 +225,7 @@ namespace App.Widgets {
 				Hint = null;
 			}
 		}
-		protected override void LoadAspectScale() {
+		protected override void RefreshLayout() {
 			AspectScale = EditorSettings.Instance().GetSetting<float>(SettingKey.Value41);
 		}
 		public override Rect GetViewRect(Rect p, bool q) {
@@ -274,7 +274,7 @@ namespace App.Widgets {
 			}
 
 			// Each parent adds its own offset and clipping, so the result is in root coordinates.
-			if(Parent != null) return Parent.ConvertRect(Parent.GetContentRect(), ref q, r);
+			if(Parent != null) return Parent.ConvertRect(Parent.GetLocalRect(), ref q, r);
 			else return q;
 		}
 
@@ -285,15 +285,15 @@ namespace App.Widgets {
 			editorViewPivotPoint.AddMouseDownHandler(pivotPointMoveHandler);
 		}
 		public void SetEnabled(bool p) {
-			IsEnabled = p;
+			Enabled = p;
 		}
 		/// <summary>
 		/// Routes raw editor events to the per-button handlers. Events already used by children
 		/// still pass when they are a drag or a release, so a drag that started here always gets
 		/// its update and its end.
 		/// </summary>
-		protected override void HandleEvent() {
-			if(!IsEnabled) return;
+		protected override void ProcessEvents() {
+			if(!Enabled) return;
 			if(EventState.Used && EventState.Type != EventType.MouseDrag && EventState.Type != EventType.MouseUp) return;
 			// Outside the view, events are dropped unless a pan, rectangle or move drag is in
 			// progress. That lets a drag continue past the edge.
@@ -797,7 +797,7 @@ namespace App.Widgets {
 		/// pan is rescaled so the UV point under the cursor stays put.
 		/// </summary>
 		private void mouseScrollWheelHandler(Vector4 uvMousePosition, Vector2 mousePosition) {
-			if(Bounds.Contains(Mouse.Position)) {
+			if(GetLocalRect().Contains(Mouse.Position)) {
 				EventState.Use();
 				float currentEt = Zoom;
 				float newEt = currentEt;
@@ -901,8 +901,8 @@ namespace App.Widgets {
 		/// shown only for ViewKind.Value3 with a non-empty selection, and its U values are scaled
 		/// by the aspect.
 		/// </summary>
-		protected override void OnSelectionChanged(UiElement.ElementBounds oldView, UiElement.ElementBounds newView) {
-			base.OnSelectionChanged(oldView, newView);
+		protected override void OnLayout(UiElement.ElementBounds oldView, UiElement.ElementBounds newView) {
+			base.OnLayout(oldView, newView);
 
 			Vector2? pivotPoint = CommandRunner.Instance().GetPivotPoint();
 			if(pivotPoint.HasValue) {
@@ -930,7 +930,7 @@ namespace App.Widgets {
 		/// The layout is re-rendered into an offscreen texture only when needed, then blitted every
 		/// frame. The texture is reallocated whenever the size or the antialiasing setting changes.
 		/// </summary>
-		protected override void DrawView() {
+		protected override void Draw() {
 			if(CommandRunner.Instance().HasRenderedFrame() == false || CommandRunner.Instance().NeedsRedraw()) {
 				int sample = EditorSettings.Instance().GetSetting<bool>(SettingKey.Value104) ? 4 : 1;
 				if(renderTexture == null || renderTexture.IsCreated() == false || renderTexture.width != GetWidth() || renderTexture.height != GetHeight() || renderTexture.antiAliasing != sample) {
@@ -938,7 +938,7 @@ namespace App.Widgets {
 					renderTexture = RenderTexture.GetTemporary(Mathf.CeilToInt(GetWidth()), Mathf.CeilToInt(GetHeight()), 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear, sample);
 				}
 
-				Rect rect = GetDrawRect(true);
+				Rect rect = GetHitRect(true);
 				Matrix4x4 gm = GUI.matrix;
 				gm.m03 += rect.x;
 				gm.m13 += rect.y;
@@ -949,9 +949,9 @@ namespace App.Widgets {
 				// Drawing order sets layering: background, unit-square fill, back grid, texture,
 				// border, UVs, then the faded front grid on top.
 				RenderTexture.active = renderTexture;
-				MaterialCache.Instance().GetBackgroundMaterial().SetPass(0);
+				MaterialCache.Instance().GetDefaultOpaqueMaterial().SetPass(0);
 				drawBackground();
-				MaterialCache.Instance().GetColorMaterial().SetPass(0);
+				MaterialCache.Instance().GetDefaultMaterial().SetPass(0);
 				drawUVFillRect();
 				drawGrid(gridColor);
 				drawTexture();
@@ -1049,12 +1049,12 @@ namespace App.Widgets {
 						scale.y *= (repeatCount * 2 - 1);
 					}
 				
-					MaterialCache.Instance().SetTextureParameters(transparency, offset.x, offset.y, scale.x, scale.y);
+					MaterialCache.Instance().SetTextureParameters(transparency, scale.x, scale.y, offset.x, offset.y);
 					Graphics.DrawTexture(new Rect (centerX, centerY, tWidth, tHeight), t, MaterialCache.Instance().GetTextureMaterial());
 				
 					// Graphics.DrawTexture binds its own material, so the colour pass is set again
 					// for the GL drawing that follows.
-					MaterialCache.Instance().GetColorMaterial().SetPass(0);
+					MaterialCache.Instance().GetDefaultMaterial().SetPass(0);
 				}
 			}
 		}

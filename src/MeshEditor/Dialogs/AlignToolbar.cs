@@ -12,20 +12,20 @@ namespace MeshEditor.Dialogs
 	/// </summary>
 	public class AlignToolbar : LinearLayout
 	{
-		private Button topButton;
-		private Button horizontalButton;
-		private Button verticalButton;
+		private IconButton topButton;
+		private IconButton horizontalButton;
+		private IconButton verticalButton;
 
-		private Button leftButton;
-		private Button rightButton;
-		private Button bottomButton;
+		private IconButton leftButton;
+		private IconButton rightButton;
+		private IconButton bottomButton;
 
 		LinearLayout linearLayoutVertical1;
 		LinearLayout linearLayoutVertical2;
 
 		public AlignToolbar() : base ( true, false, 8, true )
 		{
-			leftButton = new Button( ToolCommand .Value7 ); 
+			leftButton = new IconButton( ToolCommand .Value7 ); 
 			leftButton .SetTooltip( "Align elements to the left edge" );
 			leftButton .AddClickHandler( this .alignLeftButtonHandler );
 			// Y of 24 centres the side buttons against the two stacked buttons in the middle
@@ -36,19 +36,19 @@ namespace MeshEditor.Dialogs
 			linearLayoutVertical1 = new LinearLayout( false, false, 8 ); 
 			linearLayoutVertical1 .SetY( 4 );
 
-			topButton = new Button( ToolCommand .Value10 );
+			topButton = new IconButton( ToolCommand .Value10 );
 			topButton .SetTooltip( "Align elements to the top edge" );
 			topButton .AddClickHandler( this .alignTopButtonHandler );
 			linearLayoutVertical1 .AddChild( topButton );
 			
-			bottomButton = new Button( ToolCommand .Value5 );
+			bottomButton = new IconButton( ToolCommand .Value5 );
 			bottomButton .SetTooltip( "Align elements to the bottom edge" );
 			bottomButton .AddClickHandler( this .alignBottomButtonHandler );
 			linearLayoutVertical1 .AddChild( bottomButton );
 			
 			this .AddChild( linearLayoutVertical1 );
 
-			rightButton = new Button( ToolCommand .Value8 );
+			rightButton = new IconButton( ToolCommand .Value8 );
 			rightButton .SetTooltip( "Align elements to the right edge" );
 			rightButton .AddClickHandler( this .alignRightButtonHandler );
 			rightButton .SetY( 24 );
@@ -61,14 +61,14 @@ namespace MeshEditor.Dialogs
 			linearLayoutVertical2 = new LinearLayout( false, false, 8 );
 			linearLayoutVertical2 .SetY( 4 );
 			
-			horizontalButton = new Button( ToolCommand .Value6 ); 
+			horizontalButton = new IconButton( ToolCommand .Value6 ); 
 			// The tooltips are crossed against the field names: the horizontal button is labelled
 			// "vertically" and calls DisplayMode.Value5.
 			horizontalButton .SetTooltip( "Align elements vertically" );
 			horizontalButton .AddClickHandler( this .alignHorizontalButtonHandler );
 			linearLayoutVertical2 .AddChild( horizontalButton );
 			
-			verticalButton = new Button( ToolCommand .Value11);
+			verticalButton = new IconButton( ToolCommand .Value11);
 			verticalButton .SetTooltip( "Align elements horizontally" );
 			verticalButton .AddClickHandler( this .alignVerticalButtonHandler );
 			linearLayoutVertical2 .AddChild( verticalButton );
@@ -76,9 +76,9 @@ namespace MeshEditor.Dialogs
 			this .AddChild( linearLayoutVertical2 );
 		}
 		
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base .ClearReferences();
+			base .Release();
 			
 			this .topButton = null;
 			this .horizontalButton = null;
@@ -92,9 +92,9 @@ namespace MeshEditor.Dialogs
 			this .linearLayoutVertical2 = null;
 		}
 		
-		protected override void UpdateLayout()
+		protected override void RefreshLayout()
 		{
-			base .UpdateLayout();
+			base .RefreshLayout();
 		}
 		
 		private void alignTopButtonHandler( UiElement sender )

@@ -10,67 +10,67 @@ namespace MeshEditor.Dialogs {
     /// </summary>
     public class TransformMenu : LinearLayout {
         private UvEditorView uvEditor;
-        private Button edgeAlignButton;
+        private IconButton edgeAlignButton;
         private Panel horizontalLine;
         private LinearLayout linearLayoutHorizontalTop;
         private LinearLayout linearLayoutHorizontalBottom;
 
         public TransformMenu(UvEditorView uvEditorView) : base(false, true) {
             this.uvEditor = uvEditorView;
-            this.dZ.eb = UiElement.ElementAlignment.ed;
+            this.Width.Alignment = UiElement.ElementAlignment.Fill;
             this.linearLayoutHorizontalTop = new LinearLayout(true, false, 8);
             // Only this button gets two extra commands. The other buttons in this menu take a
             // single command.
-            Button button = new Button(ToolCommand.Value77, ToolCommand.Value28, ToolCommand.Value27);
-            button.A(new KeyShortcut(KeyCode.Alpha7, new ShortcutHandler(this.mirrorHorizontalShortcut)));
-            button.a("Flip horizontally  [7]");
-            button.A(new ButtonClickHandler(this.mirrorHorizontalButtonHandler));
-            button.a(4f);
-            this.linearLayoutHorizontalTop.A(button);
-            Button button2 = new Button(ToolCommand.Value78);
-            button2.A(new KeyShortcut(KeyCode.Alpha8, new ShortcutHandler(this.mirrorVerticalShortcut)));
-            button2.a("Flip vertically  [8]");
-            button2.A(new ButtonClickHandler(this.mirrorVerticalButtonHandler));
-            button2.a(4f);
-            this.linearLayoutHorizontalTop.A(button2);
+            IconButton button = new IconButton(ToolCommand.Value77, ToolCommand.Value28, ToolCommand.Value27);
+            button.AddShortcut(new KeyShortcut(KeyCode.Alpha7, new ShortcutHandler(this.mirrorHorizontalShortcut)));
+            button.SetTooltip("Flip horizontally  [7]");
+            button.AddClickHandler(new ButtonClickHandler(this.mirrorHorizontalButtonHandler));
+            button.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button);
+            IconButton button2 = new IconButton(ToolCommand.Value78);
+            button2.AddShortcut(new KeyShortcut(KeyCode.Alpha8, new ShortcutHandler(this.mirrorVerticalShortcut)));
+            button2.SetTooltip("Flip vertically  [8]");
+            button2.AddClickHandler(new ButtonClickHandler(this.mirrorVerticalButtonHandler));
+            button2.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button2);
             Panel separator = new Panel(ToolCommand.Value35);
-            separator.dz.ec = 40f;
-            this.linearLayoutHorizontalTop.A(separator);
-            Button button3 = new Button(ToolCommand.Value79);
-            button3.A(new KeyShortcut(KeyCode.Alpha9, new ShortcutHandler(this.rotateCCWShortcut)));
-            button3.a("Rotate -90 around pivot  [9]");
-            button3.A(new ButtonClickHandler(this.rotateCCWButtonHandler));
-            button3.a(4f);
-            this.linearLayoutHorizontalTop.A(button3);
-            Button button4 = new Button(ToolCommand.Value80);
-            button4.A(new KeyShortcut(KeyCode.Alpha0, new ShortcutHandler(this.rotateCWShortcut)));
-            button4.a("Rotate 90 around pivot  [0]");
-            button4.A(new ButtonClickHandler(this.rotateCWButtonHandler));
-            button4.a(4f);
-            this.linearLayoutHorizontalTop.A(button4);
+            separator.Height.Size = 40f;
+            this.linearLayoutHorizontalTop.AddChild(separator);
+            IconButton button3 = new IconButton(ToolCommand.Value79);
+            button3.AddShortcut(new KeyShortcut(KeyCode.Alpha9, new ShortcutHandler(this.rotateCCWShortcut)));
+            button3.SetTooltip("Rotate -90 around pivot  [9]");
+            button3.AddClickHandler(new ButtonClickHandler(this.rotateCCWButtonHandler));
+            button3.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button3);
+            IconButton button4 = new IconButton(ToolCommand.Value80);
+            button4.AddShortcut(new KeyShortcut(KeyCode.Alpha0, new ShortcutHandler(this.rotateCWShortcut)));
+            button4.SetTooltip("Rotate 90 around pivot  [0]");
+            button4.AddClickHandler(new ButtonClickHandler(this.rotateCWButtonHandler));
+            button4.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button4);
             this.linearLayoutHorizontalBottom = new LinearLayout(true, false, 8);
-            Button button5 = new Button(ToolCommand.Value73);
-            button5.a("Align vertices vertically");
-            button5.A(new ButtonClickHandler(this.alineHorizontalButtonHandler));
-            button5.a(4f);
-            this.linearLayoutHorizontalBottom.A(button5);
-            Button button6 = new Button(ToolCommand.Value75);
-            button6.a("Align vertices horizontally");
-            button6.A(new ButtonClickHandler(this.alineVerticalButtonHandler));
-            button6.a(4f);
-            this.linearLayoutHorizontalBottom.A(button6);
+            IconButton button5 = new IconButton(ToolCommand.Value73);
+            button5.SetTooltip("Align vertices vertically");
+            button5.AddClickHandler(new ButtonClickHandler(this.alineHorizontalButtonHandler));
+            button5.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button5);
+            IconButton button6 = new IconButton(ToolCommand.Value75);
+            button6.SetTooltip("Align vertices horizontally");
+            button6.AddClickHandler(new ButtonClickHandler(this.alineVerticalButtonHandler));
+            button6.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button6);
             Panel separator2 = new Panel(ToolCommand.Value35);
-            separator2.dz.ec = 40f;
-            this.linearLayoutHorizontalBottom.A(separator2);
-            this.edgeAlignButton = new Button(ToolCommand.Value76);
-            this.edgeAlignButton.a("Align element by the edge");
-            this.edgeAlignButton.A(new ButtonClickHandler(this.edgeAlignButtonHandler));
-            this.edgeAlignButton.a(4f);
-            this.linearLayoutHorizontalBottom.A(this.edgeAlignButton);
-            A(this.linearLayoutHorizontalTop);
+            separator2.Height.Size = 40f;
+            this.linearLayoutHorizontalBottom.AddChild(separator2);
+            this.edgeAlignButton = new IconButton(ToolCommand.Value76);
+            this.edgeAlignButton.SetTooltip("Align element by the edge");
+            this.edgeAlignButton.AddClickHandler(new ButtonClickHandler(this.edgeAlignButtonHandler));
+            this.edgeAlignButton.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(this.edgeAlignButton);
+            AddChild(this.linearLayoutHorizontalTop);
             this.horizontalLine = new Panel(ToolCommand.Value34);
-            A(this.horizontalLine);
-            A(this.linearLayoutHorizontalBottom);
+            AddChild(this.horizontalLine);
+            AddChild(this.linearLayoutHorizontalBottom);
         }
 
         public override void Release() {
@@ -81,74 +81,74 @@ namespace MeshEditor.Dialogs {
             this.linearLayoutHorizontalBottom = null;
         }
 
-        protected override void Layout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
-            base.Layout(bounds, otherBounds);
+        protected override void OnLayout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
+            base.OnLayout(bounds, otherBounds);
             // 82 leaves room for two 40-high rows plus the divider between them. It is reapplied
             // after the base layout, so the base cannot grow or shrink the menu.
-            dz.eC = 82f;
+            Height.Actual = 82f;
             // The edge-align button is enabled only when the edit mode is Value1 and the runner
             // reports exactly 1. Any other edit mode or count turns it off. Because this check
             // runs on every layout pass, the button follows the selection without needing its own
             // event.
-            if (EditorSettings.Instance().GetSetting<EditMode>(SettingKey.EditModeSetting) == EditMode.Value1 && CommandRunner.A().I() == 1) {
-                this.edgeAlignButton.dX = true;
+            if (EditorSettings.Instance().GetSetting<EditMode>(SettingKey.EditModeSetting) == EditMode.Value1 && CommandRunner.Instance().GetSelectedCount() == 1) {
+                this.edgeAlignButton.Enabled = true;
             } else {
-                this.edgeAlignButton.dX = false;
+                this.edgeAlignButton.Enabled = false;
             }
         }
 
-        protected override void ArrangeChildren() {
-            base.ArrangeChildren();
+        protected override void RefreshLayout() {
+            base.RefreshLayout();
             // Both rows are centred inside the menu, and the floor keeps the offset on whole
             // pixels. Worked example: a menu 300 wide with a row 215 wide gives (300 - 215) / 2 =
             // 42.5, which floors to 42.
-            this.linearLayoutHorizontalTop.A(Mathf.FloorToInt((this.dZ.eC - this.linearLayoutHorizontalTop.dZ.eC) / 2f));
-            this.linearLayoutHorizontalBottom.A(Mathf.FloorToInt((this.dZ.eC - this.linearLayoutHorizontalBottom.dZ.eC) / 2f));
+            this.linearLayoutHorizontalTop.SetX(Mathf.FloorToInt((this.Width.Actual - this.linearLayoutHorizontalTop.Width.Actual) / 2f));
+            this.linearLayoutHorizontalBottom.SetX(Mathf.FloorToInt((this.Width.Actual - this.linearLayoutHorizontalBottom.Width.Actual) / 2f));
         }
 
         private void mirrorHorizontalButtonHandler(UiElement sender) {
             // A scale of (-1, 1) flips only the U axis. A null pivot is passed along, and the
             // string names the operation.
-            CommandRunner.A().A(new Vector2(-1f, 1f), (Vector2?)null, "horizontal mirror");
+            CommandRunner.Instance().Scale(new Vector2(-1f, 1f), (Vector2?)null, "horizontal mirror");
             // Every transform handler ends with this call. Edge align is the exception and does
             // not call it.
-            CommandRunner.A().d();
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void mirrorVerticalButtonHandler(UiElement sender) {
-            CommandRunner.A().A(new Vector2(1f, -1f), (Vector2?)null, "vertical mirror");
-            CommandRunner.A().d();
+            CommandRunner.Instance().Scale(new Vector2(1f, -1f), (Vector2?)null, "vertical mirror");
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void alineHorizontalButtonHandler(UiElement sender) {
             // The vector (0, 1) goes with the button labelled "vertically", and (1, 0) goes with
             // the button labelled "horizontally". The handler names are the other way round, so go
             // by the vector, not the name.
-            CommandRunner.A().b(new Vector2(0f, 1f));
-            CommandRunner.A().d();
+            CommandRunner.Instance().b(new Vector2(0f, 1f));
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void alineVerticalButtonHandler(UiElement sender) {
-            CommandRunner.A().b(new Vector2(1f, 0f));
-            CommandRunner.A().d();
+            CommandRunner.Instance().b(new Vector2(1f, 0f));
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void rotateCCWButtonHandler(UiElement sender) {
             // 1.57079637 is pi/2 as a float, so each click turns the selection by 90 degrees. The
             // positive angle is the one labelled -90 on the button. The view's AspectScale is
             // passed in, so the rotation can account for a non-square view.
-            CommandRunner.A().A(1.57079637f, this.uvEditor.AspectScale);
-            CommandRunner.A().d();
+            CommandRunner.Instance().Rotate(1.57079637f, this.uvEditor.AspectScale);
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void rotateCWButtonHandler(UiElement sender) {
-            CommandRunner.A().A(-1.57079637f, this.uvEditor.AspectScale);
-            CommandRunner.A().d();
+            CommandRunner.Instance().Rotate(-1.57079637f, this.uvEditor.AspectScale);
+            CommandRunner.Instance().FinishOperation();
         }
 
         private void edgeAlignButtonHandler(UiElement sender) {
             // Edge align does not call d() afterwards, unlike the other transform actions.
-            CommandRunner.A().B(this.uvEditor.AspectScale);
+            CommandRunner.Instance().B(this.uvEditor.AspectScale);
         }
 
         private void rotateCCWShortcut(KeyShortcut shortcut) {
@@ -179,73 +179,73 @@ namespace MeshEditor.Dialogs {
 
         public SelectionMenu(UvEditorView uvEditorView) : base(false, true, 0) {
             this.uvEditor = uvEditorView;
-            this.dZ.eb = UiElement.ElementAlignment.ed;
+            this.Width.Alignment = UiElement.ElementAlignment.Fill;
             this.linearLayoutHorizontalTop = new LinearLayout(true, false, 8);
-            Button button = new Button(ToolCommand.Value95);
+            IconButton button = new IconButton(ToolCommand.Value95);
             // Two keys are bound to each action so it works from both the numpad and the main
             // keyboard: KeypadPlus or '=' to expand, and KeypadMinus or '-' to shrink.
-            button.A(new KeyShortcut(KeyCode.KeypadPlus, new ShortcutHandler(this.expandSelectionKeyShortcut)));
-            button.A(new KeyShortcut(KeyCode.Equals, new ShortcutHandler(this.expandSelectionKeyShortcut)));
-            button.a("EXPAND SElECTION  [+]");
-            button.A(new ButtonClickHandler(this.expandSelectionButtonHandler));
-            button.a(4f);
-            this.linearLayoutHorizontalTop.A(button);
-            Button button2 = new Button(ToolCommand.Value101);
+            button.AddShortcut(new KeyShortcut(KeyCode.KeypadPlus, new ShortcutHandler(this.expandSelectionKeyShortcut)));
+            button.AddShortcut(new KeyShortcut(KeyCode.Equals, new ShortcutHandler(this.expandSelectionKeyShortcut)));
+            button.SetTooltip("EXPAND SElECTION  [+]");
+            button.AddClickHandler(new ButtonClickHandler(this.expandSelectionButtonHandler));
+            button.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button);
+            IconButton button2 = new IconButton(ToolCommand.Value101);
             // The extra flags make this a Shift combination. Plain 1 to 4 stay free for the
             // edit-mode toggles in ElementModePanel.
-            button2.A(new KeyShortcut(KeyCode.Alpha4, new ShortcutHandler(this.selectToObjectKeyShortcut), false, true));
-            button2.a("EXPAND SELECTION TO ELEMENT  [SHIFT+4]");
-            button2.A(new ButtonClickHandler(this.selectionToObjectHandler));
-            button2.a(4f);
-            this.linearLayoutHorizontalTop.A(button2);
-            Button button3 = new Button(ToolCommand.Value98);
-            button3.A(new KeyShortcut(KeyCode.KeypadMinus, new ShortcutHandler(this.shrinkSelectionKeyShortcut)));
-            button3.A(new KeyShortcut(KeyCode.Minus, new ShortcutHandler(this.shrinkSelectionKeyShortcut)));
-            button3.a("SHRINK SElECTION  [-]");
-            button3.A(new ButtonClickHandler(this.shrinkSelectionButtonHandler));
-            button3.a(4f);
-            this.linearLayoutHorizontalTop.A(button3);
+            button2.AddShortcut(new KeyShortcut(KeyCode.Alpha4, new ShortcutHandler(this.selectToObjectKeyShortcut), false, true));
+            button2.SetTooltip("EXPAND SELECTION TO ELEMENT  [SHIFT+4]");
+            button2.AddClickHandler(new ButtonClickHandler(this.selectionToObjectHandler));
+            button2.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button2);
+            IconButton button3 = new IconButton(ToolCommand.Value98);
+            button3.AddShortcut(new KeyShortcut(KeyCode.KeypadMinus, new ShortcutHandler(this.shrinkSelectionKeyShortcut)));
+            button3.AddShortcut(new KeyShortcut(KeyCode.Minus, new ShortcutHandler(this.shrinkSelectionKeyShortcut)));
+            button3.SetTooltip("SHRINK SElECTION  [-]");
+            button3.AddClickHandler(new ButtonClickHandler(this.shrinkSelectionButtonHandler));
+            button3.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button3);
             Panel separator = new Panel(ToolCommand.Value35);
-            separator.dz.ec = 40f;
-            this.linearLayoutHorizontalTop.A(separator);
-            Button button4 = new Button(ToolCommand.Value96);
-            button4.A(new KeyShortcut(KeyCode.I, new ShortcutHandler(this.invertSelectionKeyShortcut)));
-            button4.a("INVERT SELECTION  [I]");
-            button4.A(new ButtonClickHandler(this.invertSelectionButtonHandler));
-            button4.a(4f);
-            this.linearLayoutHorizontalTop.A(button4);
+            separator.Height.Size = 40f;
+            this.linearLayoutHorizontalTop.AddChild(separator);
+            IconButton button4 = new IconButton(ToolCommand.Value96);
+            button4.AddShortcut(new KeyShortcut(KeyCode.I, new ShortcutHandler(this.invertSelectionKeyShortcut)));
+            button4.SetTooltip("INVERT SELECTION  [I]");
+            button4.AddClickHandler(new ButtonClickHandler(this.invertSelectionButtonHandler));
+            button4.SetY(4f);
+            this.linearLayoutHorizontalTop.AddChild(button4);
             this.linearLayoutHorizontalBottom = new LinearLayout(true, false, 8);
-            Button button5 = new Button(ToolCommand.Value102);
-            button5.A(new KeyShortcut(KeyCode.Alpha1, new ShortcutHandler(this.convertToPointKeyShortcut), false, true));
-            button5.a("CONVERT SELECTION TO VERTICES  [SHIFT+1]");
-            button5.A(new ButtonClickHandler(this.selectionToPointHandler));
-            button5.a(4f);
-            this.linearLayoutHorizontalBottom.A(button5);
-            Button button6 = new Button(ToolCommand.Value100);
-            button6.A(new KeyShortcut(KeyCode.Alpha2, new ShortcutHandler(this.convertToLineKeyShortcut), false, true));
-            button6.a("CONVERT SELECTION TO EDGES  [SHIFT+2]");
-            button6.A(new ButtonClickHandler(this.selectionToLineHandler));
-            button6.a(4f);
-            this.linearLayoutHorizontalBottom.A(button6);
-            Button button7 = new Button(ToolCommand.Value103);
-            button7.A(new KeyShortcut(KeyCode.Alpha3, new ShortcutHandler(this.convertToTriangleKeyShortcut), false, true));
-            button7.a("CONVERT SELECTION TO POLYGONS  [SHIFT+3]");
-            button7.A(new ButtonClickHandler(this.selectionToTriangleHandler));
-            button7.a(4f);
-            this.linearLayoutHorizontalBottom.A(button7);
+            IconButton button5 = new IconButton(ToolCommand.Value102);
+            button5.AddShortcut(new KeyShortcut(KeyCode.Alpha1, new ShortcutHandler(this.convertToPointKeyShortcut), false, true));
+            button5.SetTooltip("CONVERT SELECTION TO VERTICES  [SHIFT+1]");
+            button5.AddClickHandler(new ButtonClickHandler(this.selectionToPointHandler));
+            button5.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button5);
+            IconButton button6 = new IconButton(ToolCommand.Value100);
+            button6.AddShortcut(new KeyShortcut(KeyCode.Alpha2, new ShortcutHandler(this.convertToLineKeyShortcut), false, true));
+            button6.SetTooltip("CONVERT SELECTION TO EDGES  [SHIFT+2]");
+            button6.AddClickHandler(new ButtonClickHandler(this.selectionToLineHandler));
+            button6.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button6);
+            IconButton button7 = new IconButton(ToolCommand.Value103);
+            button7.AddShortcut(new KeyShortcut(KeyCode.Alpha3, new ShortcutHandler(this.convertToTriangleKeyShortcut), false, true));
+            button7.SetTooltip("CONVERT SELECTION TO POLYGONS  [SHIFT+3]");
+            button7.AddClickHandler(new ButtonClickHandler(this.selectionToTriangleHandler));
+            button7.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button7);
             Panel separator2 = new Panel(ToolCommand.Value35);
-            separator2.dz.ec = 40f;
-            this.linearLayoutHorizontalBottom.A(separator2);
-            Button button8 = new Button(ToolCommand.Value104);
-            button8.A(new KeyShortcut(KeyCode.V, new ShortcutHandler(this.viewSelectionKeyShortcut)));
-            button8.a("ZOOM TO SELECTION  [V]");
-            button8.A(new ButtonClickHandler(this.viewSelectionButtonHandler));
-            button8.a(4f);
-            this.linearLayoutHorizontalBottom.A(button8);
-            A(this.linearLayoutHorizontalTop);
+            separator2.Height.Size = 40f;
+            this.linearLayoutHorizontalBottom.AddChild(separator2);
+            IconButton button8 = new IconButton(ToolCommand.Value104);
+            button8.AddShortcut(new KeyShortcut(KeyCode.V, new ShortcutHandler(this.viewSelectionKeyShortcut)));
+            button8.SetTooltip("ZOOM TO SELECTION  [V]");
+            button8.AddClickHandler(new ButtonClickHandler(this.viewSelectionButtonHandler));
+            button8.SetY(4f);
+            this.linearLayoutHorizontalBottom.AddChild(button8);
+            AddChild(this.linearLayoutHorizontalTop);
             Panel separator3 = new Panel(ToolCommand.Value34);
-            A(separator3);
-            A(this.linearLayoutHorizontalBottom);
+            AddChild(separator3);
+            AddChild(this.linearLayoutHorizontalBottom);
         }
 
         public override void Release() {
@@ -255,16 +255,16 @@ namespace MeshEditor.Dialogs {
             this.linearLayoutHorizontalBottom = null;
         }
 
-        protected override void Layout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
-            base.Layout(bounds, otherBounds);
+        protected override void OnLayout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
+            base.OnLayout(bounds, otherBounds);
             // The height is fixed at 82, as in TransformMenu, to fit the two rows and the divider.
-            dz.eC = 82f;
+            Height.Actual = 82f;
         }
 
-        protected override void ArrangeChildren() {
-            base.ArrangeChildren();
-            this.linearLayoutHorizontalTop.A(Mathf.FloorToInt((this.dZ.eC - this.linearLayoutHorizontalTop.dZ.eC) / 2f));
-            this.linearLayoutHorizontalBottom.A(Mathf.FloorToInt((this.dZ.eC - this.linearLayoutHorizontalBottom.dZ.eC) / 2f));
+        protected override void RefreshLayout() {
+            base.RefreshLayout();
+            this.linearLayoutHorizontalTop.SetX(Mathf.FloorToInt((this.Width.Actual - this.linearLayoutHorizontalTop.Width.Actual) / 2f));
+            this.linearLayoutHorizontalBottom.SetX(Mathf.FloorToInt((this.Width.Actual - this.linearLayoutHorizontalBottom.Width.Actual) / 2f));
         }
 
         private void selectionToPointHandler(UiElement sender) {
@@ -274,13 +274,13 @@ namespace MeshEditor.Dialogs {
             EditorSettings.Instance().SetSetting(SettingKey.EditModeSetting, EditMode.Value0);
             // The setting is written before the runner is called, so the runner already sees the
             // new mode while it converts.
-            CommandRunner.A().A(previousMode, EditMode.Value0);
+            CommandRunner.Instance().A(previousMode, EditMode.Value0);
         }
 
         private void selectionToLineHandler(UiElement sender) {
             EditMode previousMode = EditorSettings.Instance().GetSetting<EditMode>(SettingKey.EditModeSetting);
             EditorSettings.Instance().SetSetting(SettingKey.EditModeSetting, EditMode.Value1);
-            CommandRunner.A().A(previousMode, EditMode.Value1);
+            CommandRunner.Instance().A(previousMode, EditMode.Value1);
         }
 
         private void selectionToTriangleHandler(UiElement sender) {
@@ -288,23 +288,23 @@ namespace MeshEditor.Dialogs {
             // Polygon conversion uses EditMode.Locked, the same value ElementModePanel uses for
             // polygon mode.
             EditorSettings.Instance().SetSetting(SettingKey.EditModeSetting, EditMode.Locked);
-            CommandRunner.A().A(previousMode, EditMode.Locked);
+            CommandRunner.Instance().A(previousMode, EditMode.Locked);
         }
 
         private void selectionToObjectHandler(UiElement sender) {
-            CommandRunner.A().ik();
+            CommandRunner.Instance().ik();
         }
 
         private void invertSelectionButtonHandler(UiElement sender) {
-            CommandRunner.A().l();
+            CommandRunner.Instance().l();
         }
 
         private void expandSelectionButtonHandler(UiElement sender) {
-            CommandRunner.A().m();
+            CommandRunner.Instance().m();
         }
 
         private void shrinkSelectionButtonHandler(UiElement sender) {
-            CommandRunner.A().N();
+            CommandRunner.Instance().N();
         }
 
         private void viewSelectionButtonHandler(UiElement sender) {
@@ -356,25 +356,25 @@ namespace MeshEditor.Dialogs {
 
         public SnapMenu() : base(true, false, 8, true) {
             this.gridToggle = new ToggleButton(ToolCommand.Value117, ToolCommand.Value22, ToolCommand.Value134, SettingKey.Value55);
-            this.gridToggle.A(new KeyShortcut(KeyCode.F5, new ShortcutHandler(this.gridSnapShortcut)));
-            this.gridToggle.a("GRID SNAP  [F5]");
-            this.gridToggle.a(4f);
-            A(this.gridToggle);
+            this.gridToggle.AddShortcut(new KeyShortcut(KeyCode.F5, new ShortcutHandler(this.gridSnapShortcut)));
+            this.gridToggle.SetTooltip("GRID SNAP  [F5]");
+            this.gridToggle.SetY(4f);
+            AddChild(this.gridToggle);
             this.pointToggle = new ToggleButton(ToolCommand.Value119, ToolCommand.Value22, ToolCommand.Value134, SettingKey.Value56);
-            this.pointToggle.A(new KeyShortcut(KeyCode.F6, new ShortcutHandler(this.pointSnapShortcut)));
-            this.pointToggle.a("VERTEX SNAP  [F6]");
-            this.pointToggle.a(4f);
-            A(this.pointToggle);
+            this.pointToggle.AddShortcut(new KeyShortcut(KeyCode.F6, new ShortcutHandler(this.pointSnapShortcut)));
+            this.pointToggle.SetTooltip("VERTEX SNAP  [F6]");
+            this.pointToggle.SetY(4f);
+            AddChild(this.pointToggle);
             this.lineToggle = new ToggleButton(ToolCommand.Value118, ToolCommand.Value22, ToolCommand.Value134, SettingKey.Value57);
-            this.lineToggle.A(new KeyShortcut(KeyCode.F7, new ShortcutHandler(this.lineSnapShortcut)));
-            this.lineToggle.a("EDGE SNAP  [F7]");
-            this.lineToggle.a(4f);
-            A(this.lineToggle);
+            this.lineToggle.AddShortcut(new KeyShortcut(KeyCode.F7, new ShortcutHandler(this.lineSnapShortcut)));
+            this.lineToggle.SetTooltip("EDGE SNAP  [F7]");
+            this.lineToggle.SetY(4f);
+            AddChild(this.lineToggle);
             this.angleToggle = new ToggleButton(ToolCommand.Value116, ToolCommand.Value22, ToolCommand.Value134, SettingKey.Value58);
-            this.angleToggle.A(new KeyShortcut(KeyCode.F8, new ShortcutHandler(this.angleSnapShortcut)));
-            this.angleToggle.a("ROTATION SNAP  [F8]");
-            this.angleToggle.a(4f);
-            A(this.angleToggle);
+            this.angleToggle.AddShortcut(new KeyShortcut(KeyCode.F8, new ShortcutHandler(this.angleSnapShortcut)));
+            this.angleToggle.SetTooltip("ROTATION SNAP  [F8]");
+            this.angleToggle.SetY(4f);
+            AddChild(this.angleToggle);
         }
 
         public override void Release() {
@@ -385,9 +385,9 @@ namespace MeshEditor.Dialogs {
             this.angleToggle = null;
         }
 
-        protected override void Layout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
-            base.Layout(bounds, otherBounds);
-            dz.eC = 40f;
+        protected override void OnLayout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
+            base.OnLayout(bounds, otherBounds);
+            Height.Actual = 40f;
         }
 
         private void gridSnapShortcut(KeyShortcut shortcut) {

@@ -9,33 +9,33 @@ namespace MeshEditor.Dialogs {
     /// </summary>
     public class MappingMenu : LinearLayout {
         public MappingMenu() : base(true, false, 16, true) {
-            Button button = new Button(ToolCommand.Value46);
+            IconButton button = new IconButton(ToolCommand.Value46);
             // Shortcut handlers receive a KeyShortcut and click handlers receive a UiElement, so
             // each action gets a thin shortcut wrapper that forwards null as the sender.
-            button.A(new KeyShortcut(KeyCode.F, new ShortcutHandler(this.flattenMappingShortcut)));
-            button.a("Flatten mapping  [F]");
-            button.A(new ButtonClickHandler(this.flattenMappingButtonHandler));
-            button.a(4f);
-            this.A(button);
-            Button button2 = new Button(ToolCommand.Value47);
-            button2.A(new KeyShortcut(KeyCode.N, new ShortcutHandler(this.normalMappingShortcut)));
-            button2.a("Normal mapping  [N]");
-            button2.A(new ButtonClickHandler(this.normalMappingButtonHandler));
-            button2.a(4f);
-            this.A(button2);
-            Button button3 = new Button(ToolCommand.Value50);
-            button3.A(new KeyShortcut(KeyCode.U, new ShortcutHandler(this.unwrapMappingShortcut)));
-            button3.a("Unfold mapping  [U]");
-            button3.A(new ButtonClickHandler(this.unwrapMappingButtonHandler));
-            button3.a(4f);
-            this.A(button3);
+            button.AddShortcut(new KeyShortcut(KeyCode.F, new ShortcutHandler(this.flattenMappingShortcut)));
+            button.SetTooltip("Flatten mapping  [F]");
+            button.AddClickHandler(new ButtonClickHandler(this.flattenMappingButtonHandler));
+            button.SetY(4f);
+            this.AddChild(button);
+            IconButton button2 = new IconButton(ToolCommand.Value47);
+            button2.AddShortcut(new KeyShortcut(KeyCode.N, new ShortcutHandler(this.normalMappingShortcut)));
+            button2.SetTooltip("Normal mapping  [N]");
+            button2.AddClickHandler(new ButtonClickHandler(this.normalMappingButtonHandler));
+            button2.SetY(4f);
+            this.AddChild(button2);
+            IconButton button3 = new IconButton(ToolCommand.Value50);
+            button3.AddShortcut(new KeyShortcut(KeyCode.U, new ShortcutHandler(this.unwrapMappingShortcut)));
+            button3.SetTooltip("Unfold mapping  [U]");
+            button3.AddClickHandler(new ButtonClickHandler(this.unwrapMappingButtonHandler));
+            button3.SetY(4f);
+            this.AddChild(button3);
         }
 
-        protected override void Layout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
-            base.Layout(bounds, otherBounds);
+        protected override void OnLayout(UiElement.ElementBounds bounds, UiElement.ElementBounds otherBounds) {
+            base.OnLayout(bounds, otherBounds);
             // The height is forced back to 40 on every layout pass, after the base layout has run,
             // so one row of buttons keeps its height whatever the base computed.
-            dz.eC = 40f;
+            Height.Actual = 40f;
         }
 
         private void flattenMappingButtonHandler(UiElement sender) {

@@ -21,133 +21,133 @@ namespace MeshEditor.Dialogs
 		/// </summary>
 		public WeldToolbar () : base (false, true)
 		{
-			dZ.eb = UiElement.ElementAlignment.ed;
+			Width.Alignment = UiElement.ElementAlignment.Fill;
 			// TOP -----
 			this.linearLayoutHorizontalTop = new LinearLayout (true, false, 8);
 			
 			// Break button
-			Button addButton = new Button (ToolCommand.BreakTool);
-			addButton.A (new KeyShortcut (KeyCode.B, editBreakShortcutHandler));
-			addButton.a ("BREAK SELECTED  [B]");
-			addButton.A (new ButtonClickHandler (editBreakButtonHandler));
-			addButton.a (4f);
-			this.linearLayoutHorizontalTop.A (addButton);
+			IconButton addButton = new IconButton (ToolCommand.BreakTool);
+			addButton.AddShortcut (new KeyShortcut (KeyCode.B, editBreakShortcutHandler));
+			addButton.SetTooltip ("BREAK SELECTED  [B]");
+			addButton.AddClickHandler (new ButtonClickHandler (editBreakButtonHandler));
+			addButton.SetY (4f);
+			this.linearLayoutHorizontalTop.AddChild (addButton);
 
 			// Spacing
 			Panel space2 = new Panel (ToolCommand.Value35);
-			space2.dz.ec = 40f;
-			this.linearLayoutHorizontalTop.A (space2);
+			space2.Height.Size = 40f;
+			this.linearLayoutHorizontalTop.AddChild (space2);
 			
 			// Weld button
-			Button mergeButton = new Button (ToolCommand.WeldTool);
-			mergeButton.A (new KeyShortcut (KeyCode.D, editWeldShortcutHandler));
-			mergeButton.a ("WELD SELECTED  [D]");
-			mergeButton.A (new ButtonClickHandler (editWeldButtonHandler));
-			mergeButton.a (4f);
-			this.linearLayoutHorizontalTop.A (mergeButton);
+			IconButton mergeButton = new IconButton (ToolCommand.WeldTool);
+			mergeButton.AddShortcut (new KeyShortcut (KeyCode.D, editWeldShortcutHandler));
+			mergeButton.SetTooltip ("WELD SELECTED  [D]");
+			mergeButton.AddClickHandler (new ButtonClickHandler (editWeldButtonHandler));
+			mergeButton.SetY (4f);
+			this.linearLayoutHorizontalTop.AddChild (mergeButton);
 			
 			// Weld nearby button
-			Button mergeNearButton = new Button (ToolCommand.WeldNearbyTool);
+			IconButton mergeNearButton = new IconButton (ToolCommand.WeldNearbyTool);
 			// Three shortcuts share the D key and differ only in modifiers: plain D welds, the
 			// third argument (true) makes it Ctrl+D for nearby, and the fourth (true) makes it
 			// Shift+D for the target toggle.
-			mergeNearButton.A (new KeyShortcut (KeyCode.D, editWeldNearShortcutHandler, true));
-			mergeNearButton.a ("WELD NEARBY SELECTED  [CTRL+D]");
-			mergeNearButton.A (new ButtonClickHandler (editWeldNearButtonHandler));
-			mergeNearButton.a (4f);
-			this.linearLayoutHorizontalTop.A (mergeNearButton);
+			mergeNearButton.AddShortcut (new KeyShortcut (KeyCode.D, editWeldNearShortcutHandler, true));
+			mergeNearButton.SetTooltip ("WELD NEARBY SELECTED  [CTRL+D]");
+			mergeNearButton.AddClickHandler (new ButtonClickHandler (editWeldNearButtonHandler));
+			mergeNearButton.SetY (4f);
+			this.linearLayoutHorizontalTop.AddChild (mergeNearButton);
 			
 			// Spacing
 			Panel space3 = new Panel (ToolCommand.Value35);
-			space3.dz.ec = 40f;
-			this.linearLayoutHorizontalTop.A (space3);
+			space3.Height.Size = 40f;
+			this.linearLayoutHorizontalTop.AddChild (space3);
 			
 			// The toggle is bound to TargetWeldSetting, so its state and the Shift+D handler read
 			// and write the same setting.
 			this.weldTargetToggle = new ToggleButton(ToolCommand.WeldTargetTool, ToolCommand.Value22, ToolCommand.Value134, SettingKey.TargetWeldSetting);
-			weldTargetToggle.A (new KeyShortcut (KeyCode.D, editWeldTargetShortcutHandler, false, true));
-			weldTargetToggle.a ("TARGET WELD  [SHIFT+D]");
-			((UiElement)weldTargetToggle).a (4f);
-			this.linearLayoutHorizontalTop.A (weldTargetToggle);
+			weldTargetToggle.AddShortcut (new KeyShortcut (KeyCode.D, editWeldTargetShortcutHandler, false, true));
+			weldTargetToggle.SetTooltip ("TARGET WELD  [SHIFT+D]");
+			((UiElement)weldTargetToggle).SetY (4f);
+			this.linearLayoutHorizontalTop.AddChild (weldTargetToggle);
 			
 			
 			// BOTTOM -----
 			this.linearLayoutHorizontalBottom = new LinearLayout (true, false, 8);
 			
 			// Weld to target button
-			Button renameButton = new Button (ToolCommand.WeldToEndTool);
-			renameButton.a ("WELD TO TARGET");
-			renameButton.A (new ButtonClickHandler (editWeldAllToEndButtonHandler));
-			renameButton.a (4f);
-			this.linearLayoutHorizontalBottom.A (renameButton);
+			IconButton renameButton = new IconButton (ToolCommand.WeldToEndTool);
+			renameButton.SetTooltip ("WELD TO TARGET");
+			renameButton.AddClickHandler (new ButtonClickHandler (editWeldAllToEndButtonHandler));
+			renameButton.SetY (4f);
+			this.linearLayoutHorizontalBottom.AddChild (renameButton);
 			
 			// Weld to average button
-			Button enumerateButton = new Button (ToolCommand.WeldToCenterTool);
-			enumerateButton.a ("WELD TO AVERANGE");
-			enumerateButton.A (new ButtonClickHandler (editWeldAllToCenterButtonHandler));
-			enumerateButton.a (4f);
-			this.linearLayoutHorizontalBottom.A (enumerateButton);
+			IconButton enumerateButton = new IconButton (ToolCommand.WeldToCenterTool);
+			enumerateButton.SetTooltip ("WELD TO AVERANGE");
+			enumerateButton.AddClickHandler (new ButtonClickHandler (editWeldAllToCenterButtonHandler));
+			enumerateButton.SetY (4f);
+			this.linearLayoutHorizontalBottom.AddChild (enumerateButton);
 			
 			// Weld to source button
-			Button renameStartButton = new Button (ToolCommand.WeldToStartTool);
-			renameStartButton.a ("WELD TO SOURCE");
-			renameStartButton.A (new ButtonClickHandler (editWeldAllToStartButtonHandler));
-			renameStartButton.a (4f);
-			this.linearLayoutHorizontalBottom.A (renameStartButton);
+			IconButton renameStartButton = new IconButton (ToolCommand.WeldToStartTool);
+			renameStartButton.SetTooltip ("WELD TO SOURCE");
+			renameStartButton.AddClickHandler (new ButtonClickHandler (editWeldAllToStartButtonHandler));
+			renameStartButton.SetY (4f);
+			this.linearLayoutHorizontalBottom.AddChild (renameStartButton);
 
 
 			// ADD ALL -----
-			this.A (this.linearLayoutHorizontalTop);
+			this.AddChild (this.linearLayoutHorizontalTop);
 			
 			// Spacer between the two rows. It uses a different value from the 40-unit gaps inside
 			// the rows.
 			Panel space4 = new Panel (ToolCommand.Value34);
-			this.A (space4);
+			this.AddChild (space4);
 			
-			this.A (this.linearLayoutHorizontalBottom);
+			this.AddChild (this.linearLayoutHorizontalBottom);
 		}
 		
 		/// <summary>
 		/// Call base first, then drop the references, so the base release can still reach the child
 		/// layouts.
 		/// </summary>
-		public override void ReleaseControls ()
+		public override void Release ()
 		{
-			base.ReleaseControls ();
+			base.Release ();
 			this.weldTargetToggle = null;
 			this.linearLayoutHorizontalTop = null;
 			this.linearLayoutHorizontalBottom = null;
 		}
 		
-		protected override void ApplyLayout (UiElement.ElementBounds p, UiElement.ElementBounds q)
+		protected override void OnLayout (UiElement.ElementBounds p, UiElement.ElementBounds q)
 		{
-			base.ApplyLayout (p, q);
+			base.OnLayout (p, q);
 			// Overrides whatever the base layout set, after base runs, so the toolbar always ends
 			// up 82 units in that dimension.
-			this.dz.eC = 82f;
+			this.Height.Actual = 82f;
 		}
 		
-		protected override void UpdateLayout ()
+		protected override void RefreshLayout ()
 		{
-			base.UpdateLayout ();		
+			base.RefreshLayout ();		
 			
 			// Update toggle state
 			EditMode mode = EditorSettings.Instance().GetSetting<EditMode> (SettingKey.EditModeSetting);
-			((ToggleBase)this.weldTargetToggle).A (!(mode == EditMode.Locked));
+			((ToggleBase)this.weldTargetToggle).Enabled = !(mode == EditMode.Locked);
 			
 			// Center horizontal bars
-			this.linearLayoutHorizontalTop.A ((float)UnityEngine.Mathf.FloorToInt ((this.dZ.eC - this.linearLayoutHorizontalTop.dZ.eC) / 2f));
-			this.linearLayoutHorizontalBottom.A ((float)UnityEngine.Mathf.FloorToInt ((this.dZ.eC - this.linearLayoutHorizontalBottom.dZ.eC) / 2f));
+			this.linearLayoutHorizontalTop.SetX ((float)UnityEngine.Mathf.FloorToInt ((this.Width.Actual - this.linearLayoutHorizontalTop.Width.Actual) / 2f));
+			this.linearLayoutHorizontalBottom.SetX ((float)UnityEngine.Mathf.FloorToInt ((this.Width.Actual - this.linearLayoutHorizontalBottom.Width.Actual) / 2f));
 		}
 		
 		private void editBreakButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().q ();
+			CommandRunner.Instance().q ();
 		}
 
 		private void editWeldButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().R ();
+			CommandRunner.Instance().R ();
 		}
 		
 		private void editWeldNearButtonHandler (UiElement sender)
@@ -161,17 +161,17 @@ namespace MeshEditor.Dialogs
 		{
 			// The argument sets where the merged point lies between source (0) and target (1). 0.5
 			// is the midpoint, labelled as the average.
-			CommandRunner.A().C (0.5f);
+			CommandRunner.Instance().C (0.5f);
 		}
 		
 		private void editWeldAllToStartButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().C (0f);
+			CommandRunner.Instance().C (0f);
 		}
 		
 		private void editWeldAllToEndButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().C (1f);
+			CommandRunner.Instance().C (1f);
 		}
 		
 		private void editBreakShortcutHandler (KeyShortcut shortcut)

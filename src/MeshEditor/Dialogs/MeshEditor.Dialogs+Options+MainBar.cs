@@ -15,66 +15,66 @@ namespace MeshEditor.Dialogs
 		public VisibilityToolbar () : base (true, false, 8, true)
 		{			
 			// Show button
-			Button paintButton = new Button(ToolCommand.ShowTool);
+			IconButton paintButton = new IconButton(ToolCommand.ShowTool);
 			// The shortcut handler calls the click handler with a null sender, so the click
 			// handlers must never read their sender.
-			paintButton.A(new KeyShortcut(KeyCode.F9, showShortcutHandler));
-			paintButton.a("Show [F9]");
-			paintButton.A(new ButtonClickHandler(showButtonHandler));
-			paintButton.a(4f);
-			this.A(paintButton);
+			paintButton.AddShortcut(new KeyShortcut(KeyCode.F9, showShortcutHandler));
+			paintButton.SetTooltip("Show [F9]");
+			paintButton.AddClickHandler(new ButtonClickHandler(showButtonHandler));
+			paintButton.SetY(4f);
+			this.AddChild(paintButton);
 			
 			// Hide button
-			Button exitButton = new Button(ToolCommand.HideTool);
-			exitButton.A(new KeyShortcut(KeyCode.F10, hideShortcutHandler));
-			exitButton.a("Hide [F10]");
-			exitButton.A(new ButtonClickHandler(hideButtonHandler));
-			exitButton.a(4f);
-			this.A(exitButton);
+			IconButton exitButton = new IconButton(ToolCommand.HideTool);
+			exitButton.AddShortcut(new KeyShortcut(KeyCode.F10, hideShortcutHandler));
+			exitButton.SetTooltip("Hide [F10]");
+			exitButton.AddClickHandler(new ButtonClickHandler(hideButtonHandler));
+			exitButton.SetY(4f);
+			this.AddChild(exitButton);
 			
 			// Spacing
 			Panel space1 = new Panel(ToolCommand.Value35);
 			// Fixed 40-unit gap that sets Show/Hide apart from Freeze/Unfreeze.
-			space1.dz.ec = 40f;
-			this.A(space1);
+			space1.Height.Size = 40f;
+			this.AddChild(space1);
 			
 			// Freeze button
-			Button freezeButton = new Button(ToolCommand.FreezeTool);
-			freezeButton.A(new KeyShortcut(KeyCode.F11, freezeShortcutHandler));
-			freezeButton.a("Freeze [F11]");
-			freezeButton.A(new ButtonClickHandler(freezeButtonHandler));
-			freezeButton.a(4f);
-			this.A(freezeButton);
+			IconButton freezeButton = new IconButton(ToolCommand.FreezeTool);
+			freezeButton.AddShortcut(new KeyShortcut(KeyCode.F11, freezeShortcutHandler));
+			freezeButton.SetTooltip("Freeze [F11]");
+			freezeButton.AddClickHandler(new ButtonClickHandler(freezeButtonHandler));
+			freezeButton.SetY(4f);
+			this.AddChild(freezeButton);
 			
 			// Unfreeze button
-			Button unfreezeButton = new Button(ToolCommand.UnfreezeTool);
-			unfreezeButton.A(new KeyShortcut(KeyCode.F12, unfreezeShortcutHandler));
-			unfreezeButton.a("Unfreeze [F12]");
-			unfreezeButton.A(new ButtonClickHandler(unfreezeButtonHandler));
-			unfreezeButton.a(4f);
-			this.A(unfreezeButton);
+			IconButton unfreezeButton = new IconButton(ToolCommand.UnfreezeTool);
+			unfreezeButton.AddShortcut(new KeyShortcut(KeyCode.F12, unfreezeShortcutHandler));
+			unfreezeButton.SetTooltip("Unfreeze [F12]");
+			unfreezeButton.AddClickHandler(new ButtonClickHandler(unfreezeButtonHandler));
+			unfreezeButton.SetY(4f);
+			this.AddChild(unfreezeButton);
 		}
 		
 		private void showButtonHandler (UiElement sender)
 		{
 			// Every handler takes the CommandRunner instance at call time and keeps no reference,
 			// so this toolbar holds no command state of its own.
-			CommandRunner.A().o();
+			CommandRunner.Instance().o();
 		}
 		
 		private void hideButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().O();
+			CommandRunner.Instance().O();
 		}
 		
 		private void freezeButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().P();
+			CommandRunner.Instance().P();
 		}
 		
 		private void unfreezeButtonHandler (UiElement sender)
 		{
-			CommandRunner.A().p();
+			CommandRunner.Instance().p();
 		}
 		
 		/// <summary>

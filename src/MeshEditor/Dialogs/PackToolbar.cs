@@ -16,7 +16,7 @@ namespace MeshEditor.Dialogs
 	{
 		public PackToolbar () : base ( true, false, 8, true )
 		{
-			Button packButton = new Button( ToolCommand .Value15 );
+			IconButton packButton = new IconButton( ToolCommand .Value15 );
 			packButton.AddShortcut( new KeyShortcut( KeyCode.P, new ShortcutHandler( this.packShortcutHandler ) ) );
 			packButton .SetTooltip( "PACKING  [P]" );
 			packButton .AddClickHandler( this .packButtonHandler );
@@ -27,21 +27,21 @@ namespace MeshEditor.Dialogs
 			devideLine .Height .Size = 40;
 			this .AddChild( devideLine );
 
-			Button fitButton = new Button( ToolCommand .Value13 );
+			IconButton fitButton = new IconButton( ToolCommand .Value13 );
 			fitButton .AddShortcut( new KeyShortcut( KeyCode.T, new ShortcutHandler( this.fitShortcutHandler ) ) );
 			fitButton .SetTooltip( "FIT  [T]" );
 			fitButton .AddClickHandler( this .fitButtonHandler );
 			fitButton .SetY( 4 );
 			this .AddChild( fitButton );
 
-			Button normalizeButton = new Button( ToolCommand .Value14 );
+			IconButton normalizeButton = new IconButton( ToolCommand .Value14 );
 			normalizeButton .AddShortcut( new KeyShortcut( KeyCode.Y, new ShortcutHandler( this.normalizeShortcutHandler ) ) );
 			normalizeButton .SetTooltip( "NORMALIZE  [Y]" );
 			normalizeButton .AddClickHandler( this .normalizeButtonHandler );
 			normalizeButton .SetY( 4 );
 			this .AddChild( normalizeButton );
 			
-			Button relaxMappingButton = new Button( ToolCommand .Value48 );
+			IconButton relaxMappingButton = new IconButton( ToolCommand .Value48 );
 			relaxMappingButton.AddShortcut( new KeyShortcut( KeyCode.H, new ShortcutHandler( this.relaxMappingShortcut ) ) );
 			relaxMappingButton.SetTooltip( "Relax  [H]" );
 			relaxMappingButton.AddClickHandler( this.relaxMappingButtonHandler );
@@ -49,9 +49,9 @@ namespace MeshEditor.Dialogs
 			this.AddChild( relaxMappingButton );
 		}
 
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base .ClearReferences();
+			base .Release();
 		}
 
 		private void packButtonHandler( UiElement sender )

@@ -17,16 +17,16 @@ namespace MeshEditor.Dialogs
 		{
 			RadioButton header_label_position = new RadioButton(ToolCommand.Value39, ToolCommand.Value18, ToolCommand.Value133, 0, SettingKey.Value83);
 			// The header is centred on the window width rather than on ContentPanel width.
-			header_label_position.SetX((this.Width.Value - header_label_position.Width.Value) / 2f);
+			header_label_position.SetX((this.Width.Size - header_label_position.Width.Size) / 2f);
 			header_label_position.SetY(10f);
 			this.ContentPanel.AddChild(header_label_position);
 
 			Panel content_label_position_panel = new Panel(ToolCommand.Value20);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 51f);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 51f);
 			// Each row is stacked below the previous element's bottom edge plus a 10 px gap, so
 			// changing a height above shifts everything after it.
-			content_label_position_panel.SetY(header_label_position.GetY() + header_label_position.Height.Value + 10f);
+			content_label_position_panel.SetY(header_label_position.GetY() + header_label_position.Height.Size + 10f);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
 			TitleLabel angle_threshold_label = new TitleLabel("Angle threshold");
@@ -39,7 +39,7 @@ namespace MeshEditor.Dialogs
 			angle_input_field.GetField().AddValueChanged(new ButtonClickHandler(angleInputFieldHandler));
 			// Right-aligned: 50 px field plus an 8 px margin, so the field ends 8 px short of the
 			// panel edge.
-			angle_input_field.SetX(ContentPanel.Width.Value - 58f);
+			angle_input_field.SetX(ContentPanel.Width.Size - 58f);
 			angle_input_field.SetY(angle_threshold_label.GetY() - 4f);
 			angle_input_field.SetSize(50f, 18f);
 			angle_input_field.GetField().SetMinValue(0.0f);
@@ -56,26 +56,26 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(normalize_label);
 
 			CheckBoxToggle normalize_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value90);
-			normalize_toggle.SetX(ContentPanel.Width.Value - 21f);
+			normalize_toggle.SetX(ContentPanel.Width.Size - 21f);
 			normalize_toggle.SetY(normalize_label.GetY() - 1f);
 			content_label_position_panel.AddChild(normalize_toggle);
 
-			Button ok_button = new Button(ToolCommand.Value21);
+			IconButton ok_button = new IconButton(ToolCommand.Value21);
 			ok_button.AddClickHandler(new ButtonClickHandler(okButtonClickHandler));
-			ok_button.SetSize(ContentPanel.Width.Value, 24f);
-			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			ok_button.SetSize(ContentPanel.Width.Size, 24f);
+			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			this.ContentPanel.AddChild(ok_button);
 
 			Panel ok_button_label = new Panel(ToolCommand.Value12);
 			// Floor keeps the label on whole pixels. For example, (190 - 61) / 2 = 64.5 becomes
 			// 64.
-			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Value - ok_button_label.Width.Value) / 2f));
-			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Value - ok_button_label.Height.Value) / 2f));
+			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Size - ok_button_label.Width.Size) / 2f));
+			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Size - ok_button_label.Height.Size) / 2f));
 			ok_button.AddChild(ok_button_label);
 
 			// The panel height is derived from the last child, so the OK button must be added last
 			// for this to cover everything.
-			this.ContentPanel.Height.Value = ok_button.GetY() + ok_button.Height.Value;
+			this.ContentPanel.Height.Size = ok_button.GetY() + ok_button.Height.Size;
 		}
 
 		private void angleInputFieldHandler(UiElement sender)
@@ -121,7 +121,7 @@ namespace MeshEditor.Dialogs
 
 			Panel content_label_position_panel = new Panel(warning ? ToolCommand.Value20 : ToolCommand.Value18);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 32f);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 32f);
 			content_label_position_panel.SetY(warning ? 49f : 0f);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
@@ -132,22 +132,22 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(save_as_label);
 
 			CheckBoxToggle save_as_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value105);
-			save_as_toggle.SetX(ContentPanel.Width.Value - 21f);
+			save_as_toggle.SetX(ContentPanel.Width.Size - 21f);
 			save_as_toggle.SetY(save_as_label.GetY() - 1f);
 			content_label_position_panel.AddChild(save_as_toggle);
 
-			Button save_as_button = new Button(ToolCommand.Value21);
+			IconButton save_as_button = new IconButton(ToolCommand.Value21);
 			save_as_button.AddClickHandler(new ButtonClickHandler(saveAsButtonHandler));
-			save_as_button.SetSize(ContentPanel.Width.Value, 24f);
-			save_as_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			save_as_button.SetSize(ContentPanel.Width.Size, 24f);
+			save_as_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			this.ContentPanel.AddChild(save_as_button);
 
 			Panel save_as_button_label = new Panel(ToolCommand.Value53);
-			save_as_button_label.SetX(Mathf.Floor((save_as_button.Width.Value - save_as_button_label.Width.Value) / 2f));
-			save_as_button_label.SetY(Mathf.Floor((save_as_button.Height.Value - save_as_button_label.Height.Value) / 2f));
+			save_as_button_label.SetX(Mathf.Floor((save_as_button.Width.Size - save_as_button_label.Width.Size) / 2f));
+			save_as_button_label.SetY(Mathf.Floor((save_as_button.Height.Size - save_as_button_label.Height.Size) / 2f));
 			save_as_button.AddChild(save_as_button_label);
 
-			this.ContentPanel.Height.Value = save_as_button.GetY() + save_as_button.Height.Value;
+			this.ContentPanel.Height.Size = save_as_button.GetY() + save_as_button.Height.Size;
 		}
 
 		private void saveAsButtonHandler(UiElement sender)
@@ -188,12 +188,12 @@ namespace MeshEditor.Dialogs
 			RadioButton weld_margin_label = new RadioButton(ToolCommand.Value59, ToolCommand.Value133, ToolCommand.Value133, 1, SettingKey.Value84);
 			// The first three mode buttons sit side by side in one row. Each one's X is the
 			// previous button's right edge.
-			weld_margin_label.SetX(weld_radius_label.GetX() + weld_radius_label.Width.Value);
+			weld_margin_label.SetX(weld_radius_label.GetX() + weld_radius_label.Width.Size);
 			weld_margin_label.SetY(weld_radius_label.GetY());
 			this.ContentPanel.AddChild(weld_margin_label);
 
 			RadioButton weld_type_label = new RadioButton(ToolCommand.Value60, ToolCommand.Value133, ToolCommand.Value133, 2, SettingKey.Value84);
-			weld_type_label.SetX(weld_margin_label.GetX() + weld_margin_label.Width.Value);
+			weld_type_label.SetX(weld_margin_label.GetX() + weld_margin_label.Width.Size);
 			weld_type_label.SetY(weld_radius_label.GetY());
 			this.ContentPanel.AddChild(weld_type_label);
 
@@ -201,18 +201,18 @@ namespace MeshEditor.Dialogs
 			// The second row starts at a fixed 36 px indent rather than being centred on its
 			// content.
 			packing_type_label.SetX(36f);
-			packing_type_label.SetY(weld_radius_label.GetY() + weld_radius_label.Height.Value);
+			packing_type_label.SetY(weld_radius_label.GetY() + weld_radius_label.Height.Size);
 			this.ContentPanel.AddChild(packing_type_label);
 
 			RadioButton adjust_uv_position_label = new RadioButton(ToolCommand.Value56, ToolCommand.Value133, ToolCommand.Value133, 4, SettingKey.Value84);
-			adjust_uv_position_label.SetX(packing_type_label.GetX() + packing_type_label.Width.Value);
+			adjust_uv_position_label.SetX(packing_type_label.GetX() + packing_type_label.Width.Size);
 			adjust_uv_position_label.SetY(packing_type_label.GetY());
 			this.ContentPanel.AddChild(adjust_uv_position_label);
 
 			Panel content_label_position_panel = new Panel(ToolCommand.Value20);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 71f);
-			content_label_position_panel.SetY(adjust_uv_position_label.GetY() + adjust_uv_position_label.Height.Value);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 71f);
+			content_label_position_panel.SetY(adjust_uv_position_label.GetY() + adjust_uv_position_label.Height.Size);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
 			TitleLabel packing_rotation_label = new TitleLabel("Along the game object");
@@ -222,7 +222,7 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(packing_rotation_label);
 
 			CheckBoxToggle packing_rotation_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value88);
-			packing_rotation_toggle.SetX(ContentPanel.Width.Value - 21f);
+			packing_rotation_toggle.SetX(ContentPanel.Width.Size - 21f);
 			packing_rotation_toggle.SetY(packing_rotation_label.GetY() - 1f);
 			content_label_position_panel.AddChild(packing_rotation_toggle);
 
@@ -233,7 +233,7 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(adjust_uv_method_label);
 
 			CheckBoxToggle adjust_uv_method_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value89);
-			adjust_uv_method_toggle.SetX(ContentPanel.Width.Value - 21f);
+			adjust_uv_method_toggle.SetX(ContentPanel.Width.Size - 21f);
 			adjust_uv_method_toggle.SetY(adjust_uv_method_label.GetY() - 1f);
 			content_label_position_panel.AddChild(adjust_uv_method_toggle);
 
@@ -244,24 +244,24 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(normalize_spacing_label);
 
 			CheckBoxToggle normalize_spacing_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value87);
-			normalize_spacing_toggle.SetX(ContentPanel.Width.Value - 21f);
+			normalize_spacing_toggle.SetX(ContentPanel.Width.Size - 21f);
 			normalize_spacing_toggle.SetY(normalize_spacing_label.GetY() - 1f);
 			content_label_position_panel.AddChild(normalize_spacing_toggle);
 
-			Button ok_button = new Button(ToolCommand.Value21);
+			IconButton ok_button = new IconButton(ToolCommand.Value21);
 			// Return triggers the same path as a click.
 			ok_button.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(okButtonShortcutHandler)));
 			ok_button.AddClickHandler(new ButtonClickHandler(okButtonClickHandler));
-			ok_button.SetSize(ContentPanel.Width.Value, 24f);
-			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			ok_button.SetSize(ContentPanel.Width.Size, 24f);
+			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			this.ContentPanel.AddChild(ok_button);
 
 			Panel ok_button_label = new Panel(ToolCommand.Value12);
-			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Value - ok_button_label.Width.Value ) / 2f));
-			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Value - ok_button_label.Height.Value) / 2f));
+			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Size - ok_button_label.Width.Size ) / 2f));
+			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Size - ok_button_label.Height.Size) / 2f));
 			ok_button.AddChild(ok_button_label);
 
-			this.ContentPanel.Height.Value = ok_button.GetY() + ok_button.Height.Value;
+			this.ContentPanel.Height.Size = ok_button.GetY() + ok_button.Height.Size;
 		}
 
 		private void okButtonClickHandler(UiElement sender)
@@ -285,14 +285,14 @@ namespace MeshEditor.Dialogs
 		public MarginSpacingDialog() : base(ToolCommand.Value65, 190, 214)
 		{
 			RadioButton adjust_uv_rotation_label = new RadioButton(ToolCommand.Value64, ToolCommand.Value18, ToolCommand.Value133, 0, SettingKey.Value100);
-			adjust_uv_rotation_label.SetX((this.Width.Value - adjust_uv_rotation_label.Width.Value) / 2f);
+			adjust_uv_rotation_label.SetX((this.Width.Size - adjust_uv_rotation_label.Width.Size) / 2f);
 			adjust_uv_rotation_label.SetY(10f);
 			this.ContentPanel.AddChild(adjust_uv_rotation_label);
 
 			Panel content_label_position_panel = new Panel(ToolCommand.Value20);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 91f);
-			content_label_position_panel.SetY(adjust_uv_rotation_label.GetY() + adjust_uv_rotation_label.Height.Value + 10f);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 91f);
+			content_label_position_panel.SetY(adjust_uv_rotation_label.GetY() + adjust_uv_rotation_label.Height.Size + 10f);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
 			TitleLabel margin_label = new TitleLabel("Margin");
@@ -302,7 +302,7 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(margin_label);
 
 			FloatField margin_input_field = new FloatField();
-			margin_input_field.SetX(ContentPanel.Width.Value - 58f);
+			margin_input_field.SetX(ContentPanel.Width.Size - 58f);
 			margin_input_field.SetY(margin_label.GetY() - 4f);
 			margin_input_field.SetSize(50f, 18f);
 			margin_input_field.GetField().SetMinValue(0.0f);
@@ -323,7 +323,7 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(spacing_label);
 
 			FloatField spacing_input_field = new FloatField();
-			spacing_input_field.SetX(ContentPanel.Width.Value - 58f);
+			spacing_input_field.SetX(ContentPanel.Width.Size - 58f);
 			spacing_input_field.SetY(spacing_label.GetY() - 4f);
 			spacing_input_field.SetSize(50f, 18f);
 			spacing_input_field.GetField().SetMinValue(0.0f);
@@ -340,7 +340,7 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(rotation_label);
 
 			CheckBoxToggle rotation_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value96);
-			rotation_toggle.SetX(ContentPanel.Width.Value - 21f);
+			rotation_toggle.SetX(ContentPanel.Width.Size - 21f);
 			rotation_toggle.SetY(rotation_label.GetY() - 1f);
 			content_label_position_panel.AddChild(rotation_toggle);
 
@@ -351,23 +351,23 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(normalize_label);
 
 			CheckBoxToggle normalize_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value99);
-			normalize_toggle.SetX(ContentPanel.Width.Value - 21f);
+			normalize_toggle.SetX(ContentPanel.Width.Size - 21f);
 			normalize_toggle.SetY(normalize_label.GetY() - 1f);
 			content_label_position_panel.AddChild(normalize_toggle);
 
-			Button ok_button = new Button(ToolCommand.Value21);
+			IconButton ok_button = new IconButton(ToolCommand.Value21);
 			ok_button.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(okButtonShortcutHandler)));
 			ok_button.AddClickHandler(new ButtonClickHandler(okButtonClickHandler));
-			ok_button.SetSize(ContentPanel.Width.Value, 24f);
-			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			ok_button.SetSize(ContentPanel.Width.Size, 24f);
+			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			this.ContentPanel.AddChild(ok_button);
 
 			Panel ok_button_label = new Panel(ToolCommand.Value12);
-			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Value - ok_button_label.Width.Value) / 2f));
-			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Value - ok_button_label.Height.Value) / 2f));
+			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Size - ok_button_label.Width.Size) / 2f));
+			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Size - ok_button_label.Height.Size) / 2f));
 			ok_button.AddChild(ok_button_label);
 
-			this.ContentPanel.Height.Value = ok_button.GetY() + ok_button.Height.Value;
+			this.ContentPanel.Height.Size = ok_button.GetY() + ok_button.Height.Size;
 		}
 
 		private void marginInputFieldHandler(UiElement sender)
@@ -398,21 +398,21 @@ namespace MeshEditor.Dialogs
 	/// </summary>
 	public class ForceSimulationDialog : DialogWindow
 	{
-		private Button startButton;
+		private IconButton startButton;
 		private IconButton stopButton;
 
 		public ForceSimulationDialog() : base(ToolCommand.Value83, 190, 297)
 		{
 			// Titel
 			RadioButton adjust_uv_force_label = new RadioButton(ToolCommand.Value82, ToolCommand.Value18, ToolCommand.Value133, 0, SettingKey.Value93);
-			adjust_uv_force_label.SetX((this.Width.Value - adjust_uv_force_label.Width.Value) / 2f);
+			adjust_uv_force_label.SetX((this.Width.Size - adjust_uv_force_label.Width.Size) / 2f);
 			adjust_uv_force_label.SetY(10f);
 			this.ContentPanel.AddChild(adjust_uv_force_label);
 
 			Panel content_label_position_panel = new Panel(ToolCommand.Value20);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 51f);
-			content_label_position_panel.SetY(adjust_uv_force_label.GetY() + adjust_uv_force_label.Height.Value + 10f);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 51f);
+			content_label_position_panel.SetY(adjust_uv_force_label.GetY() + adjust_uv_force_label.Height.Size + 10f);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
 			TitleLabel force_label = new TitleLabel("Force amount");
@@ -423,7 +423,7 @@ namespace MeshEditor.Dialogs
 
 			FloatField force_input_field = new FloatField();
 			force_input_field.GetField().AddValueChanged(new ButtonClickHandler(forceInputFieldHandler));
-			force_input_field.SetX(ContentPanel.Width.Value - 48f);
+			force_input_field.SetX(ContentPanel.Width.Size - 48f);
 			force_input_field.SetY(force_label.GetY() - 4f);
 			force_input_field.SetSize(40f, 18f);
 			force_input_field.GetField().SetMinValue(0.0f);
@@ -439,52 +439,52 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(preserve_outside_edges_label);
 
 			CheckBoxToggle preserve_outside_edges_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value94);
-			preserve_outside_edges_toggle.SetX(ContentPanel.Width.Value - 21f);
+			preserve_outside_edges_toggle.SetX(ContentPanel.Width.Size - 21f);
 			preserve_outside_edges_toggle.SetY(preserve_outside_edges_label.GetY() - 1f);
 			content_label_position_panel.AddChild(preserve_outside_edges_toggle);
 
-			// Start is kept in a field so OnBoundsChanged can swap visibility later.
-			startButton = new Button(ToolCommand.Value21);
+			// Start is kept in a field so OnLayout can swap visibility later.
+			startButton = new IconButton(ToolCommand.Value21);
 			startButton.AddClickHandler(new ButtonClickHandler(startButtonClickHandler));
-			startButton.SetSize(ContentPanel.Width.Value, 24f);
-			startButton.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			startButton.SetSize(ContentPanel.Width.Size, 24f);
+			startButton.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			ContentPanel.AddChild(startButton);
 
 			Panel start_button_label = new Panel(ToolCommand.Value125);
 			// The Return shortcut for Start is attached to the label panel, not to the button.
 			start_button_label.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(startButtonShortcutHandler)));
-			start_button_label.SetX(Mathf.Floor((startButton.Width.Value - start_button_label.Width.Value) / 2f));
-			start_button_label.SetY(Mathf.Floor((startButton.Height.Value - start_button_label.Height.Value) / 2f));
+			start_button_label.SetX(Mathf.Floor((startButton.Width.Size - start_button_label.Width.Size) / 2f));
+			start_button_label.SetY(Mathf.Floor((startButton.Height.Size - start_button_label.Height.Size) / 2f));
 			startButton.AddChild(start_button_label);
 
 			stopButton = new IconButton(ToolCommand.Value25);
 			// Stop shares the Return key with Start. The extra flag arguments are passed as the
 			// shortcut's options, and only the last one is true.
 			stopButton.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(stopButtonShortcutHandler), false, false, false, false, true));
-			// Stop starts hidden. Start becomes visible again only through OnBoundsChanged.
+			// Stop starts hidden. Start becomes visible again only through OnLayout.
 			stopButton.Visible = false;
 			stopButton.AddClickHandler(new ButtonClickHandler(stopButtonClickHandler));
-			stopButton.SetSize(ContentPanel.Width.Value, 24f);
-			stopButton.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			stopButton.SetSize(ContentPanel.Width.Size, 24f);
+			stopButton.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			ContentPanel.AddChild(stopButton);
 
 			Panel stop_button_label = new Panel(ToolCommand.Value126);
-			stop_button_label.SetX(Mathf.Floor((stopButton.Width.Value - stop_button_label.Width.Value) / 2f));
-			stop_button_label.SetY(Mathf.Floor((stopButton.Height.Value - stop_button_label.Height.Value) / 2f));
+			stop_button_label.SetX(Mathf.Floor((stopButton.Width.Size - stop_button_label.Width.Size) / 2f));
+			stop_button_label.SetY(Mathf.Floor((stopButton.Height.Size - stop_button_label.Height.Size) / 2f));
 			stopButton.AddChild(stop_button_label);
 
 			// The height is taken from startButton. Stop has the same Y and height, so either one
 			// gives the same result.
-			ContentPanel.Height.Value = startButton.GetY() + startButton.Height.Value;
+			ContentPanel.Height.Size = startButton.GetY() + startButton.Height.Size;
 		}
 
 		/// <summary>
 		/// The button state is resynced on bounds changes. When the simulation has ended on its
 		/// own, Start is restored here because nothing else shows it again.
 		/// </summary>
-		protected override void OnBoundsChanged(UiElement.ElementBounds previous, UiElement.ElementBounds current)
+		protected override void OnLayout(UiElement.ElementBounds previous, UiElement.ElementBounds current)
 		{
-			base.OnBoundsChanged(previous, current);
+			base.OnLayout(previous, current);
 			if (!CommandRunner.Instance().IsSimulating() && !startButton.Visible) {
 				stopButton.Visible = false;
 				startButton.Visible = true;
@@ -506,7 +506,7 @@ namespace MeshEditor.Dialogs
 
 		private void stopButtonClickHandler(UiElement sender)
 		{
-			// Stop does not swap the buttons. OnBoundsChanged does that once IsSimulating reports
+			// Stop does not swap the buttons. OnLayout does that once IsSimulating reports
 			// false.
 			CommandRunner.Instance().StopSimulation();
 		}
@@ -531,14 +531,14 @@ namespace MeshEditor.Dialogs
 		public StitchNormalizeDialog() : base(ToolCommand.Value138, 190, 260)
 		{
 			RadioButton uv_linked_angle_label = new RadioButton(ToolCommand.Value139, ToolCommand.Value18, ToolCommand.Value133, 0, SettingKey.Value85);
-			uv_linked_angle_label.SetX((this.Width.Value - uv_linked_angle_label.Width.Value) / 2f);
+			uv_linked_angle_label.SetX((this.Width.Size - uv_linked_angle_label.Width.Size) / 2f);
 			uv_linked_angle_label.SetY(10f);
 			this.ContentPanel.AddChild(uv_linked_angle_label);
 
 			Panel content_label_position_panel = new Panel(ToolCommand.Value20);
 			content_label_position_panel.SetX(0f);
-			content_label_position_panel.SetSize(this.ContentPanel.Width.Value, 30f);
-			content_label_position_panel.SetY(uv_linked_angle_label.GetY() + uv_linked_angle_label.Height.Value + 10f);
+			content_label_position_panel.SetSize(this.ContentPanel.Width.Size, 30f);
+			content_label_position_panel.SetY(uv_linked_angle_label.GetY() + uv_linked_angle_label.Height.Size + 10f);
 			this.ContentPanel.AddChild(content_label_position_panel);
 
 			TitleLabel normalize_label = new TitleLabel("Normalize");
@@ -548,23 +548,23 @@ namespace MeshEditor.Dialogs
 			content_label_position_panel.AddChild(normalize_label);
 
 			CheckBoxToggle normalize_toggle = new CheckBoxToggle(ToolCommand.Value29, ToolCommand.Value30, SettingKey.Value86);
-			normalize_toggle.SetX(ContentPanel.Width.Value - 21f);
+			normalize_toggle.SetX(ContentPanel.Width.Size - 21f);
 			normalize_toggle.SetY(normalize_label.GetY() - 1f);
 			content_label_position_panel.AddChild(normalize_toggle);
 
-			Button ok_button = new Button(ToolCommand.Value21);
+			IconButton ok_button = new IconButton(ToolCommand.Value21);
 			ok_button.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(okButtonShortcutHandler)));
 			ok_button.AddClickHandler(new ButtonClickHandler(okButtonClickHandler));
-			ok_button.SetSize(ContentPanel.Width.Value, 24f);
-			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Value);
+			ok_button.SetSize(ContentPanel.Width.Size, 24f);
+			ok_button.SetY(content_label_position_panel.GetY() + content_label_position_panel.Height.Size);
 			this.ContentPanel.AddChild(ok_button);
 
 			Panel ok_button_label = new Panel(ToolCommand.Value12);
-			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Value - ok_button_label.Width.Value) / 2f));
-			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Value - ok_button_label.Height.Value) / 2f));
+			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Size - ok_button_label.Width.Size) / 2f));
+			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Size - ok_button_label.Height.Size) / 2f));
 			ok_button.AddChild(ok_button_label);
 
-			this.ContentPanel.Height.Value = ok_button.GetY() + ok_button.Height.Value;
+			this.ContentPanel.Height.Size = ok_button.GetY() + ok_button.Height.Size;
 		}
 
 		private void okButtonClickHandler(UiElement sender)
@@ -594,7 +594,7 @@ namespace MeshEditor.Dialogs
 			this.ContentPanel.AddChild(radius_label);
 
 			FloatField radius_input_field = new FloatField();
-			radius_input_field.SetX(ContentPanel.Width.Value - 58f);
+			radius_input_field.SetX(ContentPanel.Width.Size - 58f);
 			radius_input_field.SetY(radius_label.GetY() - 4f);
 			radius_input_field.SetSize(50f, 18f);
 			radius_input_field.GetField().SetMinValue(0.0f);
@@ -605,21 +605,21 @@ namespace MeshEditor.Dialogs
 			radius_input_field.GetField().AddValueChanged(new ButtonClickHandler(weldRadiusInputFieldHandler));
 			this.ContentPanel.AddChild(radius_input_field);
 
-			Button ok_button = new Button(ToolCommand.Value21);
+			IconButton ok_button = new IconButton(ToolCommand.Value21);
 			ok_button.AddShortcut(new KeyShortcut(KeyCode.Return, new ShortcutHandler(okButtonShortcutHandler)));
 			ok_button.AddClickHandler(new ButtonClickHandler(okButtonClickHandler));
-			ok_button.SetSize(ContentPanel.Width.Value, 24f);
+			ok_button.SetSize(ContentPanel.Width.Size, 24f);
 			// Fixed Y: 10 px label top, minus 4, plus the 18 px field height plus a 10 px gap,
 			// gives 34, but the button is placed at 32.
 			ok_button.SetY(32f);
 			this.ContentPanel.AddChild(ok_button);
 
 			Panel ok_button_label = new Panel(ToolCommand.Value12);
-			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Value - ok_button_label.Width.Value) / 2f));
-			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Value - ok_button_label.Height.Value) / 2f));
+			ok_button_label.SetX(Mathf.Floor((ok_button.Width.Size - ok_button_label.Width.Size) / 2f));
+			ok_button_label.SetY(Mathf.Floor((ok_button.Height.Size - ok_button_label.Height.Size) / 2f));
 			ok_button.AddChild(ok_button_label);
 
-			this.ContentPanel.Height.Value = ok_button.GetY() + ok_button.Height.Value;
+			this.ContentPanel.Height.Size = ok_button.GetY() + ok_button.Height.Size;
 		}
 
 		private void weldRadiusInputFieldHandler(UiElement sender)

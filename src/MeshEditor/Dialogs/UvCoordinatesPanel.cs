@@ -58,17 +58,17 @@ namespace MeshEditor.Dialogs
 			while( false );
 		}
 		
-		public override void ClearReferences()
+		public override void Release()
 		{
-			base .ClearReferences();
+			base .Release();
 			
 			this .vertexUInputField = null;
 			this .vertexVInputField = null;
 		}
 
-		protected override void UpdateLayout()
+		protected override void RefreshLayout()
 		{
-			base .UpdateLayout();
+			base .RefreshLayout();
 
 			// Skipped while any input is active, so the value being typed is not overwritten by
 			// the live selection.

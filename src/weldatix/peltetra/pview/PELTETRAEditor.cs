@@ -36,10 +36,10 @@ namespace weldatix.peltetra.pview
 			background = new App.Widgets.Panel(global::Core.ToolCommand.Value162);
 			uvEditor = new App.Widgets.UvEditorView();
 			toolbar = new App.Widgets.ToolbarView();
-			toolbar.HeightSource.Size = 30f;
-			((Core.UiElement)uvEditor).SetY(toolbar.GetY() + toolbar.HeightSource.Size);
+			toolbar.Height.Size = 30f;
+			((Core.UiElement)uvEditor).SetY(toolbar.GetY() + toolbar.Height.Size);
 			commandProgressView = new App.Widgets.CommandProgressView();
-			commandProgressView.HeightSource.Size = 21f;
+			commandProgressView.Height.Size = 21f;
 			// The animation value starts at its end state (1 when shown, 0 when hidden), so the
 			// status bar does not slide in when the window opens.
 			statusBarAnimation = global::Core.EditorSettings.Instance().GetSetting<bool>(global::Core.SettingKey.Value20) ? 1 : 0;
@@ -58,13 +58,13 @@ namespace weldatix.peltetra.pview
 			, new App.Widgets.AboutView(uvEditor)
 			, new App.Widgets.PreferencesView(uvEditor)
 			});
-			tabPanel.WidthSource.Size = 214f;
+			tabPanel.Width.Size = 214f;
 			// Same as the status bar: start at the end state so the tab panel does not animate on
 			// open.
 			tabPanelAnimation = global::Core.EditorSettings.Instance().GetSetting<bool>(global::Core.SettingKey.Value7) ? 1 : 0;
 			tabPanelFactor = tabPanelAnimation;
 			toolbarShadow = new App.Widgets.Panel(global::Core.ToolCommand.Value112);
-			toolbarShadow.SetY(toolbar.GetY() + toolbar.HeightSource.Size);
+			toolbarShadow.SetY(toolbar.GetY() + toolbar.Height.Size);
 			tabPanelShadow = new App.Widgets.Panel(global::Core.ToolCommand.Value111);
 			statusBarShadow = new App.Widgets.Panel(global::Core.ToolCommand.Value109);
 			tabPanelBorder = new App.Widgets.Panel(global::Core.ToolCommand.Value110);
@@ -100,7 +100,7 @@ namespace weldatix.peltetra.pview
 			global::Core.CommandRunner.Instance().Release();
 			global::Core.TextureCache.Instance().Release();
 			global::Core.SelectionTracker.Instance().Release();
-			global::Core.MaterialCache.Instance().Clear();
+			global::Core.MaterialCache.Instance().ReleaseMaterials();
 			uvEditor = null;
 			toolbar = null;
 			tabPanel = null;
@@ -148,7 +148,7 @@ namespace weldatix.peltetra.pview
 			}
 		}
 		[System.Reflection.ObfuscationAttribute(Exclude=true)]
-		public void Repaint()
+		public override void Repaint()
 		{
 			editorWindow.Repaint();
 		}
@@ -166,30 +166,30 @@ namespace weldatix.peltetra.pview
 		protected override void OnLayout(Core.UiElement.ElementBounds horizontal, Core.UiElement.ElementBounds vertical)
 		{
 			base.OnLayout(horizontal, vertical);
-			background.SetSize(WidthSource.Actual, HeightSource.Actual);
+			background.SetSize(Width.Actual, Height.Actual);
 			// The tab panel's bounds are updated first, because the widths below read its actual
 			// width.
-			tabPanel.HeightSource.Size = HeightSource.Actual;
+			tabPanel.Height.Size = Height.Actual;
 			tabPanel.UpdateBounds();
 			// Example: window 800 wide, panel 214, factor 0.5 gives a toolbar 800 - 107 = 693
 			// wide. At factor 0 the toolbar spans the full width.
-			toolbar.WidthSource.Size = WidthSource.Actual - tabPanel.WidthSource.Actual * tabPanelFactor;
-			commandProgressView.WidthSource.Size = toolbar.WidthSource.Size;
-			uvEditor.WidthSource.Size = WidthSource.Actual - tabPanel.WidthSource.Actual * tabPanelFactor;
+			toolbar.Width.Size = Width.Actual - tabPanel.Width.Actual * tabPanelFactor;
+			commandProgressView.Width.Size = toolbar.Width.Size;
+			uvEditor.Width.Size = Width.Actual - tabPanel.Width.Actual * tabPanelFactor;
 			// Example: height 600, toolbar 30, bar 21 at factor 1 gives a canvas 600 - 30 - 21 =
 			// 549 high. At factor 0 the canvas reaches the bottom edge.
-			uvEditor.HeightSource.Size = HeightSource.Actual - toolbar.HeightSource.Size - commandProgressView.HeightSource.Size * statusBarFactor;
-			toolbarShadow.WidthSource.Size = WidthSource.Actual - tabPanel.WidthSource.Actual * tabPanelFactor;
+			uvEditor.Height.Size = Height.Actual - toolbar.Height.Size - commandProgressView.Height.Size * statusBarFactor;
+			toolbarShadow.Width.Size = Width.Actual - tabPanel.Width.Actual * tabPanelFactor;
 			// The extra 1 pixel pairs with the +1 offset given to the shadow's Y in RefreshLayout,
 			// so the shadow ends at the bottom edge.
-			tabPanelShadow.HeightSource.Size = HeightSource.Actual - toolbar.GetY() - toolbar.HeightSource.Size - 1f;
-			statusBarShadow.WidthSource.Size = WidthSource.Actual - tabPanel.WidthSource.Actual * tabPanelFactor;
-			tabPanelBorder.HeightSource.Size = HeightSource.Actual;
+			tabPanelShadow.Height.Size = Height.Actual - toolbar.GetY() - toolbar.Height.Size - 1f;
+			statusBarShadow.Width.Size = Width.Actual - tabPanel.Width.Actual * tabPanelFactor;
+			tabPanelBorder.Height.Size = Height.Actual;
 			// Fits the canvas only when zoom is the 0 sentinel. If the smaller side is under 1.25
 			// pixels, the truncated zoom is 0 again and the fit repeats on the next layout.
 			if(uvEditor.Zoom == 0f) {
 				// The fit uses the smaller side so the UV square fits in both directions.
-				float minSide = uvEditor.WidthSource.Size > uvEditor.HeightSource.Size ? uvEditor.HeightSource.Size : uvEditor.WidthSource.Size;
+				float minSide = uvEditor.Width.Size > uvEditor.Height.Size ? uvEditor.Height.Size : uvEditor.Width.Size;
 				// 80% of the smaller side, truncated. Example: a 693x549 canvas gives (int)(549 *
 				// 0.8) = (int)439.2 = 439.
 				uvEditor.Zoom = (int)(minSide * 0.8f);
@@ -213,16 +213,16 @@ namespace weldatix.peltetra.pview
 			base.RefreshLayout();
 			// Clips canvas drawing to its own rectangle so it cannot paint under the toolbar or
 			// panels.
-			uvEditor.ClipRect = new System.Nullable<UnityEngine.Rect>(new UnityEngine.Rect(uvEditor.GetX(), uvEditor.GetY(), uvEditor.WidthSource.Actual, uvEditor.HeightSource.Actual));
+			uvEditor.ClipRect = new System.Nullable<UnityEngine.Rect>(new UnityEngine.Rect(uvEditor.GetX(), uvEditor.GetY(), uvEditor.Width.Actual, uvEditor.Height.Actual));
 			// The panel sits at its full width from the right edge when the factor is 1, and fully
 			// off screen when it is 0.
-			tabPanel.SetX(WidthSource.Actual - tabPanel.WidthSource.Actual * tabPanelFactor);
-			tabPanelShadow.SetX(tabPanel.GetX() - tabPanelShadow.WidthSource.Actual);
-			tabPanelShadow.SetY(toolbar.GetY() + toolbar.HeightSource.Actual + 1f);
+			tabPanel.SetX(Width.Actual - tabPanel.Width.Actual * tabPanelFactor);
+			tabPanelShadow.SetX(tabPanel.GetX() - tabPanelShadow.Width.Actual);
+			tabPanelShadow.SetY(toolbar.GetY() + toolbar.Height.Actual + 1f);
 			// At factor 0 the bar sits just below the bottom edge; at factor 1 it shows its full
 			// 21 pixels.
-			commandProgressView.SetY(HeightSource.Actual - commandProgressView.HeightSource.Actual * statusBarFactor);
-			statusBarShadow.SetY(commandProgressView.GetY() - statusBarShadow.HeightSource.Actual);
+			commandProgressView.SetY(Height.Actual - commandProgressView.Height.Actual * statusBarFactor);
+			statusBarShadow.SetY(commandProgressView.GetY() - statusBarShadow.Height.Actual);
 			bool statusBarEnabled = global::Core.EditorSettings.Instance().GetSetting<bool>(global::Core.SettingKey.Value20);
 			// The bar is hidden only when the setting is off and the slide-out has finished. While
 			// it is sliding out it stays visible.
@@ -260,8 +260,8 @@ namespace weldatix.peltetra.pview
 			// Keeps an open dialog 5 pixels left of the tab panel and 5 pixels above the status
 			// bar, so it follows both as they slide.
 			if(global::App.Widgets.DialogWindow.Current != null) {
-				global::App.Widgets.DialogWindow.Current.SetX(tabPanel.GetX() - global::App.Widgets.DialogWindow.Current.WidthSource.Size - 5f);
-				global::App.Widgets.DialogWindow.Current.SetY(commandProgressView.GetY() - global::App.Widgets.DialogWindow.Current.HeightSource.Size - 5f);
+				global::App.Widgets.DialogWindow.Current.SetX(tabPanel.GetX() - global::App.Widgets.DialogWindow.Current.Width.Size - 5f);
+				global::App.Widgets.DialogWindow.Current.SetY(commandProgressView.GetY() - global::App.Widgets.DialogWindow.Current.Height.Size - 5f);
 			}
 		}
 	}
@@ -286,14 +286,14 @@ namespace App.Widgets
 			commandProgressBarView = new Panel(global::Core.ToolCommand.Value23);
 			// A 127-pixel group holding the bar track, the 100-pixel bar at x = 7 and the cancel
 			// button at x = 110.
-			commandProgressBarView.WidthSource.Size = 127f;
-			commandProgressBarView.HeightSource.Size = 21f;
+			commandProgressBarView.Width.Size = 127f;
+			commandProgressBarView.Height.Size = 21f;
 			this.AddChild(commandProgressBarView);
 			Panel progressBackground = new Panel(global::Core.ToolCommand.Value35);
 			commandProgressBarView.AddChild((Core.UiElement)progressBackground);
 			commandProgressBar = new ProgressBar();
-			commandProgressBar.WidthSource.Size = 100f;
-			commandProgressBar.HeightSource.Size = 9f;
+			commandProgressBar.Width.Size = 100f;
+			commandProgressBar.Height.Size = 9f;
 			commandProgressBar.SetPosition(7f, 6f);
 			commandProgressBarView.AddChild((Core.UiElement)commandProgressBar);
 			IconButton cancelButton = new IconButton(global::Core.ToolCommand.Value71, global::Core.ToolCommand.Value24, global::Core.ToolCommand.Value23);
@@ -307,10 +307,10 @@ namespace App.Widgets
 		protected override void OnLayout(Core.UiElement.ElementBounds horizontal, Core.UiElement.ElementBounds vertical)
 		{
 			base.OnLayout(horizontal, vertical);
-			label.WidthSource.Size = WidthSource.Actual;
-			label.HeightSource.Size = HeightSource.Actual;
+			label.Width.Size = Width.Actual;
+			label.Height.Size = Height.Actual;
 			// Right-aligns the progress group inside the bar.
-			commandProgressBarView.SetX(WidthSource.Actual - commandProgressBarView.WidthSource.Size);
+			commandProgressBarView.SetX(Width.Actual - commandProgressBarView.Width.Size);
 			bool isRunning = global::Core.CommandRunner.Instance().IsRunning();
 			// The progress group is shown only while a command runs, and progress is read only in
 			// that case.
@@ -375,8 +375,8 @@ namespace App.Widgets
 			base.RefreshLayout();
 			// The floored half width minus a fixed 62.9 offset centres the element-mode group.
 			// Example: width 693 gives 346 - 62.9 = 283.1.
-			typeView.SetX(UnityEngine.Mathf.Floor(WidthSource.Actual / 2f) - 62.9f);
-			optionsView.SetX(WidthSource.Actual - optionsView.WidthSource.Actual);
+			typeView.SetX(UnityEngine.Mathf.Floor(Width.Actual / 2f) - 62.9f);
+			optionsView.SetX(Width.Actual - optionsView.Width.Actual);
 		}
 	}
 	/// <summary>
@@ -389,10 +389,10 @@ namespace App.Widgets
 		private EditorColorsView editorSettings;
 		private ColorSettingsPanel uvSettings;
 		private TileTransformPanel textureSettings;
-		private Button restoreGeneralButton;
-		private Button restoreEditorButton;
-		private Button restoreUVButton;
-		private Button restoreTextureButton;
+		private IconButton restoreGeneralButton;
+		private IconButton restoreEditorButton;
+		private IconButton restoreUVButton;
+		private IconButton restoreTextureButton;
 		private FoldoutView generalFoldout;
 		private FoldoutView editorFoldout;
 		private FoldoutView uvFoldout;
@@ -409,7 +409,7 @@ namespace App.Widgets
 			// right after it, so it stacks directly below its header.
 			generalFoldout.SetContent((Core.UiElement)generalSettings);
 			verticalLinearLayout.AddChild((Core.UiElement)generalSettings);
-			restoreGeneralButton = new Button(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
+			restoreGeneralButton = new IconButton(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
 			restoreGeneralButton.AddClickHandler(new Core.ButtonClickHandler(restoreGeneralButtonHandler));
 			((Core.UiElement)generalFoldout).AddChild((Core.UiElement)restoreGeneralButton);
 			editorFoldout = new FoldoutView(global::Core.ToolCommand.Value105, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value36);
@@ -417,7 +417,7 @@ namespace App.Widgets
 			editorSettings = new EditorColorsView(uvEditor);
 			editorFoldout.SetContent((Core.UiElement)editorSettings);
 			verticalLinearLayout.AddChild((Core.UiElement)editorSettings);
-			restoreEditorButton = new Button(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
+			restoreEditorButton = new IconButton(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
 			restoreEditorButton.AddClickHandler(new Core.ButtonClickHandler(restoreEditorButtonHandler));
 			((Core.UiElement)editorFoldout).AddChild((Core.UiElement)restoreEditorButton);
 			uvFoldout = new FoldoutView(global::Core.ToolCommand.Value108, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value37);
@@ -425,7 +425,7 @@ namespace App.Widgets
 			uvSettings = new ColorSettingsPanel();
 			uvFoldout.SetContent((Core.UiElement)uvSettings);
 			verticalLinearLayout.AddChild((Core.UiElement)uvSettings);
-			restoreUVButton = new Button(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
+			restoreUVButton = new IconButton(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
 			restoreUVButton.AddClickHandler(new Core.ButtonClickHandler(restoreUVButtonHandler));
 			((Core.UiElement)uvFoldout).AddChild((Core.UiElement)restoreUVButton);
 			textureFoldout = new FoldoutView(global::Core.ToolCommand.Value107, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value38);
@@ -433,7 +433,7 @@ namespace App.Widgets
 			textureSettings = new TileTransformPanel();
 			textureFoldout.SetContent((Core.UiElement)textureSettings);
 			verticalLinearLayout.AddChild((Core.UiElement)textureSettings);
-			restoreTextureButton = new Button(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
+			restoreTextureButton = new IconButton(global::Core.ToolCommand.Value89, global::Core.ToolCommand.Value20, global::Core.ToolCommand.Value20);
 			restoreTextureButton.AddClickHandler(new Core.ButtonClickHandler(restoreTextureButtonHandler));
 			((Core.UiElement)textureFoldout).AddChild((Core.UiElement)restoreTextureButton);
 			// Closing separator at the end of the list. It is shown only while the last section's
@@ -453,11 +453,11 @@ namespace App.Widgets
 		{
 			base.RefreshLayout();
 			delimeter.Visible = textureSettings.Visible;
-			Button generalButton = restoreGeneralButton;
-			Button editorButton = restoreEditorButton;
-			Button uvButton = restoreUVButton;
+			IconButton generalButton = restoreGeneralButton;
+			IconButton editorButton = restoreEditorButton;
+			IconButton uvButton = restoreUVButton;
 			float buttonX;
-			((Core.UiElement)restoreTextureButton).SetX(buttonX = verticalLinearLayout.WidthSource.Size - 40f);
+			((Core.UiElement)restoreTextureButton).SetX(buttonX = verticalLinearLayout.Width.Size - 40f);
 			((Core.UiElement)uvButton).SetX(buttonX = buttonX);
 			((Core.UiElement)editorButton).SetX(buttonX = buttonX);
 			((Core.UiElement)generalButton).SetX(buttonX);
@@ -536,7 +536,7 @@ namespace App.Widgets
 		public AboutView(UvEditorView uvEditor):base(global::Core.ToolCommand.Value92, global::Core.ToolCommand.Value93, global::Core.ToolCommand.Value94)
 		{
 			verticalLinearLayout = new LinearLayout(false, true);
-			verticalLinearLayout.WidthSource.Alignment = global::Core.UiElement.ElementAlignment.Stretch;
+			verticalLinearLayout.Width.Alignment = global::Core.UiElement.ElementAlignment.Stretch;
 			this.SetContent((Core.UiElement)verticalLinearLayout);
 			FoldoutView renderFoldout = new FoldoutView(global::Core.ToolCommand.Value88, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value32);
 			verticalLinearLayout.AddChild((Core.UiElement)renderFoldout);
@@ -585,7 +585,7 @@ namespace App.Widgets
 		public HelpView(UvEditorView uvEditor):base(global::Core.ToolCommand.Value92, global::Core.ToolCommand.Value93, global::Core.ToolCommand.Value94)
 		{
 			verticalLinearLayout = new LinearLayout(false, true);
-			verticalLinearLayout.WidthSource.Alignment = global::Core.UiElement.ElementAlignment.Stretch;
+			verticalLinearLayout.Width.Alignment = global::Core.UiElement.ElementAlignment.Stretch;
 			this.SetContent((Core.UiElement)verticalLinearLayout);
 			FoldoutView transformFoldout = new FoldoutView(global::Core.ToolCommand.Value81, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value21);
 			verticalLinearLayout.AddChild((Core.UiElement)transformFoldout);
@@ -669,13 +669,13 @@ namespace App.Widgets
 		public EditorColorsView(UvEditorView editor)
 		{
 			uvEditor = editor;
-			HeightSource.Size = 169f;
+			Height.Size = 169f;
 			linearLayoutVerticalLeft = new LinearLayout(false, false, 4);
 			linearLayoutVerticalLeft.SetX(7f);
 			linearLayoutVerticalLeft.SetY(11f);
 			this.AddChild((Core.UiElement)linearLayoutVerticalLeft);
 			linearLayoutVerticalRight = new LinearLayout(false, false, 4);
-			linearLayoutVerticalRight.WidthSource.Size = 40f;
+			linearLayoutVerticalRight.Width.Size = 40f;
 			linearLayoutVerticalRight.SetY(6f);
 			this.AddChild((Core.UiElement)linearLayoutVerticalRight);
 			// Labels and fields must be added in the same order to both columns, or rows will pair
@@ -764,7 +764,7 @@ namespace App.Widgets
 		{
 			base.RefreshLayout();
 			// Right column aligned 7 pixels in from the right edge.
-			linearLayoutVerticalRight.SetX(WidthSource.Actual - linearLayoutVerticalRight.WidthSource.Actual - 7f);
+			linearLayoutVerticalRight.SetX(Width.Actual - linearLayoutVerticalRight.Width.Actual - 7f);
 		}
 		private void editorColorChangedHandler(Core.UiElement sender)
 		{
@@ -786,13 +786,13 @@ namespace App.Widgets
 		private CheckBoxToggle uvAntiAliasingCheckBox;
 		public GeneralSettingsView()
 		{
-			HeightSource.Size = 129f;
+			Height.Size = 129f;
 			linearLayoutVerticalLeft = new LinearLayout(false, false, 4);
 			linearLayoutVerticalLeft.SetX(7f);
 			linearLayoutVerticalLeft.SetY(11f);
 			this.AddChild((Core.UiElement)linearLayoutVerticalLeft);
 			linearLayoutVerticalRight = new LinearLayout(false, false, 4);
-			linearLayoutVerticalRight.WidthSource.Size = 40f;
+			linearLayoutVerticalRight.Width.Size = 40f;
 			linearLayoutVerticalRight.SetY(6f);
 			this.AddChild((Core.UiElement)linearLayoutVerticalRight);
 			TitleLabel gridSizeLabel = new TitleLabel("GRID SIZE");
@@ -882,7 +882,7 @@ namespace App.Widgets
 		protected override void RefreshLayout()
 		{
 			base.RefreshLayout();
-			linearLayoutVerticalRight.SetX(WidthSource.Actual - linearLayoutVerticalRight.WidthSource.Actual - 7f);
+			linearLayoutVerticalRight.SetX(Width.Actual - linearLayoutVerticalRight.Width.Actual - 7f);
 		}
 		/// <summary>
 		/// The casts require that value-changed handlers receive the FloatField2 that changed, not
