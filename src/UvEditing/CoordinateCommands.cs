@@ -22,12 +22,7 @@ namespace UvEditing
 
         protected SetCoordinateCommand(List<ControlPoint> points, float value, bool setV)
         {
-            this.points = new List<ControlPoint>(points.Count);
-            HashSet<ControlPoint> seen = new HashSet<ControlPoint>();
-            for (int i = 0; i < points.Count; i++)
-            {
-                if (seen.Add(points[i])) this.points.Add(points[i]);
-            }
+            this.points = points.Distinct().ToList();
             this.value = value;
             this.setV = setV;
         }

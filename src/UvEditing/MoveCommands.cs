@@ -19,12 +19,7 @@ namespace UvEditing
 
         public MovePointsCommand(List<ControlPoint> points, Vector2 move)
         {
-            this.points = new List<ControlPoint>(points.Count);
-            HashSet<ControlPoint> seen = new HashSet<ControlPoint>();
-            for (int i = 0; i < points.Count; i++)
-            {
-                if (seen.Add(points[i])) this.points.Add(points[i]);
-            }
+            this.points = points.Distinct().ToList();
             this.move = move;
         }
 
@@ -78,39 +73,10 @@ namespace UvEditing
     /// <summary>
     /// Moves the selected edges (edge mode) by moving their unique end points.
     /// </summary>
-    public class MoveCommand : UvCommand
+    public class MoveCommand : MovePointsCommand
     {
-        MovePointsCommand moveCommand;
-
-        public MoveCommand(List<Edge> edges, Vector2 move)
+        public MoveCommand(List<Edge> edges, Vector2 move) : base(SegmentMath.GetEdgeVertices(edges), move)
         {
-            List<ControlPoint> points = SegmentMath.GetEdgeVertices(edges);
-            moveCommand = new MovePointsCommand(points, move);
-        }
-
-        public override IEnumerator<float> Run()
-        {
-            return moveCommand.Run();
-        }
-
-        public override void Execute()
-        {
-            moveCommand.Execute();
-        }
-
-        public override SelectionFlags GetKind()
-        {
-            return moveCommand.GetKind();
-        }
-
-        public override EventPhase GetResult()
-        {
-            return moveCommand.GetResult();
-        }
-
-        public void MoveBy(Vector2 move)
-        {
-            moveCommand.MoveBy(move);
         }
     }
 
@@ -118,39 +84,10 @@ namespace UvEditing
     /// Moves the selected faces (face mode) by moving their unique corner points; a point shared
     /// by several faces moves once.
     /// </summary>
-    public class MoveCommand2 : UvCommand
+    public class MoveCommand2 : MovePointsCommand
     {
-        MovePointsCommand moveCommand;
-
-        public MoveCommand2(List<Triangle> faces, Vector2 move)
+        public MoveCommand2(List<Triangle> faces, Vector2 move) : base(TriangleSelection.GetUniquePoints(faces), move)
         {
-            List<ControlPoint> points = TriangleSelection.GetUniquePoints(faces);
-            moveCommand = new MovePointsCommand(points, move);
-        }
-
-        public override IEnumerator<float> Run()
-        {
-            return moveCommand.Run();
-        }
-
-        public override void Execute()
-        {
-            moveCommand.Execute();
-        }
-
-        public override SelectionFlags GetKind()
-        {
-            return moveCommand.GetKind();
-        }
-
-        public override EventPhase GetResult()
-        {
-            return moveCommand.GetResult();
-        }
-
-        public void MoveBy(Vector2 move)
-        {
-            moveCommand.MoveBy(move);
         }
     }
 }

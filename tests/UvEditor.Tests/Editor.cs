@@ -22,6 +22,11 @@ namespace UvEditor.Tests
 		/// <summary>Two triangles: a square whose UVs fill the lower left quarter.</summary>
 		public const string Quad = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0 0\nvt 0.5 0\nvt 0.5 0.5\nvt 0 0.5\nf 1/1 2/2 3/3 4/4\n";
 
+		/// <summary>A cube cut into a cross of six squares, each side 0.25.</summary>
+		public const string Cube = "v -1 -1 -1\nv 1 -1 -1\nv 1 1 -1\nv -1 1 -1\nv -1 -1 1\nv 1 -1 1\nv 1 1 1\nv -1 1 1\n"
+			+ "vt 0.25 0\nvt 0.5 0\nvt 0.5 0.25\nvt 0.25 0.25\nvt 0.5 0.5\nvt 0.25 0.5\nvt 0.5 0.75\nvt 0.25 0.75\nvt 0.5 1\nvt 0.25 1\nvt 0 0.25\nvt 0 0.5\nvt 0.75 0.25\nvt 0.75 0.5\n"
+			+ "f 1/1 2/2 3/3 4/4\nf 4/4 3/3 7/5 8/6\nf 8/6 7/5 6/7 5/8\nf 5/8 6/7 2/9 1/10\nf 5/11 1/4 4/6 8/12\nf 2/3 6/13 7/14 3/5\n";
+
 		public readonly EditorHost Host;
 
 		public Editor(params string[] objTexts)
@@ -53,6 +58,32 @@ namespace UvEditor.Tests
 			float x = r.x + c.PanOffset.x + c.GetWidth() / 2 - c.Zoom / 2 + u * c.Zoom * c.AspectScale;
 			float y = r.y + c.PanOffset.y + c.GetHeight() / 2 + c.Zoom / 2 - v * c.Zoom;
 			return x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The first element of type T in the window's tree, top-most first.</summary>
+		public static T Find<T>(UiElement from = null) where T : UiElement
+		{
+			List<UiElement> children = (List<UiElement>)typeof(UiElement).GetField("children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(from ?? UiElement.Root);
+			for (int i = children.Count - 1; i >= 0; i--) {
+				if (children[i] is T found) return found;
+				T deeper = Find<T>(children[i]);
+				if (deeper != null) return deeper;
+			}
+			return null;
+		}
+
+		/// <summary>A private field of a widget.</summary>
+		public static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		/// <summary>Presses and releases the mouse on the middle of an element.</summary>
+		public void Click(UiElement element, int button = 0)
+		{
+			Rect r = element.GetHitRect(true);
+			string at = (r.x + r.width / 2).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (r.y + r.height / 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+			Run("move " + at, "down " + at + " " + button, "up " + at + " " + button);
 		}
 
 		public void Run(params string[] lines)
