@@ -163,7 +163,7 @@ namespace UvEditorExample
 					mouseEvent(Window, p, ref mouse);
 					break;
 			}
-			Pump(5);
+			Pump(2);
 			return output;
 		}
 
