@@ -101,7 +101,7 @@ namespace Core
 		{
 			FinishOperation();
 			undoManager.SyncUndoState();
-			Repaint();
+			updateModel();
 		}
 
 		public void Repaint()
@@ -156,6 +156,7 @@ namespace Core
 		private bool record(string name, UvCommand command)
 		{
 			if (undoManager.HasCurrentCommand()) return false;
+			FinishOperation();
 			bool changed = undoManager.RecordCommand(name, command);
 			Repaint();
 			return changed;
@@ -276,11 +277,15 @@ namespace Core
 		}
 
 		/// <summary>
-		/// Selects in mode "to" what the selection of mode "from" covers.
+		/// Selects in mode "to" what the selection of mode "from" covers; the caller has already
+		/// switched the mode, and undo switches it back.
 		/// </summary>
 		public void A(EditMode from, EditMode to)
 		{
-			record("convert selection", selections[(int)to].ApplyPivot(from));
+			CompositeCommand command = new CompositeCommand();
+			if (from != to) command.Add(new SwapSelectionTypesCommand(from, to));
+			command.Add(selections[(int)to].ApplyPivot(from));
+			record("convert selection", command);
 		}
 
 		//===================================

@@ -261,10 +261,24 @@ namespace Core
 			current.Width = Width.Actual;
 			current.Height = Height.Actual;
 			foreach (UiElement child in children.ToArray()) if (child.Visible) child.layoutSizes(current);
+			// A plain container with no size of its own, that nothing sized, covers its children.
+			if (Width.Size == 0 && Width.Alignment == ElementAlignment.Fixed && Width.Actual == 0) Width.Actual = extent(true);
+			if (Height.Size == 0 && Height.Alignment == ElementAlignment.Fixed && Height.Actual == 0) Height.Actual = extent(false);
+		}
+
+		private float extent(bool horizontal)
+		{
+			float far = 0;
+			foreach (UiElement child in children) {
+				Dimension cd = horizontal ? child.Width : child.Height;
+				if (child.Visible && cd.Alignment != ElementAlignment.Fill) far = Mathf.Max(far, (horizontal ? child.x : child.y) + cd.Actual);
+			}
+			return far;
 		}
 
 		private void layoutPositions()
 		{
+			UpdateEnabledState();
 			RefreshLayout();
 			LayoutRect();
 			foreach (UiElement child in children.ToArray()) if (child.Visible) child.layoutPositions();
@@ -273,14 +287,7 @@ namespace Core
 		private float resolve(Dimension d, float parentSize, bool horizontal)
 		{
 			if (d.Alignment == ElementAlignment.Fill) return parentSize;
-			if (d.Alignment == ElementAlignment.Stretch) {
-				float extent = d.Size;
-				foreach (UiElement child in children) {
-					Dimension cd = horizontal ? child.Width : child.Height;
-					if (child.Visible && cd.Alignment != ElementAlignment.Fill) extent = Mathf.Max(extent, (horizontal ? child.x : child.y) + cd.Actual);
-				}
-				return extent;
-			}
+			if (d.Alignment == ElementAlignment.Stretch) return Mathf.Max(d.Size, extent(horizontal));
 			return d.Size;
 		}
 
@@ -299,7 +306,7 @@ namespace Core
 		}
 
 		/// <summary>
-		/// Position pass, run after every size is known.
+		/// Position pass, run after every size is known, and after UpdateEnabledState.
 		/// </summary>
 		protected virtual void RefreshLayout()
 		{
@@ -367,8 +374,12 @@ namespace Core
 		{
 		}
 
+		/// <summary>
+		/// Tells the element and its children that the window gained or lost the keyboard.
+		/// </summary>
 		public virtual void OnFocusChanged(bool focused)
 		{
+			foreach (UiElement child in children.ToArray()) child.OnFocusChanged(focused);
 		}
 
 		/// <summary>
@@ -423,14 +434,16 @@ namespace Core
 			Height.Size = height;
 			Mouse.SetCursor(MouseCursor.Arrow);
 			UpdateBounds();
-			processTree();
+			// Layout and repaint events only lay out and draw.
+			bool input = e.type != EventType.Repaint && e.type != EventType.Layout;
+			if (input) processTree();
 			if (e.type == EventType.KeyDown) {
 				bool repeat = heldKey == e.keyCode;
 				heldKey = e.keyCode;
 				if (!EventState.Used && !EventState.IsInputActive) dispatchShortcut(e, repeat);
 			}
 			else if (e.type == EventType.KeyUp) heldKey = KeyCode.None;
-			if (e.isMouse) {
+			if (input && e.isMouse) {
 				string text = findTooltip(Mouse.Position);
 				if (text != null) Hint = shownTooltip = text;
 				else if (shownTooltip != null && Hint == shownTooltip) Hint = shownTooltip = null;

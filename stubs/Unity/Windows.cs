@@ -29,7 +29,10 @@ namespace UnityEditor {
 			if(e.type == EventType.Repaint) RepaintRequested = false;
 			if(e.type == EventType.MouseDown || e.type == EventType.KeyDown) Undo.IncrementCurrentGroup();
 			Event.current = e;
+			bool input = e.type != EventType.Repaint && e.type != EventType.Layout;
 			Dispatch();
+			// Like the editor, a window repaints after the input it was sent.
+			if(input) RepaintRequested = true;
 			return e.type == EventType.Used;
 		}
 		public void Close(){

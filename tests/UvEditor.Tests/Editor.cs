@@ -63,13 +63,23 @@ namespace UvEditor.Tests
 		/// <summary>The first element of type T in the window's tree, top-most first.</summary>
 		public static T Find<T>(UiElement from = null) where T : UiElement
 		{
-			List<UiElement> children = (List<UiElement>)typeof(UiElement).GetField("children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(from ?? UiElement.Root);
+			List<UiElement> children = Children(from ?? UiElement.Root);
 			for (int i = children.Count - 1; i >= 0; i--) {
 				if (children[i] is T found) return found;
 				T deeper = Find<T>(children[i]);
 				if (deeper != null) return deeper;
 			}
 			return null;
+		}
+
+		public static T Setting<T>(SettingKey key)
+		{
+			return EditorSettings.Instance().GetSetting<T>(key);
+		}
+
+		public static List<UiElement> Children(UiElement element)
+		{
+			return (List<UiElement>)typeof(UiElement).GetField("children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(element);
 		}
 
 		/// <summary>A private field of a widget.</summary>

@@ -11,13 +11,9 @@ namespace UvEditor.Tests
 	/// <summary>The element tree's input: shortcuts, clicks and foldouts.</summary>
 	public class WidgetTests
 	{
-		private static bool setting(SettingKey key) { return EditorSettings.Instance().GetSetting<bool>(key); }
-
-		private static List<UiElement> children(UiElement e) { return (List<UiElement>)typeof(UiElement).GetField("children", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(e); }
-
 		private static FoldoutView foldout(SettingKey key, UiElement from)
 		{
-			foreach (UiElement child in children(from)) {
+			foreach (UiElement child in Editor.Children(from)) {
 				if (child is FoldoutView f && Editor.Field<SettingKey>(f, "state") == key) return f;
 				FoldoutView deeper = foldout(key, child);
 				if (deeper != null) return deeper;
@@ -30,11 +26,11 @@ namespace UvEditor.Tests
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
 				e.Run("key L");
-				Assert.True(setting(SettingKey.SelectionLockSetting));
-				Assert.False(setting(SettingKey.Value17));
+				Assert.True(Editor.Setting<bool>(SettingKey.SelectionLockSetting));
+				Assert.False(Editor.Setting<bool>(SettingKey.Value17));
 				e.Run("key L ctrl", "key L shift");
-				Assert.True(setting(SettingKey.Value17));
-				Assert.True(setting(SettingKey.SelectionLockSetting));
+				Assert.True(Editor.Setting<bool>(SettingKey.Value17));
+				Assert.True(Editor.Setting<bool>(SettingKey.SelectionLockSetting));
 				e.Click(foldout(SettingKey.Value21, UiElement.Root));
 				e.Run("key Alpha7");
 				Assert.Equal(new Vector2(0, 0), e.Mesh().uv[0]);
@@ -45,7 +41,7 @@ namespace UvEditor.Tests
 		public void AClickNeedsPressAndReleaseOnTheButton()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
-				UiElement fit = children(Editor.Find<PackToolbar>())[2];
+				UiElement fit = Editor.Children(Editor.Find<PackToolbar>())[2];
 				Rect r = fit.GetHitRect(true);
 				e.Run("down " + (r.x + 2) + " " + (r.y + 2), "up " + (r.x - 40) + " " + (r.y + 2));
 				Assert.Equal(new Vector2(0.5f, 0), e.Mesh().uv[1]);
@@ -60,7 +56,7 @@ namespace UvEditor.Tests
 			using (Editor e = new Editor(Editor.Quad)) {
 				float below = Editor.Find<AlignToolbar>().GetScreenRect().y;
 				e.Click(foldout(SettingKey.Value21, UiElement.Root));
-				Assert.False(setting(SettingKey.Value21));
+				Assert.False(Editor.Setting<bool>(SettingKey.Value21));
 				Assert.False(Editor.Find<TransformMenu>().Visible);
 				Assert.True(Editor.Find<AlignToolbar>().GetScreenRect().y < below);
 			}

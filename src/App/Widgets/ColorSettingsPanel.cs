@@ -27,6 +27,7 @@ namespace App.Widgets
 		
 		private ColorField weldableColorView;
 		private ColorField seamColorView;
+		private ColorField selectingColorView;
 		
 		public ColorSettingsPanel()
 		{
@@ -174,12 +175,10 @@ namespace App.Widgets
 				polygonTitle .SetSize( 135, 16 );
 				this .linearLayoutVerticalLeft .AddChild( polygonTitle );
 					
-				// The selecting colour field is kept only as a local, so SyncColorsFromSettings
-				// never refreshes it.
-				ColorField colorView = new ColorField( SettingKey .Value67 );
-				colorView .AddValueChanged( this .uvColorChangedHandler );
-				colorView .SetSize( 50, 16 );
-				this .linearLayoutVerticalRight .AddChild( colorView );
+				this .selectingColorView = new ColorField( SettingKey .Value67 );
+				this .selectingColorView .AddValueChanged( this .uvColorChangedHandler );
+				this .selectingColorView .SetSize( 50, 16 );
+				this .linearLayoutVerticalRight .AddChild( this .selectingColorView );
 			}
 			while( false );
 			
@@ -235,6 +234,7 @@ namespace App.Widgets
 			this .freezePolygonColorView .SetColor( Core .ColorUtility .FromHex( EditorSettings .Instance() .GetSetting< string >( SettingKey .Value70 ) ) );
 			this .weldableColorView .SetColor( Core .ColorUtility .FromHex( EditorSettings .Instance() .GetSetting< string >( SettingKey .Value72 ) ) );
 			this .seamColorView .SetColor( Core .ColorUtility .FromHex( EditorSettings .Instance() .GetSetting< string >( SettingKey .Value63 ) ) );
+			this .selectingColorView .SetColor( Core .ColorUtility .FromHex( EditorSettings .Instance() .GetSetting< string >( SettingKey .Value67 ) ) );
 
 			// A single repaint after all the swatches are set, not one per colour.
 			CommandRunner .Instance() .Repaint();

@@ -7,7 +7,7 @@ namespace App.Widgets
 	/// Stacks its visible children in a row or a column with a fixed spacing. With fitContent the
 	/// length follows the children; a layout with no length of its own does so too, unless it is
 	/// centred, when it takes its parent's length and centres the children in it. centerAcross
-	/// centres each child on the other axis.
+	/// centres each child on the other axis, and a child with no size across spans the layout.
 	/// </summary>
 	public class LinearLayout:UiElement
 	{
@@ -36,7 +36,13 @@ namespace App.Widgets
 		}
 		override protected void OnLayout(ElementBounds pBounds,ElementBounds pParentBounds){
 			base.OnLayout(pBounds,pParentBounds);
-			foreach(UiElement child in GetChildren().ToArray())if(child.Visible)child.UpdateBounds();
+			// Once the layout's own size across is known, a child with none of its own spans it.
+			bool acrossKnown=across(this).Size>0||across(this).Alignment!=ElementAlignment.Fixed;
+			foreach(UiElement child in GetChildren().ToArray()){
+				if(!child.Visible)continue;
+				if(acrossKnown&&across(child).Size==0&&across(child).Alignment==ElementAlignment.Fixed)across(child).Alignment=ElementAlignment.Fill;
+				child.UpdateBounds();
+			}
 			Dimension m=main(this);
 			if(fitContent||(m.Size==0&&!centered))m.Actual=contentLength();
 			else if(m.Size==0&&m.Alignment==ElementAlignment.Fixed)m.Actual=horizontal?pParentBounds.Width:pParentBounds.Height;

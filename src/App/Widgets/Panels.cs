@@ -2,8 +2,8 @@ namespace App.Widgets {
     using Core;
 
     /// <summary>
-    /// A vertical strip of options. Each widget is placed just below the one before it, at that
-    /// widget's y plus its height.
+    /// A horizontal strip of options. Each widget is placed just right of the one before it, at
+    /// that widget's x plus its width.
     /// </summary>
     public class ViewOptionsPanel : UiElement {
         private UVChannelPanel uvToggleDropDown;
@@ -60,8 +60,8 @@ namespace App.Widgets {
             this.menuToggleCheckBox.SetX(separator5.GetX() + separator5.Width.Size);
             this.menuToggleCheckBox.SetTooltip("SIDEBAR VISIBILITY SWITCH");
             AddChild(this.menuToggleCheckBox);
-            // The panel's own height ends at the bottom of its last child, so it fits the whole
-            // stack.
+            // The panel's own width ends at the right of its last child, so it fits the whole
+            // strip.
             this.Width.Size = this.menuToggleCheckBox.GetX() + this.menuToggleCheckBox.Width.Size;
         }
 
@@ -98,7 +98,7 @@ namespace App.Widgets {
     }
 
     /// <summary>
-    /// A vertical stack of radio buttons for the transform tools, all sharing SettingKey.Value10
+    /// A row of radio buttons for the transform tools, all sharing SettingKey.Value10
     /// with indexes 0 to 3, followed by the pivot selector.
     /// </summary>
     public class TransformModePanel : UiElement {

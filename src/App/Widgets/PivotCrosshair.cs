@@ -87,9 +87,8 @@ namespace App.Widgets
 
             Rect m = GetLocalRect();
 
-            // x is stretched by the view's aspect scale and y is negated to flip from GUI's
-            // downward y to the view's upward y.
-            m.x *= this.uvEditor.AspectScale;
+            // The position already holds x stretched by the view's aspect scale; y is negated to
+            // flip from GUI's downward y to the view's upward y.
             m.y *= -1;
 
             GL.Begin(GL.QUADS);

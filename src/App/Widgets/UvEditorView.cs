@@ -63,7 +63,7 @@ namespace App.Widgets {
 			CommandRunner.Instance().SelectAll();
 		}
 		/// <summary>
-		/// Nudges the selection by one pixel (ten with Shift), converted to UV by dividing by Zoom.
+		/// Nudges the selection by one pixel (ten with Alt), converted to UV by dividing by Zoom.
 		/// The same key press therefore moves a visually constant distance at any zoom.
 		/// </summary>
 		private void moveKeyShortcut(KeyShortcut shortcut) {
@@ -82,7 +82,7 @@ namespace App.Widgets {
 						difPos.Set (0, -1.0f);
 						break;
 			}
-			difPos *= (shortcut.Shift ? 10 : 1) / Zoom;
+			difPos *= (shortcut.Alt ? 10 : 1) / Zoom;
 			CommandRunner.Instance().MoveSelection (difPos);
 		}
 		public override void Release() {
@@ -198,7 +198,7 @@ namespace App.Widgets {
 			// side, rather than always the one to the left or below.
 			pos.x = ((difX - mousePoint.x - halfScale) % realScale) + halfScale;
 			pos.y = ((difY - mousePoint.y) * -1 - halfScale) % realScale - halfScale;
-			pos.x /= Zoom;
+			pos.x /= Zoom * AspectScale;
 			pos.y /= Zoom;
 
 			return pos;
@@ -907,7 +907,7 @@ namespace App.Widgets {
 			Vector2? pivotPoint = CommandRunner.Instance().GetPivotPoint();
 			if(pivotPoint.HasValue) {
 				editorViewPivotPoint.Visible = true;
-				editorViewPivotPoint.SetPosition(pivotPoint.Value.x, pivotPoint.Value.y);
+				editorViewPivotPoint.SetPosition(pivotPoint.Value.x * AspectScale, pivotPoint.Value.y);
 			}
 			else editorViewPivotPoint.Visible = false;
 

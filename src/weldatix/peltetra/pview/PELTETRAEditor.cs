@@ -490,6 +490,7 @@ namespace App.Widgets
 			global::Core.EditorSettings.Instance().RestoreDefault(global::Core.SettingKey.Value76);
 			global::Core.EditorSettings.Instance().RestoreDefault(global::Core.SettingKey.Value80);
 			global::Core.EditorSettings.Instance().RestoreDefault(global::Core.SettingKey.Value81);
+			global::Core.EditorSettings.Instance().RestoreDefault(global::Core.SettingKey.Value79);
 			// LoadColors also makes the canvas refresh its colours, so the restored colours take
 			// effect immediately.
 			editorSettings.LoadColors();
@@ -553,7 +554,7 @@ namespace App.Widgets
 			ExportMeshPanel exportPanel = new ExportMeshPanel();
 			exportFoldout.SetContent((Core.UiElement)exportPanel);
 			verticalLinearLayout.AddChild((Core.UiElement)exportPanel);
-			FoldoutView aboutFoldout = new FoldoutView(global::Core.ToolCommand.Value3, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value34);
+			FoldoutView aboutFoldout = new FoldoutView(global::Core.ToolCommand.Value3, global::Core.ToolCommand.Value41, global::Core.ToolCommand.Value42, global::Core.SettingKey.Value27);
 			verticalLinearLayout.AddChild((Core.UiElement)aboutFoldout);
 			about = new AboutPanel();
 			aboutFoldout.SetContent((Core.UiElement)about);
@@ -571,7 +572,7 @@ namespace App.Widgets
 		{
 			base.RefreshLayout();
 			// The closing separator follows this setting rather than the about panel's visibility.
-			delimeter.Visible = global::Core.EditorSettings.Instance().GetSetting<bool>(global::Core.SettingKey.Value34);
+			delimeter.Visible = global::Core.EditorSettings.Instance().GetSetting<bool>(global::Core.SettingKey.Value27);
 		}
 	}
 	/// <summary>
@@ -758,6 +759,7 @@ namespace App.Widgets
 			uvRectBackgroundColorView.SetColor(global::Core.ColorUtility.FromHex(global::Core.EditorSettings.Instance().GetSetting<string>(global::Core.SettingKey.Value76)));
 			selectRectBorderColorView.SetColor(global::Core.ColorUtility.FromHex(global::Core.EditorSettings.Instance().GetSetting<string>(global::Core.SettingKey.Value80)));
 			selectRectBackgroundColorView.SetColor(global::Core.ColorUtility.FromHex(global::Core.EditorSettings.Instance().GetSetting<string>(global::Core.SettingKey.Value81)));
+			transformToolColorView.SetColor(global::Core.ColorUtility.FromHex(global::Core.EditorSettings.Instance().GetSetting<string>(global::Core.SettingKey.Value79)));
 			uvEditor.RefreshColors();
 		}
 		protected override void RefreshLayout()

@@ -4,7 +4,7 @@ namespace weldatix.peltetra.pview
 {
 	/// <summary>
 	/// The editor window: it opens from the Window menu, hosts the main view and hands it the
-	/// editor's GUI events, selection changes, undo and redo, and scene view GUI. While a command
+	/// editor's GUI events, focus and selection changes, undo and redo, and scene view GUI. While a command
 	/// runs, every editor update steps it and asks for another frame.
 	/// </summary>
 	public class PELTETRAEditorWindow : EditorWindow
@@ -43,6 +43,16 @@ namespace weldatix.peltetra.pview
 		private void OnGUI()
 		{
 			getView().update((int)position.width, (int)position.height);
+		}
+
+		private void OnFocus()
+		{
+			getView().OnFocusChanged(true);
+		}
+
+		private void OnLostFocus()
+		{
+			getView().OnFocusChanged(false);
 		}
 
 		private void OnSelectionChange()
