@@ -70,7 +70,6 @@ namespace UnityEngine {
 		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
 		public bool command { get { return (modifiers & EventModifiers.Command) != 0; } }
 		public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
-		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
 		public void Use(){ type = EventType.Used; }
 	}
 }

@@ -95,7 +95,7 @@ namespace UnityEngine {
 	}
 
 	public sealed class Texture2D : Texture {
-		public Color32[] Pixels = new Color32[0];
+		internal Color32[] Pixels = new Color32[0];
 		public Texture2D(int width, int height){ Resize(width, height); }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height) {}
 		internal void Resize(int w, int h){ width = w; height = h; Pixels = new Color32[Math.Max(w, 0) * Math.Max(h, 0)]; }
@@ -148,7 +148,7 @@ namespace UnityEngine {
 
 	public sealed class RenderTexture : Texture {
 		bool created;
-		public Color32[] Pixels;
+		internal Color32[] Pixels;
 		RenderTexture(int w, int h, int aa){ width = w; height = h; antiAliasing = aa; Pixels = new Color32[Math.Max(w, 0) * Math.Max(h, 0)]; created = true; }
 		public static RenderTexture active { get; set; }
 		public int antiAliasing { get; set; }

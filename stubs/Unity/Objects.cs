@@ -64,7 +64,7 @@ namespace UnityEngine {
 		internal Transform(){}
 		public Vector3 position { get; set; }
 		public Quaternion rotation { get; set; } = Quaternion.identity;
-		public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
+		internal Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
 		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, localScale); } }
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 	}
@@ -86,10 +86,10 @@ namespace UnityEngine {
 	// Perspective camera: vertical field of view in degrees; the pixel size is the view it renders into.
 	public sealed class Camera : Component {
 		internal Camera(){}
-		public float fieldOfView { get; set; } = 60f;
-		public int pixelWidth { get; set; } = 1;
-		public int pixelHeight { get; set; } = 1;
-		public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
+		internal float fieldOfView { get; set; } = 60f;
+		internal int pixelWidth { get; set; } = 1;
+		internal int pixelHeight { get; set; } = 1;
+		internal float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 	}
 
 	public class ScriptableObject : Object {

@@ -442,7 +442,7 @@ namespace UvEditor.Tests
 		// ---------- job 30: type exact U / V ----------
 
 		[Fact]
-		public void TypingVInTheCoordinatesPanelSetsTheSelectedPointsV()
+		public void TypingUOrVInTheCoordinatesPanelSetsItOnTheSelectedPoints()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
 				e.Run("down " + e.At(0.5f, 0), "up " + e.At(0.5f, 0), "down " + e.At(0.5f, 0.5f) + " ctrl", "up " + e.At(0.5f, 0.5f) + " ctrl");
@@ -457,6 +457,11 @@ namespace UvEditor.Tests
 				AssertUv(new Vector2(0.5f, 0.25f), e.Mesh().uv[1]);
 				AssertUv(new Vector2(0.5f, 0.25f), e.Mesh().uv[2]);
 				AssertUv(new Vector2(0, 0), e.Mesh().uv[0]);
+				e.Click(u);
+				for (int i = 0; i < 8; i++) e.Run("key Backspace");
+				e.Run("type 0.75", "key Return");
+				AssertUv(new Vector2(0.75f, 0.25f), e.Mesh().uv[1]);
+				AssertUv(new Vector2(0.75f, 0.25f), e.Mesh().uv[2]);
 			}
 		}
 
