@@ -46,6 +46,7 @@ namespace Core
 		private float y;
 		private string tooltip;
 		private bool destroyed;
+		private bool childrenLaidOut;
 
 		public Dimension Width { get; private set; }
 		public Dimension Height { get; private set; }
@@ -256,17 +257,31 @@ namespace Core
 			ElementBounds own = new ElementBounds();
 			own.Width = resolve(Width, parent.Width, true);
 			own.Height = resolve(Height, parent.Height, false);
+			childrenLaidOut = false;
 			OnLayout(own, parent);
+			if (!childrenLaidOut) LayoutChildren();
+			// A plain container with no size of its own, that nothing sized, covers its children.
+			if (Width.Size == 0 && Width.Alignment == ElementAlignment.Fixed && Width.Actual == 0) Width.Actual = ChildrenExtent(true);
+			if (Height.Size == 0 && Height.Alignment == ElementAlignment.Fixed && Height.Actual == 0) Height.Actual = ChildrenExtent(false);
+		}
+
+		/// <summary>
+		/// Sizes the visible children within this element's actual size. The size pass does it
+		/// after OnLayout, unless OnLayout did it already to read their sizes.
+		/// </summary>
+		protected void LayoutChildren()
+		{
 			ElementBounds current = new ElementBounds();
 			current.Width = Width.Actual;
 			current.Height = Height.Actual;
 			foreach (UiElement child in children.ToArray()) if (child.Visible) child.layoutSizes(current);
-			// A plain container with no size of its own, that nothing sized, covers its children.
-			if (Width.Size == 0 && Width.Alignment == ElementAlignment.Fixed && Width.Actual == 0) Width.Actual = extent(true);
-			if (Height.Size == 0 && Height.Alignment == ElementAlignment.Fixed && Height.Actual == 0) Height.Actual = extent(false);
+			childrenLaidOut = true;
 		}
 
-		private float extent(bool horizontal)
+		/// <summary>
+		/// How far the visible children that do not fill this element reach on one axis.
+		/// </summary>
+		protected float ChildrenExtent(bool horizontal)
 		{
 			float far = 0;
 			foreach (UiElement child in children) {
@@ -287,7 +302,7 @@ namespace Core
 		private float resolve(Dimension d, float parentSize, bool horizontal)
 		{
 			if (d.Alignment == ElementAlignment.Fill) return parentSize;
-			if (d.Alignment == ElementAlignment.Stretch) return Mathf.Max(d.Size, extent(horizontal));
+			if (d.Alignment == ElementAlignment.Stretch) return Mathf.Max(d.Size, ChildrenExtent(horizontal));
 			return d.Size;
 		}
 

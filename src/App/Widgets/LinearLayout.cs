@@ -38,20 +38,15 @@ namespace App.Widgets
 			base.OnLayout(pBounds,pParentBounds);
 			// Once the layout's own size across is known, a child with none of its own spans it.
 			bool acrossKnown=across(this).Size>0||across(this).Alignment!=ElementAlignment.Fixed;
-			foreach(UiElement child in GetChildren().ToArray()){
-				if(!child.Visible)continue;
+			foreach(UiElement child in GetChildren()){
 				if(acrossKnown&&across(child).Size==0&&across(child).Alignment==ElementAlignment.Fixed)across(child).Alignment=ElementAlignment.Fill;
-				child.UpdateBounds();
 			}
+			LayoutChildren();
 			Dimension m=main(this);
 			if(fitContent||(m.Size==0&&!centered))m.Actual=contentLength();
 			else if(m.Size==0&&m.Alignment==ElementAlignment.Fixed)m.Actual=horizontal?pParentBounds.Width:pParentBounds.Height;
 			Dimension a=across(this);
-			if(a.Size==0&&a.Alignment==ElementAlignment.Fixed){
-				float extent=0;
-				foreach(UiElement child in GetChildren())if(child.Visible)extent=Mathf.Max(extent,(horizontal?child.GetY():child.GetX())+across(child).Actual);
-				a.Actual=extent;
-			}
+			if(a.Size==0&&a.Alignment==ElementAlignment.Fixed)a.Actual=ChildrenExtent(!horizontal);
 		}
 		override protected void RefreshLayout(){
 			base.RefreshLayout();
