@@ -356,18 +356,6 @@ namespace UvEditor.Tests
 		}
 
 		[Fact]
-		public void AChannelIsCreatedOnTheMeshAndDeletedFromIt()
-		{
-			using (Editor e = new Editor(Editor.Quad)) {
-				List<ToggleButton> channels = OpenChannelList(e);
-				ChannelAction(e, channels, 1, "createButton");
-				Assert.Equal(4, e.Mesh().uv2.Length);
-				ChannelAction(e, channels, 1, "deleteButton");
-				Assert.Empty(e.Mesh().uv2);
-			}
-		}
-
-		[Fact]
 		public void CreateWorksOnlyOnAnEmptyChannelAndDeleteOnlyOnAnExistingOne()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
@@ -399,7 +387,7 @@ namespace UvEditor.Tests
 		}
 
 		[Fact]
-		public void ACopiedChannelIsPastedIntoAnother()
+		public void ACopiedChannelIsPastedIntoAnotherAndUndoRestoresIt()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
 				AddSecondChannel(e, Inner);
@@ -407,6 +395,8 @@ namespace UvEditor.Tests
 				ChannelAction(e, channels, 0, "copyButton");
 				ChannelAction(e, channels, 1, "pasteButton");
 				Assert.Equal(QuadUv, e.Mesh().uv2);
+				e.Run("undo");
+				Assert.Equal(Inner, e.Mesh().uv2);
 			}
 		}
 
@@ -424,19 +414,6 @@ namespace UvEditor.Tests
 				e.Run("key T");
 				ChannelAction(e, channels, 0, "pasteButton");
 				Assert.Equal(Filled, e.Mesh().uv);
-			}
-		}
-
-		[Fact]
-		public void UndoOfAPasteRestoresTheTargetChannelOnTheMesh()
-		{
-			using (Editor e = new Editor(Editor.Quad)) {
-				AddSecondChannel(e, Inner);
-				List<ToggleButton> channels = OpenChannelList(e);
-				ChannelAction(e, channels, 0, "copyButton");
-				ChannelAction(e, channels, 1, "pasteButton");
-				e.Run("undo");
-				Assert.Equal(Inner, e.Mesh().uv2);
 			}
 		}
 
