@@ -22,15 +22,35 @@ namespace UvEditorExample
 		public SceneView Scene;
 		private Vector2 mouse;
 		private Vector2 sceneMouse;
+		private readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
 
-		public EditorHost(IEnumerable<string> objFiles)
+		/// <summary>
+		/// Loads the OBJ files; those also in imported are held as meshes of imported models.
+		/// </summary>
+		public EditorHost(IEnumerable<string> objFiles, ICollection<string> imported = null)
 		{
 			foreach (string file in objFiles) {
 				GameObject gameObject = new GameObject(Path.GetFileNameWithoutExtension(file));
 				Mesh mesh = LoadObj(file);
+				if (imported != null && imported.Contains(file)) {
+					// A model's mesh lives under the model file's path, and the editor won't let it be edited.
+					string path = "Assets/" + mesh.name + ".obj";
+					byte[] model = File.ReadAllBytes(file);
+					AssetDatabase.CreateAsset(mesh, path);
+					File.WriteAllBytes(path, model);
+					mesh.hideFlags = HideFlags.NotEditable;
+				}
 				// A mesh asset under Assets/ is what the editor lets the tool edit in place.
-				AssetDatabase.CreateAsset(mesh, "Assets/" + mesh.name + ".asset");
+				else AssetDatabase.CreateAsset(mesh, "Assets/" + mesh.name + ".asset");
 				gameObject.AddComponent<MeshFilter>().sharedMesh = mesh;
+				string png = Path.ChangeExtension(file, ".png");
+				if (File.Exists(png)) {
+					// A PNG of the OBJ's name is the main texture of the object's one material.
+					Material material = new Material(Shader.Find("Standard"));
+					if (!material.shader.TexturePropertyNames.Contains("_MainTex")) material.shader.TexturePropertyNames.Add("_MainTex");
+					material.SetTexture("_MainTex", loadPng(png));
+					gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { material };
+				}
 				Objects.Add(gameObject);
 			}
 			Scene = EditorWindow.GetWindow<SceneView>();
@@ -45,7 +65,20 @@ namespace UvEditorExample
 			Window = (EditorWindow)typeof(EditorWindow).GetMethod("GetWindow").MakeGenericMethod(menuItem.DeclaringType).Invoke(null, null);
 			Window.position = new Rect(0, 0, 1000, 700);
 			send(Window, EventType.Repaint, mouse, 0, EventModifiers.None);
+			Window.Focus();
 			Pump(10);
+		}
+
+		/// <summary>A PNG file as a texture named after the file; like an asset, one texture a file.</summary>
+		private Texture2D loadPng(string file)
+		{
+			string path = Path.GetFullPath(file);
+			if (!textures.TryGetValue(path, out Texture2D texture)) {
+				texture = textures[path] = new Texture2D(1, 1);
+				texture.name = Path.GetFileNameWithoutExtension(path);
+				texture.LoadImage(File.ReadAllBytes(path));
+			}
+			return texture;
 		}
 
 		private Vector3 sceneCameraPosition()
@@ -147,6 +180,17 @@ namespace UvEditorExample
 				case "print": output = Print(); break;
 				case "wait": Pump(num(p[1]), false); return null;
 				case "select": Selection.objects = Objects.Where(o => p.Skip(1).Contains(o.name)).ToArray(); break;
+				// Another editor window takes the keyboard focus, or this one gets it back.
+				case "blur": Scene.Focus(); break;
+				case "focus": Window.Focus(); break;
+				case "pick":
+					// The object picker hands back the picked texture and tells the window.
+					EditorGUIUtility.PickedObject = loadPng(p[1]);
+					Event picked = new Event();
+					picked.type = EventType.ExecuteCommand;
+					picked.commandName = "ObjectSelectorUpdated";
+					Window.SendEvent(picked);
+					break;
 				case "type":
 					foreach (char c in line.Substring(line.IndexOf("type") + 4).Trim()) send(Window, EventType.KeyDown, mouse, 0, EventModifiers.None, KeyCode.None, c);
 					break;

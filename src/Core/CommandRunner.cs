@@ -461,13 +461,28 @@ namespace Core
 			return EditorSettings.Instance().GetSetting<EditMode>(SettingKey.EditModeSetting);
 		}
 
+		/// <summary>
+		/// True while a rubber band is dragged; a target weld drag is no rubber band.
+		/// </summary>
+		private bool banding(RectSelection drag)
+		{
+			return drag != null && drag.IsActive() && !weldTarget();
+		}
+
+		private bool weldTarget()
+		{
+			return EditorSettings.Instance().GetSetting<bool>(SettingKey.TargetWeldSetting);
+		}
+
 		public void DrawPolygons(float zoom, float aspect, RectSelection drag)
 		{
 			frameRendered = true;
 			if (mode() != EditMode.Locked) return;
 			foreach (MeshEditSession session in Sessions) {
+				drawer.DrawFilteredEdgeLines(session.Triangles, aspect, LayoutOptions.Value1, drawer.EdgeColor);
 				drawer.DrawFilteredEdgeLines(session.Triangles, aspect, LayoutOptions.Value2, drawer.PivotColor);
 				drawer.DrawFilteredEdgeLines(session.Triangles, aspect, LayoutOptions.Value24, drawer.LabelColor);
+				if (banding(drag)) drawer.DrawEdgeLines(TriangleSelection.FilterByRect(session.Triangles, drag.GetRect(), LayoutOptions.Value3), aspect, drawer.HoverColor);
 			}
 		}
 
@@ -478,6 +493,8 @@ namespace Core
 				drawer.DrawBoundaryEdgeLines(session.Points, aspect, LayoutOptions.Value3, drawer.SelectedEdgeColor);
 				if (mode() == EditMode.Value1) drawer.DrawFilteredEdgeLines(session.Points, aspect, LayoutOptions.Value2, drawer.SelectedFaceColor);
 				drawer.DrawFilteredEdgeLines(session.Points, aspect, LayoutOptions.Value24, drawer.GridColor);
+				if (mode() == EditMode.Value1 && banding(drag)) drawer.DrawEdgeLines(SegmentMath.FilterEdgesInBounds(session.Points, drag.GetRect(), LayoutOptions.Value3), aspect, drawer.HoverColor);
+				if (mode() == EditMode.Value1 && weldTarget()) drawer.DrawEdgeLines(session.SelectedPoints, aspect, drawer.BackgroundColor);
 			}
 		}
 
@@ -488,6 +505,8 @@ namespace Core
 				drawer.DrawFilteredVertexSquares(session.Edges, LayoutOptions.Value1, 2f / zoom, aspect, drawer.VertexColor);
 				drawer.DrawFilteredVertexSquares(session.Edges, LayoutOptions.Value2, 3f / zoom, aspect, drawer.FaceColor);
 				drawer.DrawFilteredVertexSquares(session.Edges, LayoutOptions.Value24, 2f / zoom, aspect, drawer.SnapColor);
+				if (banding(drag)) drawer.DrawVertexSquares(VertexPicking.FilterVerticesInBounds(session.Edges, drag.GetRect(), LayoutOptions.Value3), 3f / zoom, aspect, drawer.HoverColor);
+				if (weldTarget()) drawer.DrawVertexSquares(session.SelectedEdges, 3f / zoom, aspect, drawer.BackgroundColor);
 			}
 		}
 

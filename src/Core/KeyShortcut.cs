@@ -16,17 +16,18 @@ namespace Core {
 
         /// <summary>
         /// Each shorter constructor forwards to the full one, and every modifier it omits defaults
-        /// to false. For example, new KeyShortcut(KeyCode.A, h, true) means Control+A only.
+        /// to false. For example, new KeyShortcut(KeyCode.A, h, true) means Control+A only. The
+        /// shorter forms take Shift second, and the six-argument form ends with the repeat flag.
         /// </summary>
         public KeyShortcut(KeyCode key, ShortcutHandler handler) : this(key, handler, false, false, false, false, false) { }
 
         public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control) : this(key, handler, control, false, false, false, false) { }
 
-        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool alt) : this(key, handler, control, alt, false, false, false) { }
+        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool shift) : this(key, handler, control, false, shift, false, false) { }
 
-        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool alt, bool shift) : this(key, handler, control, alt, shift, false, false) { }
+        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool shift, bool alt) : this(key, handler, control, alt, shift, false, false) { }
 
-        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool alt, bool shift, bool command) : this(key, handler, control, alt, shift, command, false) { }
+        public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool shift, bool alt, bool repeat) : this(key, handler, control, alt, shift, false, repeat) { }
 
         public KeyShortcut(KeyCode key, ShortcutHandler handler, bool control, bool alt, bool shift, bool command, bool repeat) {
             this.Key = key;

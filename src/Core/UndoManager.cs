@@ -262,9 +262,8 @@ namespace Core
 			}
 			
 			// Redo by TextEditor etc..
-			while (undoObject.undoCount > undoCommandList.Count && undoCommandList.Count > 0)
+			while (undoObject.undoCount > undoCommandList.Count && redoCommandList.Count > 0)
 			{
-				// Throws if the counter is above the stacks but the redo stack is empty.
 				performRedo();
 			}
 		}

@@ -9,14 +9,14 @@ using UnityEngine;
 namespace Core { 
 	public class GeometryUtility{
 		/// <summary>
-		/// Width and height are only widened to the larger of the two; the right and bottom edges
-		/// are not compared, so a rect that is offset can still extend past the result.
+		/// The smallest rect that holds both.
 		/// </summary>
 		public static Rect Encompass(Rect rect,Rect other){
+			float xMax = Mathf.Max(rect.xMax, other.xMax), yMax = Mathf.Max(rect.yMax, other.yMax);
 			if(rect.x > other.x) rect.x = other.x;
 			if(rect.y > other.y) rect.y = other.y;
-			if(rect.width < other.width) rect.width = other.width;
-			if(rect.height < other.height) rect.height = other.height;
+			rect.width = xMax - rect.x;
+			rect.height = yMax - rect.y;
 			return rect;
 		}
 		

@@ -145,11 +145,12 @@ namespace UvEditing
                     yield return 0.6f + 0.4f*i/count;
                 }
 
-                // Fit runs only when normalize is off; its Run enumerator is not stepped here.
+                // Fit runs only when normalize is off; its Run enumerator is stepped to the end here.
                 if (!normalize)
                 {
                     record.fitCommand = new TriangleFitCommand(triangles);
-                    record.fitCommand.Run();
+                    var fitting = record.fitCommand.Run();
+                    if (fitting != null) while (fitting.MoveNext()) { }
                 }
 
                 // The weld is built but not run here; ProjectorBase.Run steps it after all

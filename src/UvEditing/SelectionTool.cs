@@ -194,8 +194,9 @@ namespace UvEditing
 		
 		private void mouseDragLeftHandler (Event currentEvent, SceneView sceneView)
 		{
-			// Any left drag, even a one-pixel one, turns the release into a rectangle select.
-			this.dragging = true;
+			// Any left drag while the selection lock is off, even a one-pixel one, turns the
+			// release into a rectangle select.
+			if (!Core.EditorSettings.Instance().GetSetting<bool> (SettingKey.SelectionLockSetting)) this.dragging = true;
 		}
 		
 		private void drawDragRect (Event currentEvent)

@@ -150,7 +150,7 @@ namespace UvEditing {
           yield return 0.4f + 0.6f * addedTriangleHash.Count / triangleAreas.Count;
         }
 
-        objectRecord.normalMapping = new App.Widgets.ForwardUpProjection(triangleArea.triangle.Vertex0.Owner, resultTriangles, normalize, false, welzl.GetCenter(), Vector3.forward);
+        objectRecord.normalMapping = new App.Widgets.ForwardUpProjection(triangleArea.triangle.Vertex0.Owner, resultTriangles, normalize, false, welzl.GetCenter(), Vector3.back);
         var upcomingMappingA = objectRecord.normalMapping.Run();
         while (upcomingMappingA.MoveNext()) {
           yield return 0.4f + 0.6f * addedTriangleHash.Count / triangleAreas.Count;

@@ -6,6 +6,7 @@ using UnityEngine;
 namespace UnityEditor {
 	public class EditorWindow : ScriptableObject {
 		static readonly List<EditorWindow> open = new List<EditorWindow>();
+		static EditorWindow focused;
 		Rect pos = new Rect(0f, 0f, 800f, 600f);
 		public Rect position { get { return pos; } set { pos = value; Resized(); } }
 		// Read by src through reflection; a stand-in window is never docked.
@@ -24,6 +25,14 @@ namespace UnityEditor {
 			win.Call("OnEnable");
 			return win;
 		}
+		// Moves the keyboard focus here: the window that had it gets OnLostFocus, this one OnFocus.
+		public void Focus(){
+			if(ReferenceEquals(focused, this)) return;
+			EditorWindow last = focused;
+			focused = this;
+			if(last != null) last.Call("OnLostFocus");
+			Call("OnFocus");
+		}
 		// Makes e the current event and runs the window's GUI code; a mouse or key press starts a new undo group.
 		public bool SendEvent(Event e){
 			if(e.type == EventType.Repaint) RepaintRequested = false;
@@ -39,6 +48,7 @@ namespace UnityEditor {
 			Call("OnDisable");
 			Call("OnDestroy");
 			open.Remove(this);
+			if(ReferenceEquals(focused, this)) focused = null;
 			if(ReferenceEquals(SceneView.lastActiveSceneView, this)) SceneView.lastActiveSceneView = null;
 			DestroyImmediate(this);
 		}

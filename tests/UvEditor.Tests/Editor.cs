@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using App.Widgets;
 using Core;
@@ -29,16 +30,28 @@ namespace UvEditor.Tests
 
 		public readonly EditorHost Host;
 
-		public Editor(params string[] objTexts)
+		public Editor(params string[] objTexts) : this(objTexts.Select((text, i) => {
+			string file = Path.Combine(Path.GetTempPath(), "uvtest" + i + ".obj");
+			File.WriteAllText(file, text);
+			return file;
+		}).ToList(), new string[0]) { }
+
+		private Editor(List<string> files, string[] imported)
 		{
 			EditorPrefs.DeleteAll();
-			List<string> files = new List<string>();
-			for (int i = 0; i < objTexts.Length; i++) {
-				string file = Path.Combine(Path.GetTempPath(), "uvtest" + i + ".obj");
-				File.WriteAllText(file, objTexts[i]);
-				files.Add(file);
-			}
-			Host = new EditorHost(files);
+			Host = new EditorHost(files, imported);
+		}
+
+		/// <summary>Opens OBJ files as they lie; those also named in imported as imported models' meshes.</summary>
+		public static Editor Files(string[] files, params string[] imported)
+		{
+			return new Editor(files.ToList(), imported);
+		}
+
+		/// <summary>A file of example/samples.</summary>
+		public static string Sample(string name)
+		{
+			return Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../example/samples", name));
 		}
 
 		public UvEditorView Canvas {

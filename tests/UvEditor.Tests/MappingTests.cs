@@ -3,6 +3,7 @@ using App.Widgets;
 using Core;
 using UnityEngine;
 using Xunit;
+using EditorSettings = Core.EditorSettings;
 
 namespace UvEditor.Tests
 {
@@ -27,6 +28,18 @@ namespace UvEditor.Tests
 		{
 			float xMin = uvs.Min(p => p.x), yMin = uvs.Min(p => p.y);
 			return new Rect(xMin, yMin, uvs.Max(p => p.x) - xMin, uvs.Max(p => p.y) - yMin);
+		}
+
+		/// <summary>The sign of each triangle's area in UV space; a mirrored island flips it. Unfold,
+		/// which lays each face out as it is seen from its front, gives the unmirrored signs.</summary>
+		private static int[] windings(Mesh mesh)
+		{
+			int[] t = mesh.GetTriangles(0);
+			Vector2[] uv = mesh.uv;
+			return Enumerable.Range(0, t.Length / 3).Select(i => {
+				Vector2 a = uv[t[3 * i + 1]] - uv[t[3 * i]], b = uv[t[3 * i + 2]] - uv[t[3 * i]];
+				return System.Math.Sign(a.x * b.y - a.y * b.x);
+			}).ToArray();
 		}
 
 		[Fact]
@@ -88,6 +101,44 @@ namespace UvEditor.Tests
 					Assert.Equal(sides[0], sides[1], 3);
 					Assert.Equal(sides[0] * Mathf.Sqrt(2), sides[2], 3);
 				}
+			}
+		}
+
+		[Fact]
+		public void FlattenLeavesTheIslandsUnmirrored()
+		{
+			using (Editor e = new Editor(Editor.Quad)) {
+				e.Run("key U", "key Return");
+				int[] unfolded = windings(e.Mesh());
+				e.Run("key F");
+				e.Click(Editor.Find<IconButton>(DialogWindow.Current));
+				Assert.Equal(unfolded, windings(e.Mesh()));
+			}
+		}
+
+		[Fact]
+		public void BoxProjectionLeavesEveryFaceUnmirrored()
+		{
+			using (Editor e = new Editor(Editor.Cube)) {
+				e.Run("key U", "key Return");
+				int[] unfolded = windings(e.Mesh());
+				EditorSettings.Instance().SetSetting(SettingKey.Value84, ToolGroup.Value3);
+				e.Run("key N", "key Return");
+				Assert.Equal(unfolded, windings(e.Mesh()));
+			}
+		}
+
+		[Fact]
+		public void ProjectionWithoutNormalizeFitsTheUvsIntoTheSquare()
+		{
+			using (Editor e = new Editor(Editor.Cube)) {
+				EditorSettings.Instance().SetSetting(SettingKey.Value87, false);
+				EditorSettings.Instance().SetSetting(SettingKey.Value89, false);
+				e.Run("key N", "key Return");
+				Rect r = bounds(e.Mesh().uv);
+				Assert.Equal(0f, r.x, 4);
+				Assert.Equal(0f, r.y, 4);
+				Assert.Equal(1f, Mathf.Max(r.width, r.height), 4);
 			}
 		}
 

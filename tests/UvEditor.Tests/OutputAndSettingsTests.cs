@@ -137,6 +137,25 @@ namespace UvEditor.Tests
 			finally { Delete(saved); }
 		}
 
+		[Fact]
+		public void AnImportedModelsMeshOpensReadOnlyAndSavingItMakesItEditable()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "uvimported.obj");
+			File.WriteAllText(file, Editor.Quad);
+			try {
+				using (Editor e = Editor.Files(new[] { file }, file)) {
+					Assert.True(Editor.Field<bool>(Assert.IsType<SaveAsMeshDialog>(DialogWindow.Current), "warning"));
+					e.Run("key T");
+					Assert.Equal(QuadUv, e.Mesh().uv);
+					e.Click(DialogOkButton());
+					Assert.Equal("Assets/uvimported.asset", AssetDatabase.GetAssetPath(e.Mesh()));
+					e.Run("key T");
+					Assert.Equal(Filled, e.Mesh().uv);
+				}
+			}
+			finally { Delete(file, Saved("uvimported.obj"), Saved("uvimported.asset")); }
+		}
+
 		//===================================
 		//  JOB 5: TEXTURE PICKER
 		//===================================
@@ -145,50 +164,48 @@ namespace UvEditor.Tests
 			e.Click(Editor.Field<ToggleButton>(Editor.Find<TexturePicker>(), "textureToggle"));
 		}
 
-		/// <summary>The object picker hands the texture back, as the editor does.</summary>
-		private static void Pick(Editor e, Texture2D texture)
+		/// <summary>A PNG of the given size in the temporary folder.</summary>
+		private static string Png(string name, int width, int height)
 		{
-			EditorGUIUtility.PickedObject = texture;
-			Event picked = new Event();
-			picked.type = EventType.ExecuteCommand;
-			picked.commandName = "ObjectSelectorUpdated";
-			e.Host.Window.SendEvent(picked);
-			e.Host.Pump(5);
+			string file = Path.Combine(Path.GetTempPath(), name + ".png");
+			File.WriteAllBytes(file, new Texture2D(width, height).EncodeToPNG());
+			return file;
 		}
 
 		[Fact]
-		public void ACustomTextureFromThePickerBecomesTheBackgroundAndSetsTheAspect()
+		public void TheObjectsTextureIsListedAndAPickedOneIsAddedWithItsAspect()
 		{
-			using (Editor e = new Editor(Editor.Quad)) {
-				Texture2D texture = new Texture2D(256, 128);
-				texture.name = "checker";
+			using (Editor e = Editor.Files(new[] { Editor.Sample("quad.obj") })) {
+				Assert.Equal("quad", Assert.Single(Editor.Setting<List<MaterialSlot>>(SettingKey.Value15)).Thumbnail.name);
 				OpenTextureList(e);
+				Assert.Single(Editor.Children(Editor.Field<UiElement>(Editor.Find<TexturePicker>(), "textureListPanel")));
 				e.Click(Editor.Field<CheckBoxToggle>(Editor.Find<TexturePicker>(), "customTextureToggle"));
 				Assert.Equal(1313, EditorGUIUtility.PickerControlId);
-				Pick(e, texture);
+				e.Run("pick " + Png("checker", 256, 128));
 				List<MaterialSlot> slots = Editor.Setting<List<MaterialSlot>>(SettingKey.Value15);
-				Assert.Same(texture, Assert.Single(slots).Thumbnail);
-				Assert.Equal(1, Editor.Setting<int>(SettingKey.Value16));
+				Assert.Equal("checker", slots[1].Thumbnail.name);
+				Assert.Equal(2, Editor.Setting<int>(SettingKey.Value16));
 				Assert.Equal(2f, Editor.Setting<float>(SettingKey.Value41));
 			}
 		}
 
 		[Fact]
-		public void APickedTextureAlreadyListedIsReselectedNotAddedAndTheAspectLockKeepsTheAspect()
+		public void APickedTextureAlreadyListedIsReselectedWithItsAspectUnlessTheAspectIsLocked()
 		{
-			using (Editor e = new Editor(Editor.Quad)) {
-				Texture2D texture = new Texture2D(256, 128);
-				Pick(e, texture);
+			using (Editor e = Editor.Files(new[] { Editor.Sample("quad.obj") })) {
+				string wide = Png("wide", 300, 100);
+				e.Run("pick " + wide);
+				Assert.Equal(3f, Editor.Setting<float>(SettingKey.Value41));
+				e.Run("pick " + Editor.Sample("quad.png"));
+				Assert.Equal(2, Editor.Setting<List<MaterialSlot>>(SettingKey.Value15).Count);
+				Assert.Equal(1, Editor.Setting<int>(SettingKey.Value16));
+				Assert.Equal(1f, Editor.Setting<float>(SettingKey.Value41));
+
 				OpenTextureList(e);
 				e.Click(Editor.Field<CheckBoxToggle>(Editor.Find<TexturePicker>(), "noTextureToggle"));
 				Assert.Equal(0, Editor.Setting<int>(SettingKey.Value16));
-
 				EditorSettings.Instance().SetSetting(SettingKey.Value42, true);
-				EditorSettings.Instance().SetSetting(SettingKey.Value41, 1f);
-				Pick(e, texture);
-				Assert.Single(Editor.Setting<List<MaterialSlot>>(SettingKey.Value15));
-				Assert.Equal(1, Editor.Setting<int>(SettingKey.Value16));
-				Pick(e, new Texture2D(64, 256));
+				e.Run("pick " + wide);
 				Assert.Equal(2, Editor.Setting<int>(SettingKey.Value16));
 				Assert.Equal(1f, Editor.Setting<float>(SettingKey.Value41));
 			}
@@ -227,6 +244,22 @@ namespace UvEditor.Tests
 				Assert.False(Editor.Setting<bool>(SettingKey.Value48));
 				Assert.Equal(1f, slider.GetPercent());
 				Assert.Equal(1f, tile.GetField().GetValue());
+			}
+		}
+
+		[Fact]
+		public void LockedOffsetAndTilingAreWhatTheTextureIsDrawnWith()
+		{
+			using (Editor e = Editor.Files(new[] { Editor.Sample("quad.obj") })) {
+				TileTransformPanel panel = OpenTextureSettings(e);
+				e.Click(Editor.Field<CheckBoxToggle>(panel, "offsetLockToggle"));
+				e.Click(Editor.Field<CheckBoxToggle>(panel, "tilingLockToggle"));
+				Type(e, Editor.Field<FloatField>(panel, "offsetXInputField").GetField(), "0.25");
+				Type(e, Editor.Field<FloatField>(panel, "offsetYInputField").GetField(), "0.125");
+				Type(e, Editor.Field<FloatField>(panel, "tilingXInputField").GetField(), "4");
+				Type(e, Editor.Field<FloatField>(panel, "tilingYInputField").GetField(), "4");
+				Material material = MaterialCache.Instance().GetTextureMaterial();
+				Assert.Equal(new Vector4(4, 4, 0.25f, 0.125f), Editor.Field<Dictionary<string, object>>(material, "values")["_MainTexST"]);
 			}
 		}
 

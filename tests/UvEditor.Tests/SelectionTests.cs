@@ -62,6 +62,16 @@ namespace UvEditor.Tests
 			}
 		}
 
+		[Fact]
+		public void LocksAndTogglesStayOnWhenTheWindowLosesFocus()
+		{
+			using (Editor e = new Editor(Editor.Quad, Editor.Cube)) {
+				e.Run("key L ctrl", "key L", "key Alpha4", "key F5", "blur", "select uvtest1", "focus");
+				Assert.Equal(2, Sessions().Count);
+				Assert.True(Editor.Setting<bool>(SettingKey.SelectionLockSetting) && Editor.Setting<bool>(SettingKey.ThroughSelectSetting) && Editor.Setting<bool>(SettingKey.Value55));
+			}
+		}
+
 		// Job 9.
 		[Fact]
 		public void NumberKeysAndModeButtonsSwitchTheElementModeUndoably()
@@ -177,24 +187,24 @@ namespace UvEditor.Tests
 
 		// Job 15.
 		[Fact]
-		public void Alt4ExpandsTheSelectionToItsWholePiece()
+		public void Shift4ExpandsTheSelectionToItsWholePiece()
 		{
 			using (Editor e = new Editor(Editor.Cube)) {
 				Press(e, 0.25f, 0.75f);
-				e.Run("key Alpha4 alt");
+				e.Run("key Alpha4 shift");
 				Assert.Equal(10, Selected());
 			}
 		}
 
 		// Job 16.
 		[Fact]
-		public void Alt3ConvertsSelectedVerticesToTheFacesTheyCover()
+		public void Shift3ConvertsSelectedVerticesToTheFacesTheyCover()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
 				Press(e, 0, 0);
 				Press(e, 0.5f, 0, "ctrl");
 				Press(e, 0.5f, 0.5f, "ctrl");
-				e.Run("key Alpha3 alt");
+				e.Run("key Alpha3 shift");
 				Assert.Equal(EditMode.Locked, Mode());
 				Assert.Equal(1, Selected());
 			}
@@ -211,6 +221,7 @@ namespace UvEditor.Tests
 				Press(e, 0.5f, 0);
 				Band(e, -0.1f, -0.1f, 0.6f, 0.6f);
 				e.Run("scene down " + ScenePixel(new Vector3(1, 1, 0)), "scene up " + ScenePixel(new Vector3(1, 1, 0)));
+				e.Run("scene down 1 1", "scene drag 400 300", "scene up 799 599");
 				Assert.Equal(new[] { new Vector2(0, 0) }, SelectedPositions());
 			}
 		}
@@ -282,10 +293,10 @@ namespace UvEditor.Tests
 
 		// Job 36.
 		[Fact]
-		public void AltDThenADragWeldsAVertexOntoItsSeamPartner()
+		public void ShiftDThenADragWeldsAVertexOntoItsSeamPartner()
 		{
 			using (Editor e = new Editor(Editor.Cube)) {
-				e.Run("key D alt");
+				e.Run("key D shift");
 				Assert.True(Editor.Setting<bool>(SettingKey.TargetWeldSetting));
 				e.Run("down " + e.At(0.25f, 0), "drag " + e.At(0.25f, 0.5f), "drag " + e.At(0.25f, 1), "up " + e.At(0.25f, 1));
 				Assert.Equal(17, Points().Count);
@@ -336,6 +347,17 @@ namespace UvEditor.Tests
 				e.Run("redo");
 				Assert.Equal(0, Selected());
 				Assert.Equal(LayoutOptions.Value4, PointAt(0, 0).Flags);
+			}
+		}
+
+		[Fact]
+		public void RedoAfterUndoingEveryStepRepeatsItAndItUndoesAgain()
+		{
+			using (Editor e = new Editor(Editor.Quad)) {
+				e.Run("key A", "undo", "redo");
+				Assert.Equal(4, Selected());
+				e.Run("undo");
+				Assert.Equal(0, Selected());
 			}
 		}
 
@@ -423,9 +445,9 @@ namespace UvEditor.Tests
 		public void TargetWeldStaysOffInPolygonModeAndARightClickEndsIt()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
-				e.Run("key Alpha3", "key D alt");
+				e.Run("key Alpha3", "key D shift");
 				Assert.False(Editor.Setting<bool>(SettingKey.TargetWeldSetting));
-				e.Run("key Alpha1", "key D alt");
+				e.Run("key Alpha1", "key D shift");
 				Assert.True(Editor.Setting<bool>(SettingKey.TargetWeldSetting));
 				e.Run("down " + e.At(0.25f, 0.25f) + " 1", "up " + e.At(0.25f, 0.25f) + " 1");
 				Assert.False(Editor.Setting<bool>(SettingKey.TargetWeldSetting));
@@ -439,7 +461,7 @@ namespace UvEditor.Tests
 				Press(e, 0, 0);
 				Press(e, 0.5f, 0, "ctrl");
 				Press(e, 0.5f, 0.5f, "ctrl");
-				e.Run("key Alpha3 alt", "undo");
+				e.Run("key Alpha3 shift", "undo");
 				Assert.Equal(EditMode.Value0, Mode());
 				Assert.Equal(3, Selected());
 			}

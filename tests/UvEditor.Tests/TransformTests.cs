@@ -260,19 +260,24 @@ namespace UvEditor.Tests
 		// ---------- job 23: nudge ----------
 
 		[Fact]
-		public void CmdArrowNudgesTheSelectionOnePixel()
+		public void ArrowNudgesTheSelectionOnePixelAndKeepsNudgingWhileHeld()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
-				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key RightArrow cmd", "key UpArrow cmd");
+				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key RightArrow", "key UpArrow");
 				AssertUv(new Vector2(1, 1) / e.Canvas.Zoom, e.Mesh().uv[0]);
+				Vector2 mouse = Px(e, 0.8f, 0.8f);
+				SendKey(e, EventType.KeyDown, KeyCode.UpArrow, mouse);
+				SendKey(e, EventType.KeyDown, KeyCode.UpArrow, mouse);
+				SendKey(e, EventType.KeyUp, KeyCode.UpArrow, mouse);
+				AssertUv(new Vector2(1, 3) / e.Canvas.Zoom, e.Mesh().uv[0]);
 			}
 		}
 
 		[Fact]
-		public void AltCmdArrowNudgesTenPixels()
+		public void ShiftArrowNudgesTenPixels()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
-				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key LeftArrow alt+cmd");
+				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key LeftArrow shift");
 				AssertUv(new Vector2(-10 / e.Canvas.Zoom, 0), e.Mesh().uv[0]);
 			}
 		}
@@ -281,7 +286,7 @@ namespace UvEditor.Tests
 		public void ANudgeAfterAKeyboardSelectionChangeMovesTheNewSelection()
 		{
 			using (Editor e = new Editor(Editor.Quad)) {
-				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key RightArrow cmd", "key A", "key RightArrow cmd");
+				e.Run("down " + e.At(0, 0), "up " + e.At(0, 0), "key RightArrow", "key A", "key RightArrow");
 				float px = 1 / e.Canvas.Zoom;
 				AssertUv(new Vector2(2 * px, 0), e.Mesh().uv[0]);
 				AssertUv(new Vector2(0.5f + px, 0.5f), e.Mesh().uv[2]);
@@ -352,6 +357,16 @@ namespace UvEditor.Tests
 				AssertUv(new Vector2(0.5f, 0.5f), e.Mesh().uv[0]);
 				e.Run("undo", "undo");
 				Assert.Equal(QuadUvs, e.Mesh().uv);
+			}
+		}
+
+		[Fact]
+		public void AFlipOverTwoMeshesTurnsAboutTheMiddleOfBoth()
+		{
+			using (Editor e = new Editor(Strip(0.1f, 0.8f), Strip(0.6f, 0.9f))) {
+				e.Run("key A", "key Alpha7");
+				AssertUv(new Vector2(0.9f, 0), e.Mesh(0).uv[0]);
+				AssertUv(new Vector2(0.1f, 0), e.Mesh(1).uv[1]);
 			}
 		}
 
@@ -453,7 +468,7 @@ namespace UvEditor.Tests
 				Assert.Equal(0.5f, u.GetValue());
 				Assert.True(float.IsNaN(v.GetValue()));
 				e.Click(v);
-				e.Run("type 0.25", "key Return");
+				e.Run("type 0.25", "blur", "focus");
 				AssertUv(new Vector2(0.5f, 0.25f), e.Mesh().uv[1]);
 				AssertUv(new Vector2(0.5f, 0.25f), e.Mesh().uv[2]);
 				AssertUv(new Vector2(0, 0), e.Mesh().uv[0]);
@@ -479,6 +494,12 @@ namespace UvEditor.Tests
 		}
 
 		// ---------- helpers ----------
+
+		/// <summary>The unit square in 3D with UVs over u0..u1 and v 0..0.5.</summary>
+		private static string Strip(float u0, float u1)
+		{
+			return Editor.Quad.Replace("vt 0 0\nvt 0.5 0\nvt 0.5 0.5\nvt 0 0.5", "vt " + P(u0, 0) + "\nvt " + P(u1, 0) + "\nvt " + P(u1, 0.5f) + "\nvt " + P(u0, 0.5f));
+		}
 
 		/// <summary>The aspect that a texture twice as wide as high gives the canvas.</summary>
 		private static void WideTexture(Editor e)

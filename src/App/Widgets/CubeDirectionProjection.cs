@@ -96,8 +96,8 @@ namespace App.Widgets
                 yield return 3/6.0f + (1/6.0f)*dividingProgress.Current;
             }
 
-            // Up and down sides use Vector3.back as up because LookRotation needs an up not
-            // parallel to the look direction.
+            // LookRotation needs an up not parallel to the look direction: up sides use
+            // Vector3.back and down sides Vector3.forward, so that neither comes out mirrored.
             dividingProgress = ProjectTriangles(upTriangles,
                 Matrix4x4.TRS(Vector3.zero, Quaternion.LookRotation(Vector3.up, Vector3.back)*goTransformRotation,
                     new Vector3(1, 1, 1)));
@@ -107,7 +107,7 @@ namespace App.Widgets
             }
 
             dividingProgress = ProjectTriangles(downTriangles,
-                Matrix4x4.TRS(Vector3.zero, Quaternion.LookRotation(Vector3.down, Vector3.back)*goTransformRotation,
+                Matrix4x4.TRS(Vector3.zero, Quaternion.LookRotation(Vector3.down, Vector3.forward)*goTransformRotation,
                     new Vector3(1, 1, 1)));
             while (dividingProgress.MoveNext())
             {

@@ -112,6 +112,8 @@ namespace App.Widgets
                                 if (textures[texturecount].Thumbnail == texture)
                                 {
                                     EditorSettings.Instance().SetSetting(SettingKey.Value16, texturecount + 1);
+                                    if (!EditorSettings.Instance().GetSetting<bool>(SettingKey.Value42))
+                                        EditorSettings.Instance().SetSetting(SettingKey.Value41, (float)texture.width / texture.height);
 
                                     reinitHandler();
                                     Invalidate();

@@ -108,13 +108,6 @@ namespace App.Widgets
 		public bool IsSelected(){
 			return selected;
 		}
-		override public void OnFocusChanged(bool p){
-			base.OnFocusChanged(p);
-			if(!p){
-				// A saved toggle turns itself off when focus leaves it.
-				if(saving&&selected)SetSelected(false);
-			}
-		}
 
 		private bool selected;
 		private bool saving;

@@ -63,7 +63,7 @@ namespace App.Widgets {
 			CommandRunner.Instance().SelectAll();
 		}
 		/// <summary>
-		/// Nudges the selection by one pixel (ten with Alt), converted to UV by dividing by Zoom.
+		/// Nudges the selection by one pixel (ten with Shift), converted to UV by dividing by Zoom.
 		/// The same key press therefore moves a visually constant distance at any zoom.
 		/// </summary>
 		private void moveKeyShortcut(KeyShortcut shortcut) {
@@ -82,7 +82,7 @@ namespace App.Widgets {
 						difPos.Set (0, -1.0f);
 						break;
 			}
-			difPos *= (shortcut.Alt ? 10 : 1) / Zoom;
+			difPos *= (shortcut.Shift ? 10 : 1) / Zoom;
 			CommandRunner.Instance().MoveSelection (difPos);
 		}
 		public override void Release() {
@@ -1022,7 +1022,7 @@ namespace App.Widgets {
 					Vector2 scale = ld.Material.GetTextureScale(ld.AssetPath);
 
 					// The current aspect, offset and scale are written back to settings unless the
-					// matching lock flag is set.
+					// matching lock flag is set; a locked offset or scale is drawn from the settings.
 					if(!p.GetSetting<bool>(SettingKey.Value42)) {
 						p.SetSetting<float>(SettingKey.Value41, AspectScale);
 					}
@@ -1030,10 +1030,12 @@ namespace App.Widgets {
 						p.SetSetting<float>(SettingKey.Value43, offset.x);
 						p.SetSetting<float>(SettingKey.Value44, offset.y);
 					}
+					else offset = new Vector2(p.GetSetting<float>(SettingKey.Value43), p.GetSetting<float>(SettingKey.Value44));
 					if(!p.GetSetting<bool>(SettingKey.Value48)) {
 						p.SetSetting<float>(SettingKey.Value46, scale.x);
 						p.SetSetting<float>(SettingKey.Value47, scale.y);
 					}
+					else scale = new Vector2(p.GetSetting<float>(SettingKey.Value46), p.GetSetting<float>(SettingKey.Value47));
 
 					// Draws (2n-1)² tiles centred on the unit square by widening the rect and the
 					// UV scale together. For example, n = 2 shifts the start by one tile and draws
