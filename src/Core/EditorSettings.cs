@@ -99,8 +99,8 @@ namespace Core
 			settingChangedHandlerList = new Dictionary<int, VoidAction>();
 			
 			// Each call records the default and, when the second argument is true, binds the key
-			// to editor preferences; only bool, int, float and string defaults are ever read back
-			// from or written to preferences.
+			// to editor preferences; only bool, int, float, string and enum defaults are ever read
+			// back from or written to preferences, an enum as its number.
 			initSetting(SettingKey.Value1,					true,	50f);
 			initSetting(SettingKey.Value2,					false,	0.1f);
 			initSetting(SettingKey.Value3,					false,	100000f);
@@ -272,8 +272,8 @@ namespace Core
 			// The value is stored and handlers fire even when it equals the current value.
 			settings[key] = value;
 			
-			// Values of any type other than bool, int, float or string are kept in memory but
-			// silently not persisted.
+			// Values of any type other than bool, int, float, string or an enum are kept in memory
+			// but silently not persisted.
 			if (storedSettings.Contains(key))
 			{
 				setEditorSetting(settingID, value);
@@ -375,6 +375,7 @@ namespace Core
 			if (defaultValue is int) return UnityEditor.EditorPrefs.GetInt(PREFS_PREFIX + setting.ToString("G"), (int) defaultValue);
 			if (defaultValue is float) return UnityEditor.EditorPrefs.GetFloat(PREFS_PREFIX + setting.ToString("G"), (float) defaultValue);
 			if (defaultValue is string) return UnityEditor.EditorPrefs.GetString(PREFS_PREFIX + setting.ToString("G"), (string) defaultValue);
+			if (defaultValue is Enum) return Enum.ToObject(defaultValue.GetType(), UnityEditor.EditorPrefs.GetInt(PREFS_PREFIX + setting.ToString("G"), Convert.ToInt32(defaultValue)));
 			
 			return defaultValue;
 		}
@@ -386,6 +387,7 @@ namespace Core
 			if (value is int) UnityEditor.EditorPrefs.SetInt(PREFS_PREFIX + setting.ToString("G"), (int) value);
 			if (value is float) UnityEditor.EditorPrefs.SetFloat(PREFS_PREFIX + setting.ToString("G"), (float) value);
 			if (value is string) UnityEditor.EditorPrefs.SetString(PREFS_PREFIX + setting.ToString("G"), (string) value);
+			if (value is Enum) UnityEditor.EditorPrefs.SetInt(PREFS_PREFIX + setting.ToString("G"), Convert.ToInt32(value));
 		}
 	}
 }

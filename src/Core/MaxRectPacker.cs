@@ -365,14 +365,14 @@ namespace Core
                     QIRect freeRect = freeRectList[i];
                     if (freeRect.x == newRect.x)
                     {
-                        if (freeRect.y <= newRect.y && freeRect.y + freeRect.height >= newRect.y && freeRect.width >= newRect.width)  //overlapped
+                        if (freeRect.y <= newRect.y && freeRect.y + freeRect.height >= newRect.y + newRect.height && freeRect.width >= newRect.width)  //overlapped
                         {
                             return;
                         }
                     }
                     else if (freeRect.y == newRect.y)
                     {
-                        if (freeRect.x <= newRect.x && freeRect.x + freeRect.width >= newRect.x && freeRect.height >= newRect.height)  //overlapped
+                        if (freeRect.x <= newRect.x && freeRect.x + freeRect.width >= newRect.x + newRect.width && freeRect.height >= newRect.height)  //overlapped
                         {
                             return;
                         }

@@ -71,14 +71,13 @@ namespace Core {
 
 		public static bool IntersectLineWithPlane(out Vector3 pos, Vector3 mkr1, Vector3 mkr2, Vector3 plnNormal, Vector3 plnPoint) {
 			// dot2 uses mkr2 as the line direction, not as a second point. pos is mkr1 plus the
-			// normalized direction times l/m, which equals the plane hit only when mkr2 is already
-			// unit length.
+			// direction times l/m, whatever the direction's length.
 			float dot = Vector3.Dot(plnPoint - mkr1, plnNormal);         // l 
 			float dot2 = Vector3.Dot(mkr2, plnNormal);         // m 
 			// A zero m means the direction is parallel to the plane; false is returned with pos
 			// set to zero.
 			if (dot2 != 0) {
-				pos = mkr1 + mkr2.normalized * dot/dot2; 
+				pos = mkr1 + mkr2 * dot/dot2; 
 				return true;
 			}else {
 				pos = Vector3.zero;

@@ -57,9 +57,10 @@ namespace Core {
 				ControlPoint point = points[i];
 				for (int j=point.Vertices.Count-1; j>=0; j--) {
 					ControlPoint neighbour = point.Vertices[j].Point;
-					// Bits 1 and 2 of Flags decide eligibility. The found set keeps each neighbour
-					// once.
-					if (((int)neighbour.Flags & 3) > 0 && found.Add(neighbour)) {
+					// The vertices at the point's position lead back to the point itself, which is
+					// skipped. Bits 1 and 2 of Flags decide eligibility. The found set keeps each
+					// neighbour once.
+					if (neighbour != point && ((int)neighbour.Flags & 3) > 0 && found.Add(neighbour)) {
 						result.Add(neighbour);
 					}
 				}

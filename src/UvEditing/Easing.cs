@@ -20,6 +20,7 @@ namespace UvEditing {
 			return -end/2f*(UnityEngine.Mathf.Cos(3.1415927f*t)-1f)+start;
 		}
 		public static float EaseInOutQuad(float start,float end,float t) {
+			end-=start;
 			t*=2f;
 			if(t<1f) {
 				return end/2f*t*t+start;

@@ -98,7 +98,7 @@ public class MeshExporter
                 vertex.Index = j;
                 if (j != 0)
                     builder.Append(",");
-                builder.Append(vertex.Position.x + "," + vertex.Position.y + "," + vertex.Position.z);
+                builder.Append(FormattableString.Invariant($"{vertex.Position.x},{vertex.Position.y},{vertex.Position.z}"));
             }
             builder.AppendLine("");
             builder.AppendLine("\t\t}");
@@ -113,7 +113,7 @@ public class MeshExporter
                     builder.Append(",");
                 // FBX marks the last corner of a polygon by storing its index bitwise-negated. For
                 // example, index 5 is written as -6 (5 ^ -1), which closes the triangle.
-                builder.Append(triangle.Vertex0.Index + "," + triangle.Vertex1.Index + "," + (triangle.Vertex2.Index ^ -1));
+                builder.Append(FormattableString.Invariant($"{triangle.Vertex0.Index},{triangle.Vertex1.Index},{triangle.Vertex2.Index ^ -1}"));
             }
             builder.AppendLine("");
             builder.AppendLine("\t\t}");
@@ -140,7 +140,7 @@ public class MeshExporter
                         // triangle.
                         if (j != 0 || corner != 0)
                             builder.Append(",");
-                        builder.Append(vertex.Normal.x + "," + vertex.Normal.y + "," + vertex.Normal.z);
+                        builder.Append(FormattableString.Invariant($"{vertex.Normal.x},{vertex.Normal.y},{vertex.Normal.z}"));
                     }
                 }
                 builder.AppendLine("");
@@ -168,7 +168,7 @@ public class MeshExporter
                             var uv = triangles[t].GetVertex(corner).GetUV(channel);
                             if (t != 0 || corner != 0)
                                 builder.Append(",");
-                            builder.Append(uv.x + "," + uv.y);
+                            builder.Append(FormattableString.Invariant($"{uv.x},{uv.y}"));
                         }
                     builder.AppendLine("");
                     builder.AppendLine("\t\t\t}");
@@ -229,13 +229,13 @@ public class MeshExporter
             // With no source object the model is placed at the origin with no rotation. The
             // rotation goes out as PreRotation in Euler degrees, and no scale is written.
             var rotation = session.Source == null ? Vector3.zero : session.Source.transform.rotation.eulerAngles;
-            builder.AppendLine("\t\t\tP: \"PreRotation\", \"Vector3D\", \"Vector\", \"\"," + rotation.x + "," + rotation.y + "," + rotation.z);
+            builder.AppendLine("\t\t\tP: \"PreRotation\", \"Vector3D\", \"Vector\", \"\"," + FormattableString.Invariant($"{rotation.x},{rotation.y},{rotation.z}"));
             builder.AppendLine("\t\t\tP: \"RotationActive\", \"bool\", \"\", \"\",1");
             builder.AppendLine("\t\t\tP: \"InheritType\", \"enum\", \"\", \"\",1");
             builder.AppendLine("\t\t\tP: \"ScalingMax\", \"Vector3D\", \"Vector\", \"\",0,0,0");
             builder.AppendLine("\t\t\tP: \"DefaultAttributeIndex\", \"int\", \"Integer\", \"\",0");
             var position = session.Source == null ? Vector3.zero : session.Source.transform.position;
-            builder.AppendLine("\t\t\tP: \"Lcl Translation\", \"Lcl Translation\", \"\", \"A\"," + position.x + "," + position.y + "," + position.z);
+            builder.AppendLine("\t\t\tP: \"Lcl Translation\", \"Lcl Translation\", \"\", \"A\"," + FormattableString.Invariant($"{position.x},{position.y},{position.z}"));
             builder.AppendLine("\t\t\tP: \"MaxHandle\", \"int\", \"Integer\", \"UH\",2");
             builder.AppendLine("\t\t}");
             builder.AppendLine("\t\tMultiLayer: 0");
@@ -261,8 +261,8 @@ public class MeshExporter
         }
         builder.AppendLine("}");
         // The ASCII encoding turns characters outside 7-bit ASCII, such as in a mesh name, into
-        // '?'. Number formatting follows the current culture, so a culture that uses a decimal
-        // comma would break the comma-separated arrays.
+        // '?'. Numbers are written in the invariant culture, so a decimal comma never breaks the
+        // comma-separated arrays.
         var bytes = Encoding.ASCII.GetBytes(builder.ToString());
         SaveBytes(bytes, SettingKey.Value49, "Save to FBX", "model", "fbx");
     }
@@ -293,7 +293,7 @@ public class MeshExporter
                 vertex.Index = offset + count;
                 count++;
                 var p = vertex.Position;
-                builder.AppendLine("v " + p.x.ToString("F5") + " " + p.y.ToString("F5") + " " + p.z.ToString("F5"));
+                builder.AppendLine(FormattableString.Invariant($"v {p.x:F5} {p.y:F5} {p.z:F5}"));
             }
             for (var j = 0; j < vertices.Count; j++)
             {
@@ -301,14 +301,14 @@ public class MeshExporter
                 if (session.HasNormals)
                 {
                     var n = vertex.Normal;
-                    builder.AppendLine("vn " + n.x.ToString("F5") + " " + n.y.ToString("F5") + " " + n.z.ToString("F5"));
+                    builder.AppendLine(FormattableString.Invariant($"vn {n.x:F5} {n.y:F5} {n.z:F5}"));
                 }
             }
             for (var j = 0; j < vertices.Count; j++)
             {
                 var vertex = vertices[j];
                 var uv = vertex.GetUV(uvChannel);
-                builder.AppendLine("vt " + uv.x.ToString("F5") + " " + uv.y.ToString("F5"));
+                builder.AppendLine(FormattableString.Invariant($"vt {uv.x:F5} {uv.y:F5}"));
             }
             builder.AppendLine("g " + session.Mesh.name);
             var triangles = session.Triangles;
@@ -343,9 +343,9 @@ public class MeshExporter
         builder.AppendLine("<?xml version=\"1.0\" ?>");
         builder.AppendLine("<svg data-name=\"Layer 1\" id=\"UV\" width=\"" + width + "\" height=\"" + height + "\" viewBox=\"0 0 " + width + " " + height + "\" version=\"1.1\" xmlns=\"http://www.w3.org/2000/svg\">");
         builder.AppendLine("<defs><style type=\"text/css\">");
-        builder.AppendLine("<![CDATA[ .line { fill: none; stroke: #" + lineRgb + "; opacity: " + lineAlpha + "; stroke-linecap: round; stroke-linejoin: round; stroke-width: 1px; } ]]>");
+        builder.AppendLine("<![CDATA[ .line { fill: none; stroke: #" + lineRgb + "; opacity: " + lineAlpha.ToString(System.Globalization.CultureInfo.InvariantCulture) + "; stroke-linecap: round; stroke-linejoin: round; stroke-width: 1px; } ]]>");
         builder.AppendLine("</style></defs>");
-        builder.AppendLine("<rect width=\"" + width + "\" height=\"" + height + "\" x=\"0\" y=\"0\" fill=\"#" + backRgb + "\" fill-opacity=\"" + backAlpha + "\" />");
+        builder.AppendLine("<rect width=\"" + width + "\" height=\"" + height + "\" x=\"0\" y=\"0\" fill=\"#" + backRgb + "\" fill-opacity=\"" + backAlpha.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\" />");
         var sessions = CommandRunner.Instance().Sessions;
         for (var i = sessions.Count - 1; i >= 0; i--)
         {
@@ -357,7 +357,7 @@ public class MeshExporter
                 var end = edge.End;
                 // UV space is 0..1 with y up, and SVG has y down. Hence y is flipped: PosY 0.25 at
                 // height 512 becomes 384.
-                builder.AppendLine("<line class=\"line\" x1=\"" + (start.PosX * width) + "\" y1=\"" + ((1 - start.PosY) * height) + "\" x2=\"" + (end.PosX * width) + "\" y2=\"" + ((1 - end.PosY) * height) + "\" />");
+                builder.AppendLine(FormattableString.Invariant($"<line class=\"line\" x1=\"{start.PosX * width}\" y1=\"{(1 - start.PosY) * height}\" x2=\"{end.PosX * width}\" y2=\"{(1 - end.PosY) * height}\" />"));
             }
         }
         builder.AppendLine("</svg>");

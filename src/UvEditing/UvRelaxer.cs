@@ -235,7 +235,7 @@ namespace UvEditing
                                 Vector2 distanceDirection = (anotherPos - lineCenterPos) * 0.1f;
                                 float UVPosDist = Vector2.Distance(relaxSpring.line.Start.Position, relaxSpring.line.End.Position);
                                 float posDist = Vector3.Distance(relaxSpring.line.Start.Vertices[0].Position, relaxSpring.line.End.Vertices[0].Position) * 2 * springObject.scale;
-                                float forceRate = (posDist - UVPosDist) * 0.5f * forceAmount * springObject.scale;
+                                float forceRate = (posDist - UVPosDist) * 0.5f * forceAmount;
                                 Vector2 forceDirection = (relaxSpring.line.End.Position - relaxSpring.line.Start.Position).normalized;
                                 if (forces.ContainsKey(relaxSpring.line.Start)) forces[relaxSpring.line.Start].force += distanceDirection - forceDirection * forceRate;
                                 if (forces.ContainsKey(relaxSpring.line.End)) forces[relaxSpring.line.End].force += distanceDirection + forceDirection * forceRate;

@@ -190,6 +190,22 @@ namespace UvEditor.Tests
 		}
 
 		[Fact]
+		public void MoreThanSixTexturesScrollFromTheDrawnBar()
+		{
+			using (Editor e = Editor.Files(new[] { Editor.Sample("quad.obj") })) {
+				for (int i = 0; i < 7; i++) e.Run("pick " + Png("scroll" + i, 2, 2));
+				OpenTextureList(e);
+				ScrollBar scroll = Editor.Field<ScrollBar>(Editor.Find<TexturePicker>(), "textureScrollView");
+				Assert.Equal(1f, scroll.GetX());
+				// The right-most column and bottom row of the track, where it is drawn.
+				Rect r = scroll.GetScreenRect();
+				string at = (r.xMax - 0.5f).ToString(CultureInfo.InvariantCulture) + " " + (r.yMax - 0.5f).ToString(CultureInfo.InvariantCulture);
+				e.Run("down " + at, "up " + at);
+				Assert.True(Editor.Field<float>(scroll, "currentPercent") > 0.9f);
+			}
+		}
+
+		[Fact]
 		public void APickedTextureAlreadyListedIsReselectedWithItsAspectUnlessTheAspectIsLocked()
 		{
 			using (Editor e = Editor.Files(new[] { Editor.Sample("quad.obj") })) {
@@ -306,6 +322,29 @@ namespace UvEditor.Tests
 				e.Click(sections[0]);
 				Assert.False(Editor.Setting<bool>(SettingKey.Value32));
 				Assert.False(sections[1].Visible);
+			}
+		}
+
+		[Fact]
+		public void ATabClickedAwayFromBeforeItsChangeEndsCanBeChosenAgain()
+		{
+			using (Editor e = new Editor(Editor.Quad)) {
+				List<IconButton> buttons = Editor.Field<List<IconButton>>(Editor.Find<TabPanel>(), "tabButtons");
+				// Both clicks go to the window before the editor loop runs the first change on.
+				foreach (int tab in new[] { AboutTab, PreferencesTab }) {
+					Rect r = buttons[tab].GetHitRect(true);
+					foreach (EventType type in new[] { EventType.MouseDown, EventType.MouseUp }) {
+						Event click = new Event();
+						click.type = type;
+						click.mousePosition = new Vector2(r.x + r.width / 2, r.y + r.height / 2);
+						click.clickCount = type == EventType.MouseDown ? 1 : 0;
+						e.Host.Window.SendEvent(click);
+					}
+				}
+				e.Run("wait 1");
+				Assert.Equal(PreferencesTab, Editor.Setting<int>(SettingKey.Value19));
+				Tab(e, AboutTab);
+				Assert.Equal(AboutTab, Editor.Setting<int>(SettingKey.Value19));
 			}
 		}
 
@@ -526,8 +565,11 @@ namespace UvEditor.Tests
 		public void ExportWritesTheMeshToFbxAndObj()
 		{
 			string fbx = Saved("model.fbx"), obj = Saved("model.obj");
+			CultureInfo culture = CultureInfo.CurrentCulture;
 			try {
 				using (Editor e = new Editor(Editor.Quad)) {
+					// Numbers are written with points whatever the machine's culture.
+					CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 					Export(e, 0);
 					string fbxText = File.ReadAllText(fbx);
 					Assert.Contains("Model::uvtest0", fbxText);
@@ -541,7 +583,10 @@ namespace UvEditor.Tests
 					Assert.Equal(obj, Editor.Setting<string>(SettingKey.Value49));
 				}
 			}
-			finally { Delete(fbx, obj); }
+			finally {
+				CultureInfo.CurrentCulture = culture;
+				Delete(fbx, obj);
+			}
 		}
 
 		[Fact]

@@ -60,6 +60,21 @@ namespace UvEditor.Tests
 		}
 
 		[Fact]
+		public void ALineMeetsAPlaneOnItWhateverTheLengthOfItsDirection()
+		{
+			Vector3 hit;
+			Assert.True(VectorMath.IntersectLineWithPlane(out hit, new Vector3(0, 0, -5), new Vector3(1, 0, 2), Vector3.forward, Vector3.zero));
+			Assert.Equal(new Vector3(2.5f, 0, 0), hit);
+		}
+
+		[Fact]
+		public void TheQuadraticEaseRunsFromStartToEnd()
+		{
+			Assert.Equal(10f, UvEditing.Easing.EaseInOutQuad(10, 20, 0));
+			Assert.Equal(20f, UvEditing.Easing.EaseInOutQuad(10, 20, 1));
+		}
+
+		[Fact]
 		public void WelzlSolverFindsTheSmallestEnclosingSphere()
 		{
 			WelzlSolver solver = new WelzlSolver();

@@ -302,6 +302,11 @@ namespace UvEditor.Tests
 				Assert.Equal(17, Points().Count);
 				Assert.Equal(new[] { new Vector2(0.25f, 0.25f), new Vector2(0.25f, 1) }, UvsAt(e.Mesh(), new Vector3(-1, -1, -1)).OrderBy(p => p.y));
 			}
+			// A partner a few pixels away is the target, not the dragged vertex itself.
+			using (Editor e = new Editor(Seam)) {
+				e.Run("key D shift", "down " + e.At(0.5f, 0.5f), "drag " + e.At(0.505f, 0.5f), "drag " + e.At(0.513f, 0.5f), "up " + e.At(0.513f, 0.5f));
+				Assert.Equal(new Vector2(0.513f, 0.5f), Assert.Single(UvsAt(e.Mesh(), new Vector3(1, 1, 0))));
+			}
 		}
 
 		// Job 37.

@@ -55,7 +55,7 @@ namespace App.Widgets
 		private float lastContentHeight;
 		override protected void ProcessEvents(){
 			if(isScrollShow&&!EventState.Used){
-				Rect backgroundRect=new Rect(GetWidth()-thumbWidth,GetY(),thumbWidth,GetHeight());
+				Rect backgroundRect=new Rect(GetX()+GetWidth()-thumbWidth,GetY(),thumbWidth,GetHeight());
 				// Thumb height scales with the visible share: for a 102 high bar, padding 2 and
 				// 400 high content, the thumb is 100*100/400 = 25.
 				float thumbHeight=(GetHeight()-padding)*((GetHeight()-padding)/content.GetLocalRect().height);

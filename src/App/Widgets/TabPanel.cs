@@ -114,6 +114,8 @@ namespace App.Widgets
 		}
 		private void tabButtonClickHandler(Core.UiElement sender){
 			tabButtons[currentTab].Enabled=true;
+			// A change still running leaves its target's button disabled, so it is enabled too.
+			tabButtons[targetTab].Enabled=true;
 			IconButton button=(IconButton)sender;
 			button.Enabled=false;
 			// The clicked button is disabled so it cannot start the same change again.

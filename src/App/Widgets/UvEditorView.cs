@@ -825,8 +825,8 @@ namespace App.Widgets {
 				PanOffset.y = PanOffset.y * currentOverscale - normalizedMousePos.y * GetHeight() * difOverscale;
 
 
-				// This limit uses Zoom before the new value is assigned.
-				float maxRange = EditorSettings.Instance().GetSetting<float>(SettingKey.Value6) * Zoom;
+				// The limit scales with the new zoom, as the pan above already does.
+				float maxRange = EditorSettings.Instance().GetSetting<float>(SettingKey.Value6) * newEt;
 				PanOffset.x = Mathf.Clamp(PanOffset.x, -maxRange, maxRange);
 				PanOffset.y = Mathf.Clamp(PanOffset.y, -maxRange, maxRange);
 
@@ -934,7 +934,7 @@ namespace App.Widgets {
 			if(CommandRunner.Instance().HasRenderedFrame() == false || CommandRunner.Instance().NeedsRedraw()) {
 				int sample = EditorSettings.Instance().GetSetting<bool>(SettingKey.Value104) ? 4 : 1;
 				if(renderTexture == null || renderTexture.IsCreated() == false || renderTexture.width != GetWidth() || renderTexture.height != GetHeight() || renderTexture.antiAliasing != sample) {
-					if(renderTexture != null) renderTexture.Release();
+					if(renderTexture != null) RenderTexture.ReleaseTemporary(renderTexture);
 					renderTexture = RenderTexture.GetTemporary(Mathf.CeilToInt(GetWidth()), Mathf.CeilToInt(GetHeight()), 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear, sample);
 				}
 
